@@ -1,0 +1,5 @@
+namespace TorriRex.Common.Net
+{
+   using global::Common.Utils;
+   using TorriRex.Model.Config;
+}

@@ -1,0 +1,5 @@
+namespace TorriRex.Model.Config
+{
+   using global::Common.Geometry;
+   using global::Common.Nexus;
+}

@@ -1,0 +1,5 @@
+namespace TorriRex.Model
+{
+   using TorriRex.Model.Boat;
+   using TorriRex.Model.Config;
+}

@@ -1,0 +1,4 @@
+namespace TorriRex.Model
+{
+   using global::Common.Nexus;
+}

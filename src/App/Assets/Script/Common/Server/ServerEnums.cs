@@ -1,0 +1,4 @@
+namespace TorriRex.Model.Config
+{
+   using Dto = global::Common.Nexus.DtoAttribute;
+}

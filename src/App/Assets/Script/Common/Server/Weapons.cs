@@ -1,0 +1,5 @@
+namespace TorriRex.Model.Boat
+{
+   using TorriRex.Common.Net;
+   using TorriRex.Model.Config;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityClient.Controllers;
+
+namespace UnityClient.Effects.Abilities
+{
+	class Healing : LocalAbility
+	{
+		[SerializeField]
+		ParticleSystem[] particles;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace UnityClient.Utility {
+  class ObjContainer : MonoBehaviour {
+    [SerializeField]
+    GameObject[] _objs;
+  }
+}

@@ -1,0 +1,7 @@
+namespace Unity.GameEngine
+{
+   public interface ICameraMoverState {
+      void Update();
+      void Release();
+   }
+}

@@ -1,0 +1,10 @@
+namespace Unity.GameEngine
+{
+   using UnityEngine;
+
+   internal enum TwoFingerState {
+      Idle,
+      Scale,
+      Rotate,
+   }
+}

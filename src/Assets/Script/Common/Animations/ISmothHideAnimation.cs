@@ -1,0 +1,6 @@
+namespace Unity.Utils.Animations {
+   public interface ISmothHideAnimation {
+      bool Done { get; }
+      void Hide();
+   }
+}

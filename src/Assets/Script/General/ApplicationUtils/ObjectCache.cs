@@ -1,0 +1,7 @@
+namespace Unity.Utils
+{
+   public interface IUiCacheable {
+      void Hide();
+      void Reinit();
+   }
+}

@@ -1,0 +1,10 @@
+namespace Unity.Utils
+{
+   public interface IDestroyableComponent : IComponent {
+      void Destroy();
+   }
+
+   public interface IUpdatableComponent : IComponent {
+      void Update();
+   }
+}

@@ -1,0 +1,9 @@
+namespace Unity.Utils
+{
+   using UnityEngine;
+   public enum FlexGridFitter {
+      None,
+      HeightControlsWidth,
+      WidthControlsHeight
+   }
+}

@@ -1,0 +1,5 @@
+namespace Unity.GameEngine
+{
+   using UnityEngine;
+   using Unity.Utils;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace UnityClient.GUI_Scripts.Garage
+{
+    internal class StandaloneShipPanel : ShipPanelBase
+    {
+        [SerializeField] private TooltipController _tooltip;
+    }
+}

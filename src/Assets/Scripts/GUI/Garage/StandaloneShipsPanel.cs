@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace UnityClient.GUI_Scripts.Garage
+{
+    internal class StandaloneShipsPanel : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace UnityClient.GUI_Scripts.InGameGUI
+{
+    class WeaponPanel : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace UnityClient.SceneScripts
+{
+	public class Vulcan : MonoBehaviour
+	{
+	}
+}

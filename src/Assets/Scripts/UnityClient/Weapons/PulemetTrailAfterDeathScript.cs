@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace UnityClient.Weapons
+{
+    /// <summary>
+    /// Removes trail after specified period of time
+    /// </summary>
+    public class PulemetTrailAfterDeathScript : MonoBehaviour
+    {
+        private float TimerAliveStarter;
+        public bool StartCount;
+        public float TimeToBeAlive = 2.0f;
+
+        void LateUpdate()
+        {
+            if (StartCount)
+                if (Time.time - TimerAliveStarter >= TimeToBeAlive)
+                    Object.Destroy(transform.gameObject);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UnityClient.Weapons
+{
+	/// <summary>
+	/// Timed trail render.
+	/// </summary>
+	public class TimedTrailRender : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace UnityClient.Utility {
+  public class DontDestroyGO : MonoBehaviour {
+    void Awake() { DontDestroyOnLoad(gameObject); }
+  }
+}

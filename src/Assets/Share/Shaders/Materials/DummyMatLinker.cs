@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Shaders.Materials {
+	public class DummyMatLinker : MonoBehaviour {
+		public Material[] materials;
+	}
+}

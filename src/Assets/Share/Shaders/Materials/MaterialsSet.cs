@@ -1,0 +1,8 @@
+using WELVALIO.Extensions;
+using UnityEngine;
+
+namespace Shaders.Materials {
+	[AddComponentMenu("Shader Scripts/Materials/Set")]
+	public class MaterialsSetComponent : MonoBehaviour {
+	}
+}

@@ -1,0 +1,8 @@
+namespace TorriRex.Model
+{
+   using Boat;
+   using Config;
+   using Types;
+   using global::Common.Nexus;
+
+}

@@ -1,0 +1,6 @@
+namespace TorriRex.Model.Boat
+{
+   using global::Common.Nexus;
+   using Config;
+   using TorriRex.Model.Battle;
+}

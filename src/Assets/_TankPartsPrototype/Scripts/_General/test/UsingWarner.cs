@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityClient;
+
+namespace UnityClient.test
+{
+    [ExecuteInEditMode]
+    class UsingWarner : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Unity.GameEngine
+{
+	class CameraMoverState : ICameraMoverState
+	{
+		public virtual void Update()
+		{}
+
+		public virtual void Release()
+		{}
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Unity.Utils
+{
+    public class DisableOnStart : MonoBehaviour
+    {
+        public void Awake()
+        {
+            Destroy(gameObject);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorriRex.Model.Config
+{
+   internal struct SegmentObstacle {
+      public Segment Segment;
+      public int Obstacle;
+   }
+}

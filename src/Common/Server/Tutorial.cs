@@ -1,0 +1,11 @@
+namespace TorriRex.Model
+{
+   public enum TutorialState {
+      Welcome,
+      TutorialMap,
+      UpgradeShip,
+      Exam,
+      Complete,
+      Ended
+   }
+}

@@ -1,0 +1,13 @@
+namespace TorriRex.Model.Types
+{
+   public enum OperationResult {
+      Ok,
+      NoShip,
+      AlreadyHas,
+      CostNotDefined,
+      NoMoney,
+      SmallShipLevel,
+      NoDependency,
+      NoSlot,
+   }
+}

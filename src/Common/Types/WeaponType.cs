@@ -1,0 +1,10 @@
+namespace TorriRex.Model.Types
+{
+   public enum WeaponType {
+      Cannon,
+      Laser,
+      Grenade,
+      Rocket,
+      Ability
+   }
+}

@@ -1,0 +1,6 @@
+namespace Unity.Utils.Animations
+{
+   using Unity.Utils;
+   using UnityEngine;
+   using TMPro;
+}

@@ -1,0 +1,6 @@
+namespace Unity.Utils.Animations
+{
+   using TMPro;
+   using UnityEngine;
+
+}

@@ -1,0 +1,11 @@
+namespace Unity.Utils
+{
+   public enum LogLevel {
+      Debug,
+      Info,
+      Warn,
+      Error,
+      Fatal,
+      Disabled
+   }
+}

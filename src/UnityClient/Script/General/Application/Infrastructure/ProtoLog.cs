@@ -1,0 +1,4 @@
+namespace Unity.Utils
+{
+   using UnityEngine;
+}

@@ -1,0 +1,15 @@
+namespace UnityClient
+{
+   public enum GameState {
+      Garage,
+      SingleGame,
+      WaitingConstantGame,
+      ConstantGame,
+      EndConstantGame,
+      LoadingDeathmatch,
+      Deathmatch,
+      EndDeathmatch,
+      PrivateRoom,
+      Tutorial,
+   }
+}

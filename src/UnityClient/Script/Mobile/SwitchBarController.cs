@@ -1,0 +1,5 @@
+namespace Unity.Utils
+{
+   using TMPro;
+   using UnityEngine;
+}

@@ -1,0 +1,11 @@
+namespace TorriRex.Common.Net
+{
+	public class SendParameters
+	{
+		public bool Unreliable;
+
+		public SendParameters()
+		{
+		}
+	}
+}
