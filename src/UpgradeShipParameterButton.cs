@@ -1,5 +1,6 @@
 using TorriRex.Model;
 using TorriRex.Model.Config;
+using TorriRex.Model.Types;
 using UnityClient.GUI_Scripts.Animation;
 using UnityEngine;
 

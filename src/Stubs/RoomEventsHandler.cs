@@ -30,7 +30,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var joinData = RoomEventsIo.ReadJoinRoomData(
-					data:data__);
+					data__);
 				impl__.ChangeRoomReply(
 					joinData:joinData);
 				waiter__.Processed();
@@ -48,7 +48,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var joinData = RoomEventsIo.ReadJoinRoomData(
-					data:data__);
+					data__);
 				impl__.JoinRoomReply(
 					joinData:joinData);
 				waiter__.Processed();
@@ -81,9 +81,9 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var stat = RoomEventsIo.ReadGameStatistic(
-					data:data__);
+					data__);
 				var needCommit = ByteReaderUtils.ReadBool(
-					data:data__);
+					data__);
 				impl__.GameStats(
 					stat:stat,
 					needCommit:needCommit);
@@ -102,7 +102,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var stat = RoomEventsIo.ReadGameStatistic(
-					data:data__);
+					data__);
 				impl__.Summary(
 					stat:stat);
 				waiter__.Processed();
@@ -120,7 +120,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var time = ByteReaderUtils.ReadDateTime(
-					data:data__);
+					data__);
 				impl__.StartNewDeathmatchGame(
 					time:time);
 				waiter__.Processed();
@@ -153,10 +153,10 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var id = ObjectIdUtils.ReadObjectId(
-					data:data__);
+					data__);
 				var ship = (ShipId)data__.Read7BitEncodedInt();
 				var comeTime = ByteReaderUtils.ReadDateTime(
-					data:data__);
+					data__);
 				impl__.SetBreaking(
 					id:id,
 					ship:ship,
@@ -177,7 +177,7 @@ namespace TorriRex.Common.Net.RPC
 			try {
 				var progress = data__.Read7BitEncodedInt();
 				var roomTime = ByteReaderUtils.ReadTimeSpan(
-					data:data__);
+					data__);
 				impl__.RoomProgress(
 					progress:progress,
 					roomTime:roomTime);
@@ -196,7 +196,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var _rooms = ByteReaderUtils.ReadEnumerable<RoomInfo>(
-					data:data__,read:RoomEventsIo.ReadRoomInfo);
+					data__,read:RoomEventsIo.ReadRoomInfo);
 				impl__.RoomsCombined(
 					_rooms:_rooms);
 				waiter__.Processed();
@@ -230,9 +230,9 @@ namespace TorriRex.Common.Net.RPC
 			try {
 				var index = data__.Read7BitEncodedInt();
 				var time = ByteReaderUtils.ReadDateTime(
-					data:data__);
+					data__);
 				var bounceTime = ByteReaderUtils.ReadDateTime(
-					data:data__);
+					data__);
 				impl__.Pong(
 					index:index,
 					time:time,

@@ -30,7 +30,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var reward = UserEventsIo.ReadReward(
-					data:data__);
+					data__);
 				impl__.AfterBattleReward(
 					reward:reward);
 				waiter__.Processed();
@@ -48,7 +48,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var data = ByteViewUtils.ReadByteView(
-					data:data__);
+					data__);
 				impl__.RequestAchievesReply(
 					data:data);
 				waiter__.Processed();
@@ -66,11 +66,11 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var localTime = ByteReaderUtils.ReadDateTime(
-					data:data__);
+					data__);
 				var serverTime = ByteReaderUtils.ReadDateTime(
-					data:data__);
+					data__);
 				var data = ByteViewUtils.ReadByteView(
-					data:data__);
+					data__);
 				impl__.LoginReply(
 					localTime:localTime,
 					serverTime:serverTime,
@@ -90,7 +90,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var data = ByteViewUtils.ReadByteView(
-					data:data__);
+					data__);
 				impl__.UpdateUser(
 					data:data);
 				waiter__.Processed();
@@ -108,11 +108,11 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var friendIds = ByteReaderUtils.ReadInt32SWithLen(
-					data:data__);
+					data__);
 				var scenes = ByteReaderUtils.ReadArray<GameScene>(
-					data:data__,read:UserEventsIo.ReadGameScene);
+					data__,read:UserEventsIo.ReadGameScene);
 				var friendInPrivateRooms = ByteReaderUtils.ReadArray<bool>(
-					data:data__,read:UserEventsIo.ReadBoolean);
+					data__,read:UserEventsIo.ReadBoolean);
 				impl__.RequestForFriendsInGameReply(
 					friendIds:friendIds,
 					scenes:scenes,
@@ -152,7 +152,7 @@ namespace TorriRex.Common.Net.RPC
 			try {
 				var id = (ConfigItemId)data__.Read7BitEncodedInt();
 				var view = ByteViewUtils.ReadByteView(
-					data:data__);
+					data__);
 				impl__.ConfigItem(
 					id:id,
 					view:view);
@@ -171,7 +171,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var payment = PaymentIo.ReadPayment(
-					data:data__);
+					data__);
 				impl__.Payment(
 					payment:payment);
 				waiter__.Processed();

@@ -16,7 +16,7 @@ namespace TorriRex.Common.Net.RPC
 			data.Write7BitEncodedInt((int)value.Type);
 			data.WriteString(value.Device);
 			ByteWriterUtils.WriteDateTime(
-				data:data,value:value.Expires);
+				data,value:value.Expires);
 			data.WriteBytesWithLen(value.Token);
 			data.WriteString(value.Lang);
 		}

@@ -1,6 +1,7 @@
 using System;
 using Common.Nexus;
 using Model.Messages;
+using TorriRex.Model.Users;
 
 namespace Common.Net.RPC {
 	// ChatEvents --------------------------------------------------------------

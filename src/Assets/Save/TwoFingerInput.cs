@@ -3,7 +3,7 @@ namespace Unity.GameEngine
    using UnityEngine;
 
    internal enum TwoFingerState {
-      Idle,
+      None,
       Scale,
       Rotate,
    }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using Common.Nexus;
+using Common.Nexus.DebugLog;
 using TorriRex.Client.Net;
 using TorriRex.Common.Net;
 using TorriRex.Model.Battle;
@@ -18,6 +19,7 @@ using AuthResult = Common.Net.AuthResult;
 
 namespace UnityClient
 {    
+    using Client = TorriRex.Client.Net.Client;
 	public static class Share
     {
         public static readonly Client Client;

@@ -19,6 +19,7 @@ namespace TorriRex.Common.Net
       void ForceBuyAndUpgradeAllShips();
    }
 
+   namespace RPC {
    public interface ICombatRoom {
       void Ready();
       void Exit();
@@ -35,20 +36,21 @@ namespace TorriRex.Common.Net
       void Fight();
       void CancelFight();
    }
+   }
 
    public interface IRoomEvents {
-      void ChangeRoomReply(JoinRoomData data);
-      void JoinRoomReply(JoinRoomData data);
+      void ChangeRoomReply(JoinRoomData joinData);
+      void JoinRoomReply(JoinRoomData joinData);
       void FightCancelled();
-      void GameStats(GameStatistic statistics, bool show);
-      void Summary(GameStatistic statistics);
-      void StartNewDeathmatchGame(DateTime stop);
+      void GameStats(GameStatistic stat, bool needCommit);
+      void Summary(GameStatistic stat);
+      void StartNewDeathmatchGame(DateTime time);
       void Removed();
-      void SetBreaking(ObjectId userId, ShipId shipId, DateTime repairTime);
-      void RoomProgress(int count, TimeSpan leftToWait);
-      void RoomsCombined(IEnumerable<RoomInfo> rooms);
+      void SetBreaking(ObjectId id, ShipId ship, DateTime comeTime);
+      void RoomProgress(int progress, TimeSpan roomTime);
+      void RoomsCombined(IEnumerable<RoomInfo> _rooms);
       void NoFightingBeforeRestart();
-      void Pong(int serial, DateTime sent, DateTime serverTime);
+      void Pong(int index, DateTime time, DateTime bounceTime);
    }
 
    public interface IUser : global::Common.Net.IUserBase {

@@ -1,6 +1,7 @@
 namespace TorriRex.Model.Config
 {
    public enum EffectId : int {
+      None = 0,
       Cannonball = 1,
       Lightning = 2,
       Fireball = 3,

@@ -59,7 +59,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
         {
             if (hotKey != null)
             {
-                HotKeyLabel.text = hotKey.Value.GetKeyCodeName();
+                HotKeyLabel.text = ArenaUtils.GetKeyCodeName(hotKey.Value);
                 GUIUtils.SetActive(true, HotKeyLabel);
             }
             else

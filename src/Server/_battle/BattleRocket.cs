@@ -1,7 +1,7 @@
 namespace TorriRex.Model.Battle {
 	using System;
-	using Common.Geometry;
-	using Common.Nexus;
+	using global::Common.Geometry;
+	using global::Common.Nexus;
 	using Config;
 
 	public class BattleRocket : BattleShot {
@@ -36,7 +36,7 @@ namespace TorriRex.Model.Battle {
 			if (float.IsNaN(direction.X)) direction = Vector3Net.Forward;
             Direction = direction;
 			_distance = info.Param;
-			if (info.AbilityId == AbilityId.Rocket) {
+			if (info.AbilityId == AbilityId.None) {
 				if (Battle.Scene == GameScene.Tutorial) {
 					BoomRadius = 1;
 					_velocity = ShotStartVelocity / 2;

@@ -6,7 +6,7 @@ using Common.Nexus;
 using TorriRex.Model.Config;
 using TorriRex.Model.Battle;
 using UnityClient.Cameras;
-using UnityClient.Configs.UnityConfigs.UnityInstances;
+using static UnityClient.Configs.UnityConfigs;
 using UnityClient.Controllers;
 using UnityClient.Effects;
 using UnityClient.Effects.Abilities;
@@ -215,13 +215,13 @@ namespace UnityClient.PlayerScripts
             }
 
 			GameObject shell, burst;
-		    Abilities.GetPrefabs(abilityId, out shell, out burst);
+		    UnityInstances.Abilities.GetPrefabs(abilityId, out shell, out burst);
 
 			Vector3 instPos;
 			Quaternion instRot;
 			GetAnimInstPlace(abilityId, shell, target, targetPos, out instPos, out instRot);
             
-		    var animationObj = shell.transform.InitFromPool(instPos, instRot).gameObject;
+		    var animationObj = ArenaUtils.InitFromPool(shell.transform, instPos, instRot).gameObject;
 
 			switch (abilityId)
 			{
@@ -473,7 +473,7 @@ namespace UnityClient.PlayerScripts
 
         public bool CanUseAbility(AbilityId id)
         {
-            return _player.Model.AbilityState(id, DateTime.UtcNow) == Facilities.GameplayState.Ready && Share.CurrentBattle != null;
+            return _player.Model.AbilityState(id, DateTime.UtcNow) == AbilityState.Ready && Share.CurrentBattle != null;
         }
 
         public bool TryUseAbility(AbilityId id, bool allowWithSettingsPanel)

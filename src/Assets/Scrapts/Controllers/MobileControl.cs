@@ -129,7 +129,7 @@ namespace UnityClient.Controllers
             var dirToTarget = controller.transform.position - CurrentPlayer.transform.position;
             var vec = new Vector2(dirToTarget.x, dirToTarget.z);
 
-            return dir.AngleBetweenVectors(vec) - cameraAngle;
+            return VectorUtils.AngleBetweenVectors(dir, vec) - cameraAngle;
         }
 
         private static GamePlayObject FindAttackTarget(Vector2 dir)
@@ -199,7 +199,7 @@ namespace UnityClient.Controllers
                 var pos = touch.position;
                 var phase = touch.phase;
 
-                if (phase == TouchPhase.Began && !Physics.Raycast(UICamera.mainCamera.ScreenPointToRay(pos.MakeVector3()), float.MaxValue, ArenaUtils.UILayer))
+                if (phase == TouchPhase.Began && !Physics.Raycast(UICamera.mainCamera.ScreenPointToRay(pos.MakeVector3()), float.MaxValue, LayersMasks.LAYER_GUI))
                 {
                     if (_firstSkyTouchFinger < 0)
                     {

@@ -34,7 +34,7 @@ namespace UnityClient.Configs
 
         static ArenaSettings()
         {
-            InGameGUI.FPSCounter.SceneFps += UpdateFps;
+            GUI_Scripts.InGameGUI.FPSCounter.SceneFps += UpdateFps;
             CameraMode = DevelopManager.IsMobile ? CameraMode.ThirdPerson : CameraMode.Tactic;
             GraphicsMode = GraphicsMode.Sd;
         }

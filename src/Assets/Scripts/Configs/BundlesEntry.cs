@@ -8,7 +8,7 @@ using Unity.Utils;
 using UnityClient.Managers;
 using UnityClient.Network;
 using UnityClient.Utility;
-using UnityConfigsUtils;
+using static UnityClient.Configs.UnityConfigsUtils;
 using UnityEngine;
 
 namespace UnityClient.Configs

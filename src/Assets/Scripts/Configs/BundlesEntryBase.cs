@@ -4,7 +4,7 @@ using System.Linq;
 using Unity.Utils;
 using UnityClient.Managers;
 using UnityClient.Utility;
-using UnityConfigsUtils;
+using static UnityClient.Configs.UnityConfigsUtils;
 using UnityEngine;
 
 namespace UnityClient.Configs

@@ -4,7 +4,7 @@ using Configs;
 using TorriRex.Model.Config;
 using UnityClient.Configs;
 using UnityClient.Managers;
-using UnityConfigsUtils;
+using static UnityClient.Configs.UnityConfigsUtils;
 using UnityEngine;
 
 namespace UnityClient.Configs

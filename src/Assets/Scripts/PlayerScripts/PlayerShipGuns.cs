@@ -77,7 +77,7 @@ namespace UnityClient.PlayerScripts
                     RotateWeaponToMouse();
             }
 
-            if (playerShipScript.SelectedAbility != AbilityType.None)
+            if (playerShipScript.SelectedAbility != AbilityId.None)
             {
                 var attackPressed = DevelopManager.IsMobile
                     ? ((Share.GameScene.AttackPressed && !Share.GameScene.Gui.MobileControls.AttackJoystick.DoublePressed) || Controllers.MobileControl.SkyTouchDoubleReleased)

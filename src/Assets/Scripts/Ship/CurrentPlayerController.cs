@@ -17,7 +17,7 @@ using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using UnityClient.Utility;
 using UnityEngine.SceneManagement;
-using UnityClient.Configs.OtherConfigs;
+using static UnityClient.Configs.OtherConfigs;
 using UnityClient.Network;
 using UnityClient.Mobs;
 using UnityClient.Managers;

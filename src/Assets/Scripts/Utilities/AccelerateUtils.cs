@@ -4,7 +4,7 @@ namespace UnityClient.Weapons
 {
     public static class AccelerateUtils
     {
-        public static float Calc(System.DateTime realStartTime, float extra)
+        public static float Calc(System.DateTime realStartTime, float extra = 0f)
         {
             System.DateTime now = System.DateTime.UtcNow;
             if (realStartTime > now) {

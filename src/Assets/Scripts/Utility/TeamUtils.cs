@@ -16,7 +16,7 @@ namespace UnityClient.Utility
             return team1 != team2;
         }
 
-        public static bool IsEnemyForPlayer(Team team)
+        public static bool IsEnemyForPlayer(this Team team)
         {
             return IsEnemies(team, Team.Blue);
         }

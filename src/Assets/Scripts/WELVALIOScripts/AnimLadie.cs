@@ -1,5 +1,6 @@
 using Common.Nexus;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 namespace Unity.Utils.Animations
 {

@@ -4,6 +4,7 @@ using System.Text;
 using Common.Model.Users.Rpc;
 using Common.Nexus;
 using TorriRex.Model.Messages;
+using Model.Messages;
 using TorriRex.Model.Users;
 
 namespace Common.Net.RPC

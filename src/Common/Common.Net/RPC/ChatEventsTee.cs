@@ -1,6 +1,7 @@
 using Common.Model.Users.Rpc;
 using Common.Nexus;
 using TorriRex.Model.Messages;
+using Model.Messages;
 using TorriRex.Model.Users;
 
 namespace Common.Net.RPC

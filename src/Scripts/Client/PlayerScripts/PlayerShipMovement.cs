@@ -192,7 +192,7 @@ namespace UnityClient.PlayerScripts
 
             TorriRex.Model.Config.ShipTemplate battleShip = _model.Ship.Template;
 
-            bustTimer = battleShip.BoostTimer;
+            bustTimer = (float)battleShip.BoostTimer;
             rotationFactor = battleShip.RotationFactor;
             energyForBoost = battleShip.BoostOxlad;
 

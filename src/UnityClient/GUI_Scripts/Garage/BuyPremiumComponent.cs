@@ -1,7 +1,7 @@
 using UnityEngine;
 using TorriRex.Model.Config;
 using UnityClient.Configs;
-using Share = TorriRex.Model.Share;
+using Share = UnityClient.Share;
 using TorriRex.Model.Types;
 using Unity.Localization;
 using UnityEngine.UI;
@@ -114,14 +114,14 @@ namespace UnityClient.GUI_Scripts.Garage
         public void UpdateComponent()
         {
             Cost cost = PaymentsConfig.GetPremiumCost(_offer);
-            bool canPay = TorriRex.Model.Share.Client.User.Wallet.CanPay(cost);
+            bool canPay = Share.Client.User.Wallet.CanPay(cost);
             _priceLabelConfigurator.SetPreset(canPay ? _canPayPriceLabelPreset : _cantPayPriceLabelPreset);
         }
 
         public void HandleOnClick()
         {
             Cost cost = PaymentsConfig.GetPremiumCost(_offer);
-            if(TorriRex.Model.Share.Client.User.Wallet.CanPay(cost))
+            if(Share.Client.User.Wallet.CanPay(cost))
             {
                 Share.Client.Garage.BuyPremium(_offer, true);
                 Share.GarageScene.buyPremiumPanel.Close();

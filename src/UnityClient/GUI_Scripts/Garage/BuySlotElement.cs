@@ -32,7 +32,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
         public void UpdateLabels()
         {
-            int count = TorriRex.Model.Share.Client.User.Ships.CountAvailableShipSlots();
+            int count = Share.Client.User.Ships.CountAvailableShipSlots();
 
             if(count <= 0)
             // no slots available

@@ -580,7 +580,7 @@ namespace TorriRex.Model.Battle
 			switch (bonus.Type)
 			{
 				case BonusType.Damage:
-					var id = isTutorial ? EffectId.TutorialBuff : EffectId.NextDamage;
+					var id = isTutorial ? EffectId.TutorialDoubleDamage : EffectId.DoubleDamage;
 					Effects.Add(EffectsConfig.Make(id, now), true);
 					break;
 				case BonusType.Health:

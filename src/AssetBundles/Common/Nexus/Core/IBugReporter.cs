@@ -1,5 +1,9 @@
 namespace Common.Nexus {
 
+  public interface IBugReporter {
+    void Report(string message);
+  }
+
   public static class BugReporterUtils {
 
     public static void BugReport(this IBugReporter service, string message) {

@@ -1,6 +1,13 @@
 using System;
 
 namespace Common.Nexus {
+  /// <summary>A window on a byte array: Count bytes of Data from Offset.</summary>
+  public interface IByteView {
+    byte[] Data { get; }
+    int Offset { get; }
+    int Count { get; }
+  }
+
   public static class ByteViewInterfaceUtils {
 
     public static byte[] MakeData(this IByteView view, int skip) {

@@ -1,5 +1,9 @@
 namespace Unity.Utils
 {
+   /// <summary>A part that a Container holds; the sub-interfaces say what the container may do with it.</summary>
+   public interface IComponent {
+   }
+
    public interface IDestroyableComponent : IComponent {
       void Destroy();
    }

@@ -7,7 +7,7 @@ namespace TorriRex.Common.Net {
 		public static IMessageBody ReadBody (ILogger log, int type, ByteReader reader) {
 			MessageType messageType = (MessageType)type;
 			switch (messageType) {
-				case MessageType.None: {
+				case MessageType.ChatMessage: {
 					return null;
 				}
 				default: {

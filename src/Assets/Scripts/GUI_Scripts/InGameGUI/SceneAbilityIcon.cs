@@ -295,7 +295,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
                 Player.ShipAbilitiesController.TryUseAbility(AbilityId, true);
             }
 
-            var abilityUseWay = DevelopManager.IsMobile || Input.GetMouseButtonDown(0) ? StatManager.AbilityUseWay.Click : StatManager.AbilityUseWay.HotKey;
+            var abilityUseWay = DevelopManager.IsMobile || Input.GetMouseButtonDown(0) ? StatManager.AbilityUseWay.Icon : StatManager.AbilityUseWay.Shortcut;
             StatManager.OnUseAbility(abilityUseWay, AbilityId);
         }
 

@@ -36,12 +36,12 @@ namespace UnityClient.Managers
         {
             Share.SetGameScene(scene);
             
-            Share.SetCurrentState(state.ConvertState());
+            Share.SetCurrentState(ArenaUtils.ConvertState(state));
             if (Share.GameScene != null)
                 Share.GameScene.ResetGameForCurrentState();
 
             LoadLevelManager.SetSceneToLoad(scene);
-            UnityConfigs.Audio.GUISounds.Play(GUISoundManager.GUISoundType.StartBattle, callInMainThread:true);
+            UnityConfigs.Audio.GUISounds.Play(GUISoundManager.GUISoundType.StartBattle, 0);
             StartDeathmatchScript.OnReceiveResponse();
             StatManager.OnStartBattle();
         }

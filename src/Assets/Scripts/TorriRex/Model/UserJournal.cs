@@ -45,9 +45,9 @@ namespace TorriRex.Model
 
 		public void RemoveTutorialRewards()
 		{
-			ReceivedOneTimeRewards[(int) RewardReason.StartBattle] = false;
-			ReceivedOneTimeRewards[(int) RewardReason.WinBattle] = false;
-			ReceivedOneTimeRewards[(int) RewardReason.EndBattle] = false;
+			ReceivedOneTimeRewards[(int) RewardReason.CompleteTutorialScene1] = false;
+			ReceivedOneTimeRewards[(int) RewardReason.TutorialPresentPremium] = false;
+			ReceivedOneTimeRewards[(int) RewardReason.CompleteTutorialScene2] = false;
 			Modified();
 		}
 

@@ -1,6 +1,8 @@
 using TorriRex.Model.Battle;
 using TorriRex.Model.Config;
 using System;
+using System.Collections.Generic;
+using Common.Nexus;
 using UnityClient.Controllers;
 using UnityClient.Network;
 using UnityClient.PlayerScripts;
@@ -69,6 +71,28 @@ namespace UnityClient.Weapons
             shellTransform.LookAt(shellPos);
             shellTransform.position = shellPos;
 			return true;
+		}
+
+		/// <summary>The server says the shell bursts at the time: keeps the hits to apply at the burst, aims the shell
+		/// at the victim (or the given point, or where its flight takes it by then) and marks it destroyed, so that
+		/// Update bursts it on arrival. False when the burst is already due and the shell should burst now.</summary>
+		internal static bool ReceiveDestroy(Transform shellTransform, DateTime time, ObjectId victim, Vector3? targetPos, IList<HitInfo> hits, Vector3 prevPos, Vector3 nextPos, ref GamePlayObject target, ref IList<HitInfo> shellHits, ref bool destroyed, ref Vector3 burstPos)
+		{
+			shellHits = hits;
+			destroyed = true;
+			var victimObj = Share.GameScene != null ? Share.GameScene.FindObject(victim) : null;
+			if (victimObj != null)
+				target = victimObj;
+			float delay = (float)(time - DateTime.UtcNow).TotalSeconds;
+			if (target != null)
+				burstPos = target.transform.position;
+			else if (targetPos.HasValue)
+				burstPos = targetPos.Value;
+			else if (delay > 0)
+				burstPos = shellTransform.position + (nextPos - prevPos) / Battle.TickSeconds * delay;
+			else
+				return false;
+			return delay > 0 || (burstPos - shellTransform.position).sqrMagnitude > 1e-5;
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Client.Net;
 using Common.Net;
 using Common.Nexus;
@@ -11,6 +12,15 @@ namespace Unity.Net
         private readonly Common.Nexus.LogMaker.Factory _logFactory;
         private readonly Connector _connector;
         public string StoragePrefix;
+
+        protected ClientContextBase(LogMaker.Factory logFactory, IEnumerable<string> endpoints, int port, bool secure)
+        {
+            _logFactory = logFactory;
+            _connector = new Connector(logFactory, action => Enqueue(action, TimeSpan.Zero), CreateConnection);
+            foreach (var endpoint in endpoints)
+                _connector.AddEndPoint(Connector.ParseEndPoint(endpoint, port));
+            DataFolder = UnityEngine.Application.persistentDataPath;
+        }
 
         public abstract void Enqueue(Action action, TimeSpan delay);
 

@@ -349,7 +349,7 @@ namespace TorriRex.Model.Battle
 
     public override Damage GetDamage(HitInfo info)
     {
-      if (info.AbilityId == AbilityId.Unknown)
+      if (info.AbilityId == AbilityId.None)
         return GetDamage(info.Damage.Type.ToWeaponType(), info.Distance);
 
       var baseDamage =

@@ -49,7 +49,7 @@ namespace TorriRex.Model.Battle
         AbilityId = AbilityId,
         Actor = Master.Id,
         Victim = victim.Id,
-        Damage = new Damage { Type = (AbilityId == AbilityId.Unknown) ? DamageType.Rocket : DamageType.Effect },
+        Damage = new Damage { Type = (AbilityId == AbilityId.None) ? DamageType.Rocket : DamageType.Effect },
         ShootId = Id
       };
 

@@ -6,8 +6,8 @@ using UnityClient.Configs;
 using UnityClient.GUI_Scripts;
 using UnityEngine;
 
-using Lable_Reward = UnityClient.Configs.UnityConfigs.LabelSettings.Presets;
-using Color_Label_Rewards=UnityClient.Configs.UnityConfigs.Sprites.ColorSettings;
+using Lable_Reward = UnityClient.Configs.UnityConfigs;
+using Color_Label_Rewards=UnityClient.Configs.UnityConfigs;
 
 namespace UnityClient.GUI_Scripts.Garage
 {
@@ -39,7 +39,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
         bool IsActive
         {
-            get { return TorriRex.Model.Share.Client.User.Premium == _isPremium; }
+            get { return Share.Client.User.Premium == _isPremium; }
         }
 
         void Reset()
@@ -47,7 +47,7 @@ namespace UnityClient.GUI_Scripts.Garage
             Color topColor;
             Color botColor;
 
-            Color_Label_Rewards.ExpLabelColor(IsActive,
+            Color_Label_Rewards.Sprites.ColorSettings.ExpLabelColor(IsActive,
                 out topColor,
                 out botColor);
 
@@ -60,9 +60,9 @@ namespace UnityClient.GUI_Scripts.Garage
                };
 
            var labelTitle = _title.GetComponent<LabelConfiguratorNGUI>();
-           labelTitle.SetPreset(Lable_Reward.AccountTypePreset(IsActive));
+           labelTitle.SetPreset(Lable_Reward.LabelSettings.Presets.AccountTypePreset(IsActive));
 
-           var labelValue = Lable_Reward.RewardValuePreset(IsActive);
+           var labelValue = Lable_Reward.LabelSettings.Presets.RewardValuePreset(IsActive);
 
            _expValue.GetComponent<LabelConfiguratorNGUI>().SetPreset(labelValue);
            _moneyValue.GetComponent<LabelConfiguratorNGUI>().SetPreset(labelValue);
@@ -83,7 +83,7 @@ namespace UnityClient.GUI_Scripts.Garage
             SetValues(0, 0, 0);
             float startTime = Time.time;
 
-            Ship ship = TorriRex.Model.Share.Client.User.Ships[reward.ShipId];
+            Ship ship = Share.Client.User.Ships[reward.ShipId];
             int exp = ship.GetLevel() == ship.MaxLevel() ? 0 : reward.Exp(_isPremium);
             int money = reward.Money(_isPremium);
             int stars = reward.Stars(_isPremium);
@@ -108,7 +108,7 @@ namespace UnityClient.GUI_Scripts.Garage
             }
             else
             {
-                var ship = TorriRex.Model.Share.Client.User.Ships[reward.ShipId];
+                var ship = Share.Client.User.Ships[reward.ShipId];
                 int exp = ship.GetLevel() == ship.MaxLevel() ? 0 : reward.Exp(_isPremium);
 
                 SetValues(exp, reward.Money(_isPremium), reward.Stars(_isPremium));

@@ -51,13 +51,13 @@ namespace UnityClient.GUI_Scripts.Garage
 
         private void Awake()
         {
-            if(CheckNick(TorriRex.Model.Share.Client.User.NickName) != RejectReason.OK)
+            if(CheckNick(Share.Client.User.NickName) != RejectReason.OK)
             {
-                TorriRex.Model.Share.Client.User.ChangeNick(string.Empty);
+                Share.Client.User.ChangeNick(string.Empty);
             }
 
 
-            _input.label.text = TorriRex.Model.Share.Client.User.NickName;
+            _input.label.text = Share.Client.User.NickName;
 
             _okButton.SetButton(() => { OnSubmit(_input.label.text); });
 
@@ -108,8 +108,8 @@ namespace UnityClient.GUI_Scripts.Garage
 
             if(reason == RejectReason.OK)
             {
-                TorriRex.Model.Share.Client.Garage.ChangeNick(input);
-                TorriRex.Model.Share.GarageScene.UpdateGUI();
+                Share.Client.Garage.ChangeNick(input);
+                Share.GarageScene.UpdateGUI();
                 GUIUtils.SetActive(false, this);
                 if(onChange != null)
                 {
@@ -182,7 +182,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
         public bool ChangedNickBefore()
         {
-            var nick = TorriRex.Model.Share.Client.User.NickName;
+            var nick = Share.Client.User.NickName;
             return !string.IsNullOrEmpty(nick) && nick != "%unnamed%";
         }
     }

@@ -1,5 +1,10 @@
 namespace Model.Types
 {
+    public interface IObjectInfo
+    {
+        Common.Nexus.ObjectId Id { get; }
+    }
+
     public static class ObjectInfoUtils
     {
         public static bool Valid(this IObjectInfo info)

@@ -5,6 +5,7 @@ using Client.Core;
 using Client.Net;
 using Common.Geometry;
 using Common.Nexus;
+using Common.Nexus.DebugLog;
 using TorriRex.Model.Battle;
 using TorriRex.Model.Config;
 using TorriRex.Model.Types;

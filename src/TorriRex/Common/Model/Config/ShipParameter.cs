@@ -4,7 +4,7 @@ using TorriRex.Model.Types;
 
 namespace TorriRex.Model.Config {
     public class ShipParameter {
-        public ShipParameter(float basicValue, float gradeInc, Cost[] baseCosts) {
+        public ShipParameter(float basicValue, float gradeInc, params Cost[] baseCosts) {
             this.basicValue = basicValue;
             this.gradeInc = gradeInc;
             gradeCosts = baseCosts;

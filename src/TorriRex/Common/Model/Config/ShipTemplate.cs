@@ -80,7 +80,6 @@ namespace TorriRex.Model.Config {
             shipParameters[(int)ShipParameterType.LauncherDamage] = damageParameter;
             shipParameters[(int)ShipParameterType.RocketDamage] = damageParameter;
             shipParameters[(int)ShipParameterType.LaserDamage] = damageParameter;
-            shipParameters[(int)ShipParameterType.MeleeDamage] = damageParameter;
 
             shipParameters[(int)ShipParameterType.Armor] = armorParameter;
             shipParameters[(int)ShipParameterType.Energy] = energyParameter;
@@ -97,7 +96,6 @@ namespace TorriRex.Model.Config {
             WeaponResistance[(int)WeaponType.Grenade] = grenadeResist;
             WeaponResistance[(int)WeaponType.Laser] = laserResist;
             WeaponResistance[(int)WeaponType.Rocket] = rocketResist;
-            WeaponResistance[(int)WeaponType.Melee] = 1f;
         }
 
         public ShipParameter GetParam(ShipParameterType paramType) {

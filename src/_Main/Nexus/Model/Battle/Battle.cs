@@ -13,7 +13,7 @@ namespace TorriRex.Model.Battle
 
 		readonly Dictionary<ObjectId, BattleObject> _objects = new Dictionary<ObjectId, BattleObject>();
 		readonly List<ObjectId> _toRemove = new List<ObjectId>();
-		readonly PriorityQueue<DateTime, IList<DelayedHit>> _delayedHits = new PriorityQueue<DateTime, IList<DelayedHit>>();
+		readonly global::Common.Nexus.PriorityQueue<DateTime, IList<DelayedHit>> _delayedHits = new global::Common.Nexus.PriorityQueue<DateTime, IList<DelayedHit>>();
 
 		public readonly BattleInfo Info;
 		public readonly Bonuses Bonuses;

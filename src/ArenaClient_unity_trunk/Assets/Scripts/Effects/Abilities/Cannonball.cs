@@ -277,7 +277,7 @@ namespace UnityClient.Effects.Abilities
 			float currentTime = 0;
 
 			var prevPos = initPos;
-			var directionXZ = (targetPos - initPos).ProectionXZ().normalized;
+			var directionXZ = ArenaUtils.ProectionXZ(targetPos - initPos).normalized;
 			while (currentTime < duration)
 			{
 				// for every 0.1 second

@@ -315,7 +315,7 @@ namespace UnityClient.GUI_Scripts.Chat
 				{
 					diff = TimeSpan.FromMinutes(totalMin);
 					text = "[" + _colorModer + "]"
-						+ string.Format(LangUtils.Lang("Chat.Action.Muted"), formattedNick, TimeUtils.ToUiString(diff))
+						+ string.Format(LangUtils.Lang("Chat.Action.Muted"), formattedNick, TimeUtils.ToUiString(diff, null, false))
 						+ "[-]";
 				}
 				else

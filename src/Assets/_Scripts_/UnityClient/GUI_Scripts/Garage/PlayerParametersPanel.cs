@@ -353,7 +353,7 @@ namespace UnityClient.GUI_Scripts.Garage {
 		
 		private const int repositionNum = 1;
 		
-		private UnityClient.Utility.FSMSystem<PanelState, Transition, StateID> _fsm;
+		private FSMSystem<PanelState, Transition, StateID> _fsm;
 		
 		public ActionButton playButton { get; private set; }
 		
@@ -389,12 +389,12 @@ namespace UnityClient.GUI_Scripts.Garage {
 		
 		private void InitFSM()
 		{
-			_fsm = new UnityClient.Utility.FSMSystem<PanelState, Transition, StateID>();
+			_fsm = new FSMSystem<PanelState, Transition, StateID>();
 			
 			_fsm.AddStates(new AngarState(this), new UpgradeShipState(this), new ShipsTreeState(this));
 		}
 		
-		private abstract class PanelState : UnityClient.Utility.FSMState<Transition, StateID>
+		private abstract class PanelState : FSMState<Transition, StateID>
 		{
 			protected PlayerParametersPanel panel;
 			

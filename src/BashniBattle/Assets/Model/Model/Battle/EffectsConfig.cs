@@ -10,7 +10,7 @@ namespace TorriRex.Model.Battle
 
         static EffectsConfig()
         {
-            Effects = new Effect[Common.Nexus.EnumUtils.MapSize<EffectId>()];
+            Effects = new Effect[global::Common.Nexus.EnumUtils.MapSize<EffectId>()];
             InitConfig();
         }
 
@@ -39,7 +39,7 @@ namespace TorriRex.Model.Battle
 
         private static void Add(Effect effect)
         {
-            if (Effects[(int)effect.Id].Id != EffectId.NoEffect)
+            if (Effects[(int)effect.Id].Id != EffectId.None)
                 throw new ArgumentException(string.Format("Effect already defined: {0}", effect));
             Effects[(int)effect.Id] = effect;
         }

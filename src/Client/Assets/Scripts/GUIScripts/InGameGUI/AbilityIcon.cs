@@ -135,7 +135,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
         {
             get
             {
-                return Model.AbilityState(AbilityId, DateTime.UtcNow) == AbilityCooldownStatus.Ready &&
+                return Model.AbilityState(AbilityId, DateTime.UtcNow) == AbilityState.Ready &&
                        !Share.GameScene.Gui.SettingsPanel.gameObject.activeSelf;
             }
         }
@@ -226,7 +226,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
             if (!used && !IsEnoughMana())
                 ShowHintNotEnoughMana();
 
-            StatManager.AbilityUseWay wayToUse = byHotkey ? StatManager.AbilityUseWay.hotkey : StatManager.AbilityUseWay.icon;
+            StatManager.AbilityUseWay wayToUse = byHotkey ? StatManager.AbilityUseWay.Shortcut : StatManager.AbilityUseWay.Icon;
             StatManager.OnUseAbility(wayToUse, AbilityId);
 
             return used;

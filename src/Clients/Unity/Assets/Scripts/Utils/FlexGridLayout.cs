@@ -105,7 +105,7 @@ namespace Unity.Utils
         private void SetLayoutSize(int axis)
         {
             var size = AxisPadding(axis);
-            if (_fitter == (axis == 0 ? FlexGridFitter.FitHorizontal : FlexGridFitter.FitVertical))
+            if (_fitter == (axis == 0 ? FlexGridFitter.HeightControlsWidth : FlexGridFitter.WidthControlsHeight))
             {
                 var itemSize = ItemSize(false)[1 - axis];
                 if (_ratio > Mathf.Epsilon)

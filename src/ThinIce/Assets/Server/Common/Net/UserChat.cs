@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Common.Nexus;
 using Common.Objects;
+using TorriRex.Model.Users;
 
 namespace Common.Net
 {

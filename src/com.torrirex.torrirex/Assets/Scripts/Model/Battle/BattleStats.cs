@@ -4,8 +4,8 @@ namespace TorriRex.Model.Battle {
   using System.Linq;
   using TorriRex.Model.Config;
   using TorriRex.Model.Types;
-  using Common.Nexus;
-  using Common.Nexus.DebugLog;
+  using global::Common.Nexus;
+  using global::Common.Nexus.DebugLog;
   using TorriRex.Model.Boat;
 
   public class BattleStats : IBattleStats {
@@ -136,7 +136,7 @@ namespace TorriRex.Model.Battle {
         try {
           _deathDetails[(int) killerShipId]++;
         } catch(IndexOutOfRangeException e) {
-          Log.Error("victim ship with wrong id: {0}, ships count: {1}, stack: {2}", killerShipId, ShipConfig.MaxCount, e.StackTrace);
+          DebugLog.Log.Error("victim ship with wrong id: {0}, ships count: {1}, stack: {2}", killerShipId, ShipConfig.MaxCount, e.StackTrace);
         }
       }
       NotifyChanged();

@@ -1,6 +1,6 @@
 namespace TorriRex.Model.Battle {
-  using Common.Geometry;
-  using Common.Nexus;
+  using global::Common.Geometry;
+  using global::Common.Nexus;
   using TorriRex.Model.Config;
   using TorriRex.Model.Boat;
 

@@ -2,8 +2,8 @@ namespace TorriRex.Model.Battle {
   using System;
   using System.Collections.Generic;
   using System.Linq;
-  using Common.Geometry;
-  using Common.Nexus;
+  using global::Common.Geometry;
+  using global::Common.Nexus;
   using TorriRex.Model.Config;
   using TorriRex.Model.Boat;
 
@@ -91,7 +91,7 @@ namespace TorriRex.Model.Battle {
       case EffectId.Freeze:
       case EffectId.Phoenix:
       case EffectId.ImprMegaCannonball:
-        return Common.Nexus.Random.NextDouble() < Amount * atkSpeed.TotalSeconds;
+        return global::Common.Nexus.Random.NextDouble() < Amount * atkSpeed.TotalSeconds;
       }
       return true;
     }

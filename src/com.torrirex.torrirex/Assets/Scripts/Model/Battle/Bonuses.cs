@@ -1,8 +1,8 @@
 namespace TorriRex.Model.Battle {
   using System;
   using System.Collections.Generic;
-  using Common.Geometry;
-  using Common.Nexus;
+  using global::Common.Geometry;
+  using global::Common.Nexus;
   using TorriRex.Model.Config;
 
   public class Bonuses {
@@ -12,12 +12,12 @@ namespace TorriRex.Model.Battle {
     private const float BonusRadius = 2;
 
     private readonly Battle                             _battle;
-    private readonly Config.Bonus[]                     _bonuses;
+    private readonly TorriRex.Model.Config.Bonus[]                     _bonuses;
     private readonly bool[]                             _available;
     private readonly Deque<KeyValuePair<DateTime, int>> _respawn = new Deque<KeyValuePair<DateTime, int>>();
     private readonly TimeSpan                           _sleepTime;
   
-    public Bonuses(Battle battle, Config.Bonus[] bonuses) {
+    public Bonuses(Battle battle, TorriRex.Model.Config.Bonus[] bonuses) {
       _battle = battle;
       _bonuses = bonuses;
       _sleepTime = Bonuses.DefaultSleepTime;
@@ -55,7 +55,7 @@ namespace TorriRex.Model.Battle {
       if(value == null) return;
       for(int i = 0; i < value.Length; ++i) {
         _available[value[i]] = false;
-        _battle.Listener.BonusPicked(ObjectId.None, value[i], default(Config.Bonus));
+        _battle.Listener.BonusPicked(ObjectId.None, value[i], default(TorriRex.Model.Config.Bonus));
       }
     }
 

@@ -4,7 +4,7 @@ using UnityClient.Configs;
 using UnityClient.GUI_Scripts;
 using UnityClient.Utility;
 using TorriRex.Model.Boat;
-using Common.Nexus.Utils;
+using static Common.Nexus.Utils;
 using System.Collections.Generic;
 using System;
 using Unity.Localization;

@@ -70,7 +70,7 @@ namespace UnityClient.GUI_Scripts
 
         void HandleBuyAbility(bool buyForGold)
         {
-            if (Share.Client.User.Ships[_shipId].Abilities.CheckUpgrade(AbilityId) == UpdateResult.Complete)
+            if (Share.Client.User.Ships[_shipId].Abilities.CheckUpgrade(AbilityId) == OperationResult.Ok)
             {
                 Share.Client.Garage.UpgradeAbility(_shipId, AbilityId, buyForGold, true);
                 if (AbilityConfig.Get(AbilityId).Active)
@@ -135,7 +135,7 @@ namespace UnityClient.GUI_Scripts
                 {
                     needLabel = false;
                 }
-                else if (ship.Abilities.Level(abilityId) == lvl - 1 && ship.Abilities.CheckUpgrade(abilityId) == UpdateResult.Complete)
+                else if (ship.Abilities.Level(abilityId) == lvl - 1 && ship.Abilities.CheckUpgrade(abilityId) == OperationResult.Ok)
                 {
                     needLabel = false;
                 }

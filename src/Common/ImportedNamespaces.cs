@@ -1,0 +1,13 @@
+// Namespaces that first-commit files import (using lines kept as they are) but from which they
+// use nothing that is missing: everything those files name is declared elsewhere. Declared here
+// so that the using lines resolve.
+//   Common.Nexus.LogServer   - UserSerialization.cs
+//   Common.Errors            - Common/Server/Ships.cs
+//   TorriRex.Model.Meghuman  - TorriRex/Model/Ships.cs, UserJournal.cs
+//   TorriRex.Model.Server    - Economy/Wallet.cs
+//   Client.Core              - SkyAssets/.../ClientBattle.cs
+namespace Common.Nexus.LogServer { }
+namespace Common.Errors { }
+namespace TorriRex.Model.Meghuman { }
+namespace TorriRex.Model.Server { }
+namespace Client.Core { }

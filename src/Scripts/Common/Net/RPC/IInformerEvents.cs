@@ -1,0 +1,7 @@
+using Common.Net;
+
+namespace TorriRex.Common.Net.RPC {
+public interface IInformerEvents: IInformerEventsBase
+{
+}
+}

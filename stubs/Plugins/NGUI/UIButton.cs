@@ -1,0 +1,107 @@
+// Stand-in for NGUI's controls: UIButtonColor/UIButton (state, enabled state, onClick delegates run on a click),
+// UIImageButton, UIToggle (checked state), UIProgressBar/UISlider (value 0..1).
+// A click reaches them as Unity's "OnClick" message (see UICamera.Click), or by calling OnClick() directly.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIButtonColor : MonoBehaviour
+{
+    public enum State { Normal, Hover, Pressed, Disabled }
+
+    public Color hover = Color.white;
+    public Color pressed = Color.grey;
+
+    public State state { get; set; }
+
+    public virtual bool isEnabled
+    {
+        get
+        {
+            if (!enabled) return false;
+            var col = GetComponent<Collider>();
+            return col == null || col.enabled;
+        }
+        set
+        {
+            var col = GetComponent<Collider>();
+            if (col != null) col.enabled = value;
+            else enabled = value;
+            state = value ? State.Normal : State.Disabled;
+        }
+    }
+
+    protected virtual void OnHover(bool isOver)
+    {
+        if (isEnabled) state = isOver ? State.Hover : State.Normal;
+    }
+
+    protected virtual void OnPress(bool isPressed)
+    {
+        if (isEnabled) state = isPressed ? State.Pressed : State.Normal;
+    }
+}
+
+public class UIButton : UIButtonColor
+{
+    public static UIButton current;
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+
+    public void OnClick()
+    {
+        if (current != null || !isEnabled) return;
+        current = this;
+        try { EventDelegate.Execute(onClick); }
+        finally { current = null; }
+    }
+}
+
+public class UIImageButton : MonoBehaviour
+{
+    public bool isEnabled
+    {
+        get
+        {
+            var col = GetComponent<Collider>();
+            return enabled && (col == null || col.enabled);
+        }
+        set
+        {
+            var col = GetComponent<Collider>();
+            if (col != null) col.enabled = value;
+            else enabled = value;
+        }
+    }
+}
+
+public class UIToggle : MonoBehaviour
+{
+    public bool value;
+
+    public void OnClick()
+    {
+        if (enabled) value = !value;
+    }
+}
+
+public class UIProgressBar : MonoBehaviour
+{
+    float mValue = 1f;
+    [SerializeField] UISprite mFG;
+
+    public UIWidget foregroundWidget { get { return mFG; } }
+
+    // The foreground shows the value as its fill.
+    public float value
+    {
+        get { return mValue; }
+        set
+        {
+            mValue = Mathf.Clamp01(value);
+            if (mFG != null) mFG.fillAmount = mValue;
+        }
+    }
+}
+
+public class UISlider : UIProgressBar
+{
+}

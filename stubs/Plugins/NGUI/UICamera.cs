@@ -1,0 +1,72 @@
+// Stand-in for NGUI's UICamera: the UI event camera and its shared input state (hovered object, last hit,
+// input focus). Events are Unity messages sent to the object under the pointer: Click() is the whole click
+// (hover, press, release, "OnClick") that the player's typed clicks and the tests use.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    static readonly List<UICamera> list = new List<UICamera>();
+
+    public static GameObject hoveredObject;
+    public static RaycastHit lastHit;
+    public static Camera currentCamera;
+
+    public static Camera mainCamera
+    {
+        get
+        {
+            foreach (var c in list)
+            {
+                var cam = c.GetComponent<Camera>();
+                if (cam != null) return cam;
+            }
+            return null;
+        }
+    }
+
+    public static bool isOverUI
+    {
+        get { return hoveredObject != null; }
+    }
+
+    public static bool inputHasFocus
+    {
+        get { return UIInput.selection != null; }
+    }
+
+    public static bool IsHighlighted(GameObject go)
+    {
+        return go != null && hoveredObject == go;
+    }
+
+    public static void Notify(GameObject go, string funcName, object obj)
+    {
+        if (go != null && go.activeInHierarchy)
+            go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+    }
+
+    public static void Click(GameObject go)
+    {
+        if (currentCamera == null) currentCamera = mainCamera;
+        if (hoveredObject != go)
+        {
+            Notify(hoveredObject, "OnHover", false);
+            hoveredObject = go;
+            Notify(go, "OnHover", true);
+        }
+        Notify(go, "OnPress", true);
+        Notify(go, "OnPress", false);
+        Notify(go, "OnClick", null);
+    }
+
+    void OnEnable()
+    {
+        list.Add(this);
+    }
+
+    void OnDisable()
+    {
+        list.Remove(this);
+    }
+}
