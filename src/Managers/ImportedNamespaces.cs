@@ -1,4 +1,4 @@
-// Namespaces that the start-path files import (GameManager, DevelopManager, LoadLevelManager, AtlasesConfig,
+// Namespaces that the start-path files import (GameManager, DevelopManager, LoadLevelManager, ArenaUtils, AtlasesConfig,
 // AudioConfig, UnityConfigsUtils) but whose types are not part of this script folder: nothing here uses a type from
 // them, so they are declared empty to keep those using lines valid.
 namespace Common.Models { }
@@ -14,3 +14,4 @@ namespace UnityClient.MatchScripts { }
 namespace TorriRex.Share.Utility { }
 namespace TorriRex.Share.Types { }
 namespace UnityClient.Effects.Abilities.Projectile { }
+namespace UnityClient.ClientApplication { }

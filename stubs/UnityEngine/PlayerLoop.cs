@@ -384,37 +384,84 @@ namespace UnityEngine
     }
 
     // What Unity's deserialization of a scene or prefab would give: a null serialized reference of a Component or
-    // GameObject type gets a blank placeholder child carrying that component; arrays and lists start empty.
+    // GameObject type gets a blank placeholder child carrying that component; arrays and lists start empty, strings "",
+    // [Serializable] class fields a new instance. Placeholders and serializable values are filled in turn, until a
+    // type repeats on the path from the root or the path is MaxDepth long.
     internal static class Placeholders
     {
-        internal static void Fill(GameObject root, int depth = 0)
+        const int MaxDepth = 8;
+        static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
+
+        internal static void Fill(GameObject root)
         {
+            var path = new List<Type>();
             foreach (var go in root.transform.Walk().ToArray())
-                foreach (var c in go.components.ToArray()) Fill(c, depth);
+                foreach (var c in go.components.ToArray())
+                    if (!(c is Transform)) Fill(c, c, c.GetType(), path);
         }
 
-        internal static void Fill(Component c, int depth)
+        // obj is a component or a serializable value held (at some depth) by the component owner.
+        static void Fill(Component owner, object obj, Type type, List<Type> path)
         {
-            if (c is Transform) return;
-            foreach (var f in Cloner.Fields(c.GetType()))
+            if (path.Count >= MaxDepth || path.Contains(type)) return;
+            path.Add(type);
+            foreach (var f in Serialized(type))
             {
-                if ((Cloner.IsStandIn(f.DeclaringType) && !f.IsDefined(typeof(SerializeField), true)) || !Cloner.IsSerialized(f) || !(f.GetValue(c) is null)) continue;
-                var t = f.FieldType;
-                object value = null;
-                if (t == typeof(GameObject)) value = Child(c, f.Name, false).gameObject;
-                else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                var v = f.GetValue(obj);
+                if (v is null)
                 {
-                    var child = Child(c, f.Name, t == typeof(RectTransform));
-                    var comp = t == typeof(Transform) || t == typeof(RectTransform) ? child : child.gameObject.AddComponent(t);
-                    if (depth < 2) Fill(comp, depth + 1);
-                    value = comp;
+                    v = Blank(owner, f.FieldType, f.Name);
+                    if (v is null) continue;
+                    f.SetValue(obj, v);
+                    if (v is Component c && !(c is Transform)) Fill(c, c, c.GetType(), path);
                 }
-                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
-                else if (t == typeof(string)) value = "";
-                else if (Cloner.IsUserSerializable(t) && !typeof(Object).IsAssignableFrom(t)) value = Cloner.Create(t);
-                if (value != null) f.SetValue(c, value);
+                if (Filled(owner, v, path)) f.SetValue(obj, v);
             }
+            path.RemoveAt(path.Count - 1);
+        }
+
+        // Fills a serializable value and the elements of a list or array of them; true when v is a struct to write back.
+        static bool Filled(Component owner, object v, List<Type> path)
+        {
+            var t = v.GetType();
+            if (IsValue(t)) { Fill(owner, v, t, path); return t.IsValueType; }
+            if (!(v is IList list) || !(t.IsArray || t.IsGenericType)) return false;
+            var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+            if (!IsValue(et)) return false;
+            for (int i = 0; i < list.Count; i++)
+            {
+                var e = list[i] ?? Cloner.Create(et);
+                Fill(owner, e, et, path);
+                list[i] = e;
+            }
+            return false;
+        }
+
+        static bool IsValue(Type t) => Cloner.IsUserSerializable(t) && !typeof(Object).IsAssignableFrom(t);
+
+        static object Blank(Component owner, Type t, string name)
+        {
+            if (t == typeof(GameObject)) return Child(owner, name, false).gameObject;
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                if (t.IsAbstract || t.ContainsGenericParameters) return null;
+                var child = Child(owner, name, t == typeof(RectTransform));
+                return t == typeof(Transform) || t == typeof(RectTransform) ? child : child.gameObject.AddComponent(t);
+            }
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+            if (t == typeof(string)) return "";
+            return IsValue(t) ? Cloner.Create(t) : null;
+        }
+
+        // The fields Unity would deserialize; a stand-in's own fields only when marked [SerializeField].
+        static FieldInfo[] Serialized(Type type)
+        {
+            if (!fields.TryGetValue(type, out var list))
+                fields[type] = list = Cloner.Fields(type)
+                    .Where(f => !(Cloner.IsStandIn(f.DeclaringType) && !f.IsDefined(typeof(SerializeField), true)) && Cloner.IsSerialized(f))
+                    .ToArray();
+            return list;
         }
 
         static Transform Child(Component owner, string name, bool rect)

@@ -456,8 +456,8 @@ namespace UnityClient.Managers {
         }
 
         public void OnHidingPanelChangeState(HidingPanel.HideState state) {
-            Vector3 cameraOffset = state == HidingPanel.HideState.Showing ? showPanelCameraOffset : hidePanelCameraOffset;
-            float cameraRotateZ = state == HidingPanel.HideState.Showing ? showPanelCameraRotateZ : hidePanelCameraRotateZ;
+            Vector3 cameraOffset = state == HidingPanel.HideState.Show ? showPanelCameraOffset : hidePanelCameraOffset;
+            float cameraRotateZ = state == HidingPanel.HideState.Show ? showPanelCameraRotateZ : hidePanelCameraRotateZ;
 
             if (changeForceCameraOffset != null)
                 StopCoroutine(changeForceCameraOffset);
@@ -474,7 +474,7 @@ namespace UnityClient.Managers {
 
         public void OnLoadShips() {
             foreach (ShipId id in System.Enum.GetValues(typeof(ShipId))) {
-                if (id == ShipId._UNDEF || id == ShipId.Fisher)
+                if (id == ShipId.None || id == ShipId.Fisher)
                     continue;
 
                 var prefabSource = UnityConfigs.Bundles.Ships.GetObj(id, BundlesConfig.ShipType.Garage);

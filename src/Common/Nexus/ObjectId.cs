@@ -23,6 +23,7 @@ namespace Common.Nexus
             Value = ((long)issuer << 32) | (uint)serial;
         }
 
+        public uint Lo { get { return (uint)Value; } }
         public bool Valid { get { return Value > 0; } }
         public bool Empty { get { return Value == 0; } }
 

@@ -14,5 +14,13 @@ namespace Common.Nexus
                 this.second = second;
             }
         }
+
+        /// <summary>Exchanges the two values.</summary>
+        public static void Swap<T>(ref T a, ref T b)
+        {
+            var t = a;
+            a = b;
+            b = t;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using TorriRex.Model.Action;
 using UnityClient.Configs;
 using UnityClient.Controllers;
 using UnityClient.Enviroment;

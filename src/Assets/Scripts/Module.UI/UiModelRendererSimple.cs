@@ -53,7 +53,7 @@ namespace Unity.GameEngine
                 Object.Destroy(_model);
             _model = model;
             _model.transform.SetParent(_root.transform, false);
-            Utils.SetLayer(_model, UiLayerManager.UiLayer);
+            Unity.Utils.Utils.SetLayer(_model, UiLayerManager.UiLayer);
             SetModelPosition();
         }
 
@@ -99,7 +99,7 @@ namespace Unity.GameEngine
             t.localPosition = Vector3.zero;
             t.localRotation = Quaternion.identity;
             t.localScale = Vector3.one;
-            var bounds = Utils.CalcBounds(_model);
+            var bounds = Unity.Utils.Utils.CalcBounds(_model);
 
             // Set default rotation
             t.localRotation = DefRotation;

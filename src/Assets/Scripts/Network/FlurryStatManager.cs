@@ -8,18 +8,10 @@ namespace UnityClient.Network
     /// <summary>Sends the game's analytics events. No Flurry agent is linked into this build: an event goes to the log, while DevelopManager allows Flurry.</summary>
     internal static class FlurryStatManager
     {
-        private static string _appVersion;
-        private static string _userId;
-
-        public static bool SessionStarted { get; private set; }
-
         public static void InitSession(string appVersion, string userId)
         {
-            _appVersion = appVersion;
-            _userId = userId;
-            SessionStarted = true;
             if (DevelopManager.FlurryEnabled) {
-                Debug.LogFormat("flurry session: version {0}, user {1}", _appVersion, _userId);
+                Debug.LogFormat("flurry session: version {0}, user {1}", appVersion, userId);
             }
         }
 

@@ -1,3 +1,4 @@
+using UnityClient.Managers;
 using UnityEngine;
 
 namespace UnityClient.PlayerScripts

@@ -1,5 +1,4 @@
 using TorriRex.Model.Config;
-using UnityClient.TorriRex.View;
 using UnityEngine;
 using UnityEngine.UI;
 

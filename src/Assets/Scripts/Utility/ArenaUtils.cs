@@ -13,12 +13,12 @@ using UnityClient.Configs;
 using UnityClient.GUI_Scripts;
 using UnityClient.Bots;
 using UnityClient.Controllers;
-using UnityClient.Configs.OtherConfigs;
+using static UnityClient.Configs.OtherConfigs;
 using Common.Nexus;
 using UnityClient.SoundScripts;
 using UnityClient.Tutorial;
 using UnityClient.PlayerScripts;
-using Share;
+using static UnityClient.Share;
 
 namespace UnityClient.Utility
 {
@@ -407,7 +407,7 @@ namespace UnityClient.Utility
         }
 
         
-        public static string GetObjName(Transform trans)
+        public static string GetObjName(this Transform trans)
         {
             string name = trans.name;
             Transform parent = trans.transform.parent;
@@ -531,13 +531,13 @@ namespace UnityClient.Utility
 
         public static Transform InitFromPool(string entryName, Vector3 position, Quaternion rotation)
         {
-            var poolName = GameScene.effectsPoolType.ToString();
+            var poolName = Share.GameScene.effectsPoolType.ToString();
             return PathologicalGames.PoolManager.Pools.ContainsKey(poolName) ? PathologicalGames.PoolManager.Pools[poolName].Spawn(entryName, position, rotation) : null;
         }
 
         public static Transform InitFromPool(PoolEntry entry, Vector3 position, Quaternion rotation)
         {
-            return InitFromPool(entry.GetPoolEntryName(), position, rotation);
+            return InitFromPool(GetPoolEntryName(entry), position, rotation);
         }
 
         public static Transform InitFromPool(Transform prefab, Transform from)
@@ -547,7 +547,7 @@ namespace UnityClient.Utility
 
         public static Transform InitFromPool(Transform prefab, Vector3 pos, Quaternion rot)
         {
-            var poolName = GameScene.effectsPoolType.ToString();
+            var poolName = Share.GameScene.effectsPoolType.ToString();
             return PathologicalGames.PoolManager.Pools.ContainsKey(poolName) ? PathologicalGames.PoolManager.Pools[poolName].Spawn(prefab, pos, rot) : null;
         }
 
@@ -568,12 +568,12 @@ namespace UnityClient.Utility
 
         public static void PoolDespawn(Transform inst)
         {
-            PathologicalGames.PoolManager.Pools[GameScene.effectsPoolType.ToString()].Despawn(inst);  
+            PathologicalGames.PoolManager.Pools[Share.GameScene.effectsPoolType.ToString()].Despawn(inst);  
         }
 
         public static void PoolDespawn(Transform inst, float lifetime)
         {
-            PathologicalGames.PoolManager.Pools[GameScene.effectsPoolType.ToString()].Despawn(inst, lifetime);  
+            PathologicalGames.PoolManager.Pools[Share.GameScene.effectsPoolType.ToString()].Despawn(inst, lifetime);  
         }
 
         public static SoundContainer GetSoundContainer(GameObject obj)
@@ -608,7 +608,7 @@ namespace UnityClient.Utility
         {
             var teamComp = WithTeamComponent(obj);
             
-            return teamComp == null ? TorriRex.Model.Config.Team.None : teamComp.Team;
+            return teamComp == null ? Utility.Team.None : teamComp.Team;
         }
 
         public static bool IsAttackable(this Component obj)

@@ -1,4 +1,4 @@
-using Share.Client;
+using static UnityClient.Share;
 using TorriRex.Model;
 using TorriRex.Model.Boat;
 using TorriRex.Model.Config;
@@ -11,14 +11,14 @@ namespace UnityClient.Utility {
   public static class GarageUtils {
     private static void CalcUpgradeParam(Ship ship, ShipParameterType paramType, ref int upgrades) {
       var cost = ship.GetUpgradeCost(paramType);
-      if(cost != null && User.Wallet.CanPay(cost.Value))
+      if(cost != null && Share.Client.User.Wallet.CanPay(cost.Value))
         ++upgrades;
     }
     
     private static void CalcUpgradeAbility(Ship ship, AbilityId abilId, ref int abils) {
-      if(ship.Abilities.CheckUpgrade(abilId) == Share.UpgradeStatus.Upgradable) {
+      if(ship.Abilities.CheckUpgrade(abilId) == OperationResult.Ok) {
         var cost = ship.Abilities.Cost(abilId);
-        if(cost != null && User.Wallet.CanPay(cost.Value))
+        if(cost != null && Share.Client.User.Wallet.CanPay(cost.Value))
           ++abils;
       }
     }
@@ -41,7 +41,7 @@ namespace UnityClient.Utility {
     }
     
     public static void SetUpgradeShipNotification(ShipId shipId, ref UISprite substrate, ref TMPro.TextMeshPro label) {
-      var ship = User.Ships[shipId];
+      var ship = Share.Client.User.Ships[shipId];
       if(!DevelopManager.IsMobile || ship == null) {
         GUIUtils.SetActive(false, substrate, label);
         return;

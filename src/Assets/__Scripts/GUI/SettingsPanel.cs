@@ -47,7 +47,7 @@ namespace UnityClient.GUI_Scripts {
 
 
         private void Awake() {
-            GUIUtils.SetOnClickAction(_okButton, Close, doPlaySound: false);
+            GUIUtils.SetOnClickAction(_okButton, Close);
 
             if (DevelopManager.IsMobile) {
                 SetMobile();

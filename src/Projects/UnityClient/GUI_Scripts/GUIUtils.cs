@@ -80,6 +80,13 @@ namespace UnityClient.GUI_Scripts
             rect.UpdateAnchors();
         }
 
+        /// <summary>Makes the rect widthModifier wider than its left anchor (both anchors follow the same target edge).</summary>
+        public static void ResetAnchor(this UIRect rect, int widthModifier)
+        {
+            rect.rightAnchor.absolute = rect.leftAnchor.absolute + widthModifier;
+            rect.UpdateAnchors();
+        }
+
         public static void ResetAnchor(this UIRect rect, Vector4 anchorParams)
         {
             ResetAnchor(rect, (int)anchorParams.x, (int)anchorParams.y, (int)anchorParams.z, (int)anchorParams.w);
@@ -133,7 +140,7 @@ namespace UnityClient.GUI_Scripts
             return entries;
         }
 
-        public static Color ChangeAlpha(Color color, float newAlpha)
+        public static Color ChangeAlpha(this Color color, float newAlpha)
         {
             return new Color(color.r, color.g, color.b, newAlpha);
         }

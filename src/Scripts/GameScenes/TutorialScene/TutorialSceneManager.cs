@@ -26,7 +26,7 @@ using UnityClient.Weapons;
 using UnityEngine;
 using XftWeapon;
 using Rocket = UnityClient.Weapons.RocketScript;
-using Share = UnityClient.Managers.Share;
+using Share = UnityClient.Share;
 
 namespace UnityClient.Managers
 {
@@ -480,7 +480,7 @@ namespace UnityClient.Managers
 
                 var pointerObj = tutorialObjs.Pointer;
                 pointerObj.SetActive(true);
-                pointer = new InterfacePointer(pointerObj);
+                pointer = new InterfacePointer(pointerObj, null);
                 pointerObj.transform.parent = icon.transform;
                 pointerObj.transform.localScale = Vector3.one;
                 pointer.SetPointer(Vector2.zero, iconPointerMinOffset, iconPointerOffsetAddition);

@@ -160,7 +160,7 @@ namespace UnityClient.Tutorial.States
             return null;
         }
 
-        protected ScenarioAvatar SetAvatar(AvatarPosition avatarPosition, bool enableSkipButton, bool blockInterface, bool backlightAvatar)
+        protected ScenarioAvatar SetAvatar(AvatarPosition avatarPosition, bool enableSkipButton, bool blockInterface = false, bool backlightAvatar = false)
         {
             var avatar = ShowAvatar(avatarPosition);
             if (enableSkipButton)
@@ -267,7 +267,7 @@ namespace UnityClient.Tutorial.States
             return TimeSpan.FromSeconds(Time.time - sceneUnityTime);
         }
 
-        protected void SendFlurryTimedEvent(FlurryEventName eventName, bool saveTime)
+        protected void SendFlurryTimedEvent(FlurryEventName eventName, bool saveTime = false)
         {
             FlurryStatManager.LogEvent(eventName, FlurryUtils.TimedParams(TimePassed()));
             if (saveTime)

@@ -58,9 +58,9 @@ namespace Common.Net
 
                         SocketError error;
                         var len = _socket.Receive(buf.Data, buf.Offset, buf.Count, SocketFlags.None, out error);
+                        readList.Add(_socket);
                         if(len > 0)
                         {
-                            readList.Add(_socket);
                             ExtendReader(len);
                             ProcessData();
                         }
@@ -91,7 +91,7 @@ namespace Common.Net
                     break;
                 }
 
-                if(readList.Count != 0 && writeList.Count != 0)
+                if(readList.Count != 0 || writeList.Count != 0)
                 {
                     Socket.Select(readList, writeList, null, 100000);
                 }

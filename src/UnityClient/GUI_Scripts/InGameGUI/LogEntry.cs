@@ -53,8 +53,8 @@ namespace UnityClient.GUI_Scripts.InGameGUI
                 return;
             }
 
-            _label.text = "InGame.KilledEntry".Lang<string, string>(killerName.TextMeshColoredString(killerNameColor),
-                victimName.TextMeshColoredString(victimNameColor));
+            _label.text = "InGame.KilledEntry".Lang<string, string>(GUIUtils.TextMeshColoredString(killerName, killerNameColor),
+                GUIUtils.TextMeshColoredString(victimName, victimNameColor));
             SetAlpha(1);
             StartCoroutine(SetHiding(duration, hidingDuration, callback));
         }

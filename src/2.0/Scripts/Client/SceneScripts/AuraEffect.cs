@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityClient.PlayerScripts;
 
-namespace UnityClient.SceneScripts
+namespace UnityClient.Effects.Abilities.Auras
 {
     public class AuraEffect : MonoBehaviour
     {

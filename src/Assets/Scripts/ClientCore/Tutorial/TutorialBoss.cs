@@ -71,8 +71,8 @@ namespace UnityClient.Tutorial {
       _sounds.deathSourceController.Play(this);
       _sounds.OnDestroyParent();
       var deadPiranha = Share.TutorialScene.GetObj(TutorialSceneManager.TutorialStuffType.DeadPiranha);
-      Transform deadHelicopter = deadPiranha.transform.InitFromPool(transform);
-      deadHelicopter.PoolDespawn(5f);
+      Transform deadHelicopter = ArenaUtils.InitFromPool(deadPiranha.transform, transform);
+      ArenaUtils.PoolDespawn(deadHelicopter, 5f);
       foreach (var bit in Geometry) {
         bit.SetActive(false);
       }

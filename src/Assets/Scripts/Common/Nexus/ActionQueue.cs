@@ -29,6 +29,11 @@ namespace Common.Nexus
             _throwErrors = throwErrors;
         }
 
+        public void Add(Action action)
+        {
+            Add(action, TimeSpan.Zero);
+        }
+
         public void Add(Action action, TimeSpan delay)
         {
             lock(_entries)

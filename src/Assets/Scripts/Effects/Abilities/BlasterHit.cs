@@ -1,5 +1,4 @@
 using TorriRex.Model.Battle;
-using UnityClient.Controllers.Physics;
 using UnityClient.Effects.ControllersEffects;
 using UnityClient.Utility;
 using UnityEngine;

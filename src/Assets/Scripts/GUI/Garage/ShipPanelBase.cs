@@ -164,7 +164,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
 		private void BuyShip(bool useGold)
 		{
-			if (Share.Client.Garage.BuyNewShip(ShipId, useGold) == OperationResult.Ok)
+			if (Share.Client.Garage.BuyNewShip(ShipId, useGold, true) == OperationResult.Ok)
 			{
 				User.ChangeCurrentShip(ShipId);
 				Share.GarageScene.UpdateShip();
@@ -213,7 +213,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
 					_priceLabel.text = LangUtils.Lang("Entries.Price2", ShipTemplate.BuyCost[Currency.Money].ToString());
 
-					bool allowCharge = User.Ships.CheckBuy(ShipId, User.Wallet, true) == OperationResult.Ok;
+					bool allowCharge = User.Ships.CheckBuy(ShipId, User.Wallet, true, false) == OperationResult.Ok;
 
 					GUIUtils.SetActive(allowCharge, _buyButton);
 					GUIUtils.SetActive(!allowCharge, _buyForGoldButton);

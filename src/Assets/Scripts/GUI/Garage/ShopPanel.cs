@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TorriRex.Model;
 using TorriRex.Model.Config;
 using UnityClient.Social;
 using UnityClient.Managers;

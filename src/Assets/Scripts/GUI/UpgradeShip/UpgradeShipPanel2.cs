@@ -194,7 +194,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
 		{
             //имя и тип корабля
 			_shipName.text = ShipConfig.Get(shipId).DefaultName();
-            _shipType.text = shipId.GetShipTypeText();
+            _shipType.text = ArenaUtils.GetShipTypeText(shipId);
 
             //индикатор уровня
             //последовательность обновления имеет значение! иначе подрезка текста обрабатывается неверно
@@ -317,13 +317,13 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
 			var type = button.ParameterController.ParamType;
 			var user = Share.Client.User;
 
-			if (user.Ships.CheckUpgrade(type, shipId, user.Wallet, false) == UpgradeStatus.OK)
+			if (user.Ships.CheckUpgrade(type, shipId, user.Wallet, false) == OperationResult.Ok)
 			{
 				GUIUtils.SetActive(false, shipParamsTooltip);
 				return;
 			}
 			GUIUtils.SetActive(true, shipParamsTooltip);
-			var availavilityMessage = (user.Ships.CheckUpgrade(type, shipId, null, false) != UpgradeStatus.OK
+			var availavilityMessage = (user.Ships.CheckUpgrade(type, shipId, null, false) != OperationResult.Ok
 										   ? LangUtils.Lang("Entries.UpgradeShipLvlRequiring", GetShip().GetLevel() + 1)
 										   : LangUtils.Lang("Common.NotEnoughMoney"));
 			shipParamsTooltip.SetTooltip(button.Sprite, shipParamsTooltipOffset, availavilityMessage);

@@ -9,12 +9,12 @@ namespace UnityClient.GUI_Scripts
         {
             Reward reward = new Reward(
                 Share.Client.User.CurrentShipId,
-                type1: 100,
-                additionalType1: 50,
-                type2: 200,
-                additionalType2: 80,
-                type3: 300,
-                additionalType3: 100);
+                money: 100,
+                premMoney: 50,
+                exp: 200,
+                premExp: 80,
+                stars: 300,
+                premStars: 100);
             Share.GarageScene.ShowReward(reward);
         }
     }

@@ -1,5 +1,4 @@
 using UnityClient.GUI_Scripts.BackLight;
-using UnityClient.Input;
 using UnityEngine;
 
 namespace UnityClient.GUI_Scripts

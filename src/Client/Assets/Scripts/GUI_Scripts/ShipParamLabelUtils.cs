@@ -9,7 +9,7 @@ namespace UnityClient.GUI_Scripts
 {
     public static class ShipParamLabelUtils
     {
-        public static LabelType ShipParameter2Label(ShipParameterType spt)
+        public static LabelType ShipParameter2Label(this ShipParameterType spt)
         {
             switch (spt)
             {

@@ -47,8 +47,7 @@ namespace UnityClient.GUI_Scripts.Garage {
         private void Start() {
             UpdateElement();
             GetComponent<UIButton>().SetOnClickAction(
-                () => Share.GarageScene.OpenUpgradeShipPanel(shipId, GarageSceneManager.OpeningSource.ShipsTree),
-                enableButton: false
+                () => Share.GarageScene.OpenUpgradeShipPanel(shipId, GarageSceneManager.OpeningSource.ShipsTree)
             );
         }
 
@@ -165,7 +164,7 @@ namespace UnityClient.GUI_Scripts.Garage {
         
         
         public void UpdateElement() {
-            if(type == ShipId.Undefined) {
+            if(type == ShipId.None) {
                 Debug.LogError("ship Type not set for " + name);
                 return;
             }

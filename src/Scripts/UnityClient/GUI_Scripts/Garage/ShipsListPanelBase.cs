@@ -37,8 +37,7 @@ namespace UnityClient.GUI_Scripts.Garage {
             UpdatePanel(true);
 
             _shipsTreeButton.SetOnClickAction(
-                () => GUIUtils.SetActive(true, Share.GarageScene.shipsTree),
-                enableButton: false
+                () => GUIUtils.SetActive(true, Share.GarageScene.shipsTree)
             );
             
             _shipsTreeButtonLabel.text = Unity.Localization.LangUtils.Lang("Entries.AllShipsButtonText");

@@ -96,7 +96,7 @@ namespace UnityClient.GUI_Scripts.Garage
                 return;
             Share.GarageScene.Gui.ShipSummary.SetActiveTooltip(
                 state: !_reassigning && state,
-                element: this
+                icon: this
             );
         }
 

@@ -14,7 +14,7 @@ namespace UnityClient {
     readonly ByteReader _reader = new ByteReader(1024);
 
     public UnityConnection(LogMaker.Factory logFactory, int hostId, int connectionId, int channelId) {
-      _log = logFactory.GetCurrentClassLogger();
+      _log = LogMaker.GetCurrentClassLogger(logFactory);
       _hostId = hostId;
       Id = connectionId;
       _channelId = channelId;

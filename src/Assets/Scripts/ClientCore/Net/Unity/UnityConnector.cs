@@ -17,7 +17,7 @@ namespace UnityClient {
 
     public UnityConnector(LogMaker.Factory logFactory) {
       _logFactory = logFactory;
-      _log = logFactory.GetCurrentClassLogger();
+      _log = LogMaker.GetCurrentClassLogger(logFactory);
 
       var config = new GlobalConfig {
         MaxPacketSize = 65535

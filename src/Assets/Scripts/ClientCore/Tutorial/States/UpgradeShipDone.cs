@@ -13,9 +13,9 @@ namespace UnityClient.Tutorial.States {
     void Farewell() {
       var avatar = GetAvatar();
       if (avatar == null || !avatar.gameObject.activeInHierarchy) {
-        avatar = SetAvatar(AvatarPosition.Left, isSkippable : false, active : false, skipLabel: false);
+        avatar = SetAvatar(AvatarPosition.Left, false, false, false);
       }
-      avatar.SetText(GetText(ScenarioTexts.AfterBuyAbilityText2), animateNewText : true);
+      avatar.SetText(GetText(ScenarioTexts.AfterBuyAbilityText2), true);
       avatar.SetConfirmAction(() => isDone = true);
       BacklightScenarioAvatar();
     }

@@ -33,7 +33,7 @@ namespace UnityClient.Tutorial.States {
       } else {
         var avatar = GetAvatar(true);
         UIWidget switchSprite = Share.GarageScene.tutorialObjs.fullscreenSwitchSprite;
-        BacklightWidget(switchSprite, isArrow : false, x : 0, y : 0);
+        BacklightWidget(switchSprite, false, 0, 0);
         avatar.SetText(GetText(ScenarioTexts.WelcomeTextFullScreen1));
         avatar.DisableConfirmButton();
         if (_fullscreenRequired) {
@@ -63,7 +63,7 @@ namespace UnityClient.Tutorial.States {
 
     void OnSetFullscreen() {
       var avatar = GetAvatar(true);
-      avatar.SetText(GetText(ScenarioTexts.WelcomeTextFullScreen2), animateNewText : true);
+      avatar.SetText(GetText(ScenarioTexts.WelcomeTextFullScreen2), true);
       avatar.ConfirmButton.ConfirmOnCancel = true;
       avatar.SetConfirmAction(OnSecondConfirm);
       BacklightScenarioAvatar();
@@ -75,7 +75,7 @@ namespace UnityClient.Tutorial.States {
 
     void OnSecondConfirm() {
       var avatar = GetAvatar(true);
-      avatar.SetText(GetText(ScenarioTexts.WelcomeText2), animateNewText : true);
+      avatar.SetText(GetText(ScenarioTexts.WelcomeText2), true);
       avatar.DisableImage();
       avatar.SetConfirmAction(OnDone);
       BacklightScenarioAvatar();
@@ -121,7 +121,7 @@ namespace UnityClient.Tutorial.States {
       }
  
       if (isDone) {
-        EndScene(TutorialState.TutorialMap, GameScene.Tutorial, GameState.Tutorial);
+        EndScene(TorriRex.Model.TutorialState.TutorialMap, GameScene.Tutorial, GameState.Tutorial);
       }
     }
   }

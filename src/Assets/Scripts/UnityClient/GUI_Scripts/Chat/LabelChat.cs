@@ -10,6 +10,7 @@ namespace UnityClient.GUI_Scripts.Chat
     /// Текст чата: последние сообщения с их авторами в UILabel своего объекта (колесо мыши листает историю),
     /// по клику на строку сообщает автора этой строки.
     /// </summary>
+    [RequireComponent(typeof(UILabel))]
     public class LabelChat : MonoBehaviour
     {
         public enum ChatDirection

@@ -7,6 +7,7 @@ namespace UnityClient.GUI_Scripts.Chat
     /// <summary>
     /// Обратный отсчёт в UILabel своего объекта (м:сс); объект виден, пока идёт отсчёт.
     /// </summary>
+    [RequireComponent(typeof(UILabel))]
     public class TimeLeftLabel : MonoBehaviour
     {
         private DateTime _end;

@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System;
 using System.Globalization;
 using TorriRex.Model.Users;
-using UnityClient.Common;
 
 namespace UnityClient.test
 {

@@ -26,7 +26,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
             _entries = GUIUtils.InitObjs<E>(_template, _entriesRoot, _places);
 
-            GUIUtils.SetOnClickAction(_closeButton, () => { GUIUtils.SetActive(false, this); }, onPress: false);
+            GUIUtils.SetOnClickAction(_closeButton, () => { GUIUtils.SetActive(false, this); });
         }
 
         //called when we enable this script, that is when we open panel

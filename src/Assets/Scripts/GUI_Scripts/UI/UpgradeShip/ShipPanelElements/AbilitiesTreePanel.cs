@@ -4,6 +4,7 @@ using UnityClient.Configs;
 using UnityClient.GUI_Scripts;
 using UnityClient.Utility;
 using TorriRex.Model.Boat;
+using TorriRex.Model.Types;
 using static Common.Nexus.Utils;
 using System.Collections.Generic;
 using System;
@@ -293,7 +294,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
 				else if (icon.Lvl - ship.Abilities.Level(abilId) > 1) {
 					icon.SetState(AbilityTreeElement.AbilityState.BoughtUnavailable);
 				}
-				else if (ship.Abilities.CheckUpgrade(abilId) == Ship.AbilityProgrammingOperation.Allowed) {
+				else if (ship.Abilities.CheckUpgrade(abilId) == OperationResult.Ok) {
 					icon.SetState(AbilityTreeElement.AbilityState.Available);
 				}
 				else {
