@@ -112,18 +112,14 @@ namespace GameServerStandIn
             var version = reader.Read7BitEncodedInt();
             var application = reader.ReadString();
             var data = AuthDataIo.ReadAuthData(reader);
-            var result = string.IsNullOrEmpty(data.Id) ? AuthResult.Rejected : AuthResult.Success;
+            const AuthResult result = AuthResult.Success; // any login, an empty one too (the mobile build sends none)
             GameServer.Log("sign-in {0}, client version {1} {2}: {3}", data, version, application, result);
             var writer = PacketUtils.PacketWriter();
             writer.Write7BitEncodedInt((int)result);
-            if (result == AuthResult.Success)
-            {
-                Credentials = data;
-                SetUser(_server.Account(data));
-                writer.WriteObjectId(User.Id);
-            }
+            Credentials = data;
+            SetUser(_server.Account(data));
+            writer.WriteObjectId(User.Id);
             Connection.SendPacket(AuthService.SignInPacket, writer);
-            if (result != AuthResult.Success) Connection.StopReceiving();
         }
 
         private void SetUser(User user)
