@@ -10,7 +10,7 @@ using TorriRex.Model.Types;
 
 namespace GameServerStandIn
 {
-    internal static class MapsConfig
+    public static class MapsConfig
     {
         private const int SpawnPoints = 8;
         private const float SpawnRadius = 60;

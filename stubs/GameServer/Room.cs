@@ -54,6 +54,9 @@ namespace GameServerStandIn
 
         public bool Open { get { return _closeTime == DateTime.MaxValue && Users.Count() < _map.MaxPlayers; } }
 
+        /// <summary>When the room's present state ends: the battle, then its summary.</summary>
+        public DateTime StateEndTime { get { return _closeTime == DateTime.MaxValue ? EndTime : _closeTime; } }
+
         /// <summary>A player's scene is loaded: it gets what the battle holds, then its ship is respawned.</summary>
         public void Ready(Session session)
         {
@@ -143,6 +146,7 @@ namespace GameServerStandIn
             GameServer.Log("room {0}: finished", Id);
         }
 
+        /// <summary>The room closes: the players still in it are removed (the client goes back to its garage).</summary>
         private void Close()
         {
             _closeTime = DateTime.MinValue;
@@ -150,6 +154,7 @@ namespace GameServerStandIn
             {
                 member.Ship = null;
                 member.Room = null;
+                member.RoomEvents.Removed();
             }
             Members.Clear();
             _server.Rooms.Remove(this);

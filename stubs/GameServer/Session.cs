@@ -505,7 +505,7 @@ namespace GameServerStandIn
         void ICombatRoom.GameStats()
         {
             if (Room == null) return;
-            RoomEvents.GameStats(Room.Statistics(Room.Places(), Room.EndTime), true);
+            RoomEvents.GameStats(Room.Statistics(Room.Places(), Room.StateEndTime), true);
         }
 
         void ICombatRoom.ForceRespawn(Cost cost)

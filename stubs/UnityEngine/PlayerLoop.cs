@@ -57,7 +57,9 @@ namespace UnityEngine
         public static float deltaTime => inFixedStep ? fixedDeltaTime : m_Delta;
         public static float unscaledDeltaTime => PlayerLoop.FrameTime;
         public static float fixedTime => (float)m_FixedTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        static float m_FixedDelta = 0.02f;
+        // Unity keeps the physics step above a small minimum: a step of 0 would never end the frame's fixed updates
+        public static float fixedDeltaTime { get => m_FixedDelta; set => m_FixedDelta = Math.Max(value, 0.0001f); }
         internal const float maximumDeltaTime = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }

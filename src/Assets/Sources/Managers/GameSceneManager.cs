@@ -587,7 +587,7 @@ namespace UnityClient.Managers
                 CursorManager.Instance.CheckCursorState();
             if (Share.CurrentState == GameState.EndDeathmatch)
             {
-                var delay = (float)(DateTime.UtcNow - Share.Client.Rooms.TimeForGame).TotalSeconds;
+                var delay = (float)(Share.Client.Rooms.TimeForGame - DateTime.UtcNow).TotalSeconds;
                 StartCoroutine(ExitRoutine(delay));
             }
         }

@@ -279,6 +279,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
 				Init();
 			}
 			this.shipId = shipId;
+			ShipId = shipId;
 			SetParameters();
 			UpdatePanel();
 		}

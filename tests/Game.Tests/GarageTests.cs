@@ -1,0 +1,394 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using TorriRex.Model;
+using TorriRex.Model.Config;
+using TorriRex.Model.Types;
+using UnityClient;
+using UnityClient.Configs;
+using UnityClient.GUI_Scripts;
+using UnityClient.Managers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityPlayer;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The garage (job 2) and the rewards (job 3) from the start: the player boots, logs in against the server
+    // stand-in and opens the garage scene; the test then clicks the garage's own panels.
+    [Collection("PlayerLoop")]
+    public class GarageTests : IDisposable
+    {
+        private GameServerStandIn.GameServer _server;
+        private int _updates;
+
+        public GarageTests() { PlayerLoop.Reset(); }
+
+        public void Dispose()
+        {
+            Player.Shutdown();
+            if (_server != null) _server.Stop();
+            if (_server != null) FirstRun(user: true); // for the tests after this one
+        }
+
+        static string ResourcesFolder([CallerFilePath] string here = "")
+            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
+
+        static User User => Share.Client.User;
+        static GarageSceneManager Garage => Share.GarageScene;
+        User Held => _server.FindUser(User.Id);
+
+        static void RunUntil(Func<bool> done, double seconds = 10)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                PlayerLoop.RunFrame();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(done(), "timed out");
+        }
+
+        // runs frames until the server has answered the client's last call with the user
+        void Answered(Action call, int answers = 1)
+        {
+            var before = _updates;
+            call();
+            RunUntil(() => _updates >= before + answers);
+        }
+
+        // The game as a new process starts it (the game is one per test process): no scene shown yet, no user.
+        static void FirstRun(bool user = false)
+        {
+            foreach (var manager in new[] { typeof(GarageSceneManager), Game.GetType("UnityClient.Managers.LoadingSceneManager") })
+                manager.GetField("_isFirstRun", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+            if (user) Inspector.Set(Prop(Share.Client, "Mediator"), "User", null);
+        }
+
+        void OpenGarage()
+        {
+            // the client always talks to 4387: wait while another test process holds it
+            var clock = Stopwatch.StartNew();
+            while (_server == null)
+            {
+                try { _server = GameServerStandIn.GameServer.Start(Player.Port); }
+                catch (System.Net.Sockets.SocketException) when (clock.Elapsed < TimeSpan.FromMinutes(2)) { System.Threading.Thread.Sleep(500); }
+            }
+            Resources.RootPath = ResourcesFolder();
+            Player.StartServer();
+            FirstRun();
+            Player.Boot();
+            PlayerLoop.RunFrame(); // the start scene brings Share up
+            FirstRun(user: true);
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null, 30); // after the login
+            Share.Client.Garage.UserUpdated += () => _updates++;
+        }
+
+        static readonly Assembly Game = typeof(GarageSceneManager).Assembly;
+        static object Field(object target, string name) => Inspector.Get(target, name);
+        static object Prop(object target, string name)
+            => target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+        static void Click(object button) => UICamera.Click(((Component)button).gameObject);
+
+        // a live copy of a component's prefab (Resources gives a blank one): for the scene's lists that the
+        // garage's panels fill, which the player's blank scene leaves empty
+        static Component Make(string typeName, Transform parent)
+        {
+            var type = Game.GetType(typeName, true);
+            var load = typeof(Resources).GetMethods().First(m => m.Name == "Load" && m.IsGenericMethodDefinition && m.GetParameters().Length == 1);
+            var prefab = (Component)load.MakeGenericMethod(type).Invoke(null, new object[] { "GarageTests/" + type.Name });
+            var copy = UnityEngine.Object.Instantiate(prefab.gameObject, parent);
+            copy.SetActive(true);
+            return copy.GetComponent(type);
+        }
+
+        // What the garage scene holds and the player's blank scene does not: the ship list's elements (and the
+        // UIPanel that NGUI's scroll view requires beside it), the places of the upgrade panel's parameters, the
+        // UIPanel of the windows that refresh theirs, the labels' configurators, the sprites' names and the
+        // UnityConfig's default sprite names. The blank scene opens every window: those that the garage opens on
+        // demand are closed.
+        void CompleteTheScene()
+        {
+            var list = (Component)Prop(Prop(Garage, "Gui"), "ShipsListPanel");
+            ((Component)Field(list, "_shipsScroll")).gameObject.AddComponent<UIPanel>();
+            var elementType = Game.GetType("UnityClient.GUI_Scripts.Garage.MobileShipElement");
+            var elements = Array.CreateInstance(elementType, ShipConfig.MaxCount);
+            for (int i = 0; i < elements.Length; i++) elements.SetValue(Make(elementType.FullName, list.transform), i);
+            Inspector.Set(list, "_ships", elements);
+            var panel = (Component)Prop(Garage, "upgradeShipPanel");
+            foreach (var window in new[] { panel, Garage.abilityBuyPanel, Garage.sellShipPanel })
+                window.gameObject.AddComponent<UIPanel>();
+            var configurator = Game.GetType("UnityClient.GUI_Scripts.LabelConfiguratorNGUI");
+            foreach (var label in Garage.GetComponentsInChildren<TMPro.TextMeshPro>(true).Where(label => label.GetComponent(configurator) == null))
+                label.gameObject.AddComponent(configurator);
+            foreach (var sprite in Garage.GetComponentsInChildren<UISprite>(true).Where(sprite => string.IsNullOrEmpty(sprite.spriteName)))
+                sprite.spriteName = sprite.name;
+            var spriteNames = Game.GetType("UnityClient.Configs.UnityConfigs").GetProperty("SpriteNames").GetValue(null);
+            foreach (var names in spriteNames.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Select(f => f.GetValue(spriteNames)))
+                if (names != null && names.GetType().BaseType?.GetField("_defaultSpriteName", BindingFlags.Instance | BindingFlags.NonPublic) is FieldInfo name)
+                    name.SetValue(names, "default");
+            foreach (var window in new[] { panel, (Component)Prop(Prop(Garage, "Gui"), "AchievesPanel"), (Component)Field(Garage, "_achievementsPanel"),
+                Garage.rewardPanel, Garage.buyForGoldPanel, (Component)Prop(Garage, "ShopPanel") })
+                window.gameObject.SetActive(false);
+            Inspector.Set(panel, "_shipParamsPlaces", Enumerable.Range(0, 5).Select(i => new GameObject("place" + i).transform).ToArray());
+        }
+
+        // A player past the tutorial, whose first ship has the levels to buy the next, with money on the account
+        // (the admin's commands) and a nick if given, back in a fresh garage.
+        void Prepare(bool money = true, string nick = null)
+        {
+            Answered(() => Share.Client.Garage.CompleteTutorialStage(TutorialState.Ended));
+            while (!User.Ships.GetAvailableToBuyShips().Any())
+                Answered(() => Share.Client.Admin.ForceAddExp(User.CurrentShipId));
+            if (money)
+            {
+                Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Money, 100000));
+                Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Gold, 1000));
+                Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Stars, 100));
+            }
+            if (nick != null) Answered(() => Share.Client.Garage.ChangeNick(nick));
+            UnityClient.Tutorial.TutorialFSM.SetTutorial();
+            var old = Garage;
+            SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+            RunUntil(() => Garage != old && Garage != null);
+            CompleteTheScene();
+            for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(); // the gui's first update fills the ship list
+        }
+
+        void AssertSameUser()
+        {
+            RunUntil(() => Held.Wallet.ToString() == User.Wallet.ToString()); // the server's last answer has arrived
+            var held = Held;
+            Assert.Equal(held.NickName, User.NickName);
+            Assert.Equal(held.Wallet.ToString(), User.Wallet.ToString());
+            Assert.Equal(held.Ships.Ids().ToArray(), User.Ships.Ids().ToArray());
+            Assert.Equal(held.CurrentShipId, User.CurrentShipId);
+            Assert.Equal(held.Ships.ShipSlotsCount, User.Ships.ShipSlotsCount);
+            Assert.Equal(held.PremiumEnd > DateTime.UtcNow, User.Premium);
+            foreach (var ship in held.Ships)
+            {
+                var mine = User.Ships[ship.Id];
+                Assert.Equal(ship.GetLevel(), mine.GetLevel());
+            }
+        }
+
+        [Fact]
+        public void TheGarageBuysUpgradesAndSellsThroughItsPanels()
+        {
+            OpenGarage();
+            Prepare();
+            var gui = Prop(Garage, "Gui");
+            var first = User.CurrentShipId;
+
+            // the ship list: one element a ship the player owns
+            var list = Prop(gui, "ShipsListPanel");
+            var elements = (Array)Field(list, "_ships");
+            var shown = elements.Cast<Component>().Where(e => e.gameObject.activeSelf).Select(e => (ShipId)Field(e, "_shipId"));
+            Assert.Equal(User.Ships.Ids(), shown);
+
+            // the description: a click on the current ship opens the upgrade panel on it
+            var panel = (Component)Prop(Garage, "upgradeShipPanel");
+            Click(elements.GetValue(0));
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal(first, (ShipId)Prop(panel, "shipId"));
+            Assert.Equal(UnityClient.Utility.ArenaUtils.DefaultName(ShipConfig.Get(first)), ((TMPro.TextMeshPro)Field(panel, "_shipName")).text);
+
+            // buy the next ship from its panel: it becomes the current one
+            var next = User.Ships.GetAvailableToBuyShips().First();
+            var money = User.Wallet[Currency.Money];
+            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            Answered(() => Click(Field(Field(panel, "buyShipComponent"), "buyButton")));
+            Assert.NotNull(User.Ships[next]);
+            Assert.Equal(next, User.CurrentShipId);
+            Assert.Equal(money - ShipConfig.Get(next).BuyCost[Currency.Money], User.Wallet[Currency.Money]);
+
+            // change the current ship back: a click on the first ship in the list
+            Answered(() => Click(elements.Cast<Component>().First(e => (ShipId)Field(e, "_shipId") == first)));
+            Assert.Equal(first, User.CurrentShipId);
+
+            // upgrade a parameter: its button on the upgrade panel of the current ship
+            Garage.OpenUpgradeShipPanel(first, GarageSceneManager.OpeningSource.UpgradeButton);
+            PlayerLoop.RunFrame(); // the parameters' Start
+            var param = new[] { ShipParameterType.Armor, ShipParameterType.Energy, ShipParameterType.Speed }
+                .First(t => User.Ships.CheckUpgrade(t, first, User.Wallet, false) == OperationResult.Ok);
+            var grade = User.CurrentShip.GetGrade(param);
+            var paramRow = panel.GetType().GetMethod("GetUpgradeShipParameter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { param });
+            Answered(() => Click(Prop(paramRow, "UpgradeButton")));
+            Assert.Equal(grade + 1, User.CurrentShip.GetGrade(param));
+            Assert.Equal(User.Ships.Ids(), elements.Cast<Component>().Where(e => e.gameObject.activeSelf).Select(e => (ShipId)Field(e, "_shipId")));
+
+            // buy the abilities the ship may have: each gets its default hot key; then swap the first two in the
+            // order (the ship summary's drag makes this call)
+            var abilityPanel = Garage.abilityBuyPanel;
+            var bought = new List<AbilityId>();
+            foreach (AbilityId ability in ShipConfig.Get(first).Abilities.abilities.Select(a => a.Id).Distinct())
+            {
+                if (!ability.IsActive() || User.CurrentShip.Abilities.CheckUpgrade(ability) != OperationResult.Ok
+                    || !User.Wallet.CanPay(User.CurrentShip.Abilities.Cost(ability).Value)) continue;
+                var key = (int)HotKeyUtils.GetDefaultHotKey(first, (int)ability);
+                abilityPanel.SetAndOpen(first, ability, 1);
+                Answered(() => Click(Field(abilityPanel, "buyButton")), 2);
+                Assert.Equal(1, User.CurrentShip.Abilities.Level(ability));
+                Assert.Equal(key, User.CurrentShip.Abilities.HotKey(ability));
+                bought.Add(ability);
+            }
+            Assert.NotEmpty(bought);
+            if (bought.Count > 1)
+            {
+                Answered(() => Assert.True(Share.Client.Garage.ChangeAbilitiesOrder(first, bought[0], bought[1])));
+                Assert.Equal(new[] { bought[1], bought[0] }, User.CurrentShip.Abilities.MakeOrdered().Take(2));
+            }
+            AssertSameUser();
+
+            // a slot for gold
+            var slots = User.Ships.ShipSlotsCount;
+            Answered(() => Click(Field(Garage.buySlotPanel, "_button")));
+            Assert.Equal(slots + 1, User.Ships.ShipSlotsCount);
+
+            // sell the bought ship: the sell panel on it, then its button
+            money = User.Wallet[Currency.Money];
+            var price = User.Ships[next].GetSellCost()[Currency.Money];
+            Garage.sellShipPanel.SendShipIDToSell(next);
+            Answered(() => Garage.sellShipPanel.SendMessage("SellButtonPressed")); // the message of its button
+            Assert.Null(User.Ships[next]);
+            Assert.Equal(money + price, User.Wallet[Currency.Money]);
+
+            // repair: a battle's end breaks the ship on the server (here set there by hand), the next answer brings
+            // it; the repair panel's button mends it for gold
+            Held.Ships[first].SetBreaking(TimeSpan.FromMinutes(10));
+            Held.Ships.Modified(first);
+            Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Money, 1));
+            Assert.True(User.CurrentShip.IsBroken());
+            Garage.repairShipPanel.SetPanel(first);
+            Answered(() => Click(Field(Garage.repairShipPanel, "buyButton")));
+            Assert.True(User.CurrentShip.RepairTime < DateTime.UtcNow + TimeSpan.FromSeconds(1)); // now, on the server's clock as the client sees it
+
+            // premium: an offer of the premium panel (its entry prefab), then the offer's button
+            var premiumPanel = (Component)Prop(Garage, "buyPremiumPanel");
+            var offer = UnityEngine.Object.Instantiate((Component)Field(premiumPanel, "_template"), premiumPanel.transform);
+            offer.gameObject.SetActive(true);
+            offer.GetType().GetMethod("Set").Invoke(offer, new object[] { PremiumOffer._1_Day });
+            Answered(() => offer.SendMessage("HandleOnClick")); // the message of the offer's button
+            Assert.True(User.Premium);
+
+            // the nick: the garage asks for one when the player has none
+            var nickPanel = Garage.chooseNickPanel;
+            Assert.True(nickPanel.gameObject.activeSelf);
+            ((UIInput)Field(nickPanel, "_input")).label.text = "Captain Nemo";
+            Answered(() => Click(Field(nickPanel, "_okButton")));
+            Assert.Equal("Captain Nemo", User.NickName);
+
+            // the weapon type, as the battle's weapon icons set it: a ship of one weapon keeps it; one of two (the
+            // admin's) changes
+            Assert.False(Share.Client.Garage.ChangeWeaponType(WeaponType.Laser));
+            var twoWeapons = ShipConfig.GetValues().First(t => t.SettableWeapons.Count > 1).Id;
+            Answered(() => Share.Client.Admin.ForceAddShip(twoWeapons));
+            Answered(() => Share.Client.Garage.ChangeCurrentShip(twoWeapons));
+            var other = ShipConfig.Get(twoWeapons).SettableWeapons.GetSettableWeaponTypes().First(w => w != User.CurrentShip.WeaponType);
+            Answered(() => Assert.True(Share.Client.Garage.ChangeWeaponType(other)));
+            Assert.Equal(other, User.CurrentShip.WeaponType);
+            Assert.Equal(other, Held.CurrentShip.WeaponType);
+            AssertSameUser();
+        }
+
+        [Fact]
+        public void NotEnoughMoneyOpensThePanelsToPayInGoldAndChangesNothing()
+        {
+            OpenGarage();
+            Prepare(money: false);
+            var next = User.Ships.GetAvailableToBuyShips().First();
+            var cost = ShipConfig.Get(next).BuyCost;
+            var wallet = User.Wallet.ToString();
+            Assert.False(User.Wallet.CanPay(cost));
+
+            // the ship's panel offers the not-enough-money button; it opens the buy-for-gold panel, nothing is bought
+            var panel = (Component)Prop(Garage, "upgradeShipPanel");
+            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            var buying = Field(panel, "buyShipComponent");
+            Assert.False(((Component)Field(buying, "buyButton")).gameObject.activeSelf);
+            var goldPanel = Garage.buyForGoldPanel;
+            Click(Field(buying, "cantBuyButton"));
+            Assert.True(goldPanel.gameObject.activeSelf);
+            Assert.Equal(Unity.Localization.LangUtils.Lang("Common.NotEnoughMoney"), ((TMPro.TextMeshPro)Field(goldPanel, "_lackLabel")).text);
+            Assert.True(((GameObject)Field(goldPanel, "notEnoughMoneyButtonObj")).activeSelf); // no gold either
+
+            // a slot without gold opens the shop
+            var shop = (Component)Prop(Garage, "ShopPanel");
+            Click(Field(Garage.buySlotPanel, "_button"));
+            Assert.True(shop.gameObject.activeSelf);
+            PlayerLoop.RunFrame();
+            Assert.Equal(wallet, User.Wallet.ToString());
+            Assert.Null(User.Ships[next]);
+            Assert.Equal(User.StartSlotsCount, User.Ships.ShipSlotsCount);
+            AssertSameUser();
+
+            // with the gold, the panel's buy-for-gold changes the missing money and buys the ship
+            var gold = User.Wallet.GoldToChangeForPrice(cost);
+            Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Gold, gold));
+            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            Click(Field(buying, "cantBuyButton"));
+            Assert.True(((GameObject)Field(goldPanel, "enoughMoneyButtonObj")).activeSelf);
+            Answered(() => goldPanel.SendMessage("BuyForGold")); // the message of the panel's button
+            Assert.NotNull(User.Ships[next]);
+            Assert.Equal(0, User.Wallet[Currency.Gold]);
+            Assert.False(goldPanel.gameObject.activeSelf);
+            AssertSameUser();
+        }
+
+        [Fact]
+        public void TheGarageGivesTheDailyBonusAchievementPrizesAndTheBattleReward()
+        {
+            OpenGarage();
+            Prepare(money: false, nick: "Captain Nemo");
+            var rewardPanel = Garage.rewardPanel;
+
+            // the daily bonus: offered when the garage opens (the blank scene opens every window, so the test checks
+            // the garage's condition); its button gives it and shows the reward
+            var daily = (Component)Field(Garage, "_dailyBonusPanel");
+            Assert.True(User.DailyBonus.CanGiveNow(false) && User.IsTutorialDone && User.IsValidNick(User.NickName));
+            Assert.True(daily.gameObject.activeSelf);
+            var bonus = User.DailyBonus.NextReward(User);
+            var money = User.Wallet[Currency.Money];
+            Answered(() => Click(Field(daily, "_takeButton")));
+            Assert.False(daily.gameObject.activeSelf);
+            Assert.True(rewardPanel.gameObject.activeSelf);
+            Assert.Equal(1, User.DailyBonus.DaysReceived());
+            Assert.Equal(money + bonus.Money(false), User.Wallet[Currency.Money]);
+            Assert.False(User.DailyBonus.CanGiveNow(false));
+            AssertSameUser();
+            Click(Field(rewardPanel, "_button"));
+            Assert.False(rewardPanel.gameObject.activeSelf);
+
+            // the achievements: finishing the tutorial has a prize; its entry in the panel gets the button that takes it
+            Assert.True(User.Achieves.IsPrizeAvailable(AchieveId.FinishTutorial));
+            var before = User.Wallet.ToString();
+            var achievements = (Component)Field(Garage, "_achievementsPanel");
+            Garage.OpenAchievePanel();
+            var take = ((System.Collections.IEnumerable)Field(achievements, "_entries")).Cast<Component>()
+                .Select(e => (UIButton)Field(Field(e, "_progress"), "_getRewardButton")).Where(b => b.onClick.Count > 0).ToArray();
+            Assert.Single(take);
+            Answered(() => Click(take[0]));
+            Assert.False(User.Achieves.IsPrizeAvailable(AchieveId.FinishTutorial));
+            Assert.NotEqual(before, User.Wallet.ToString());
+            AssertSameUser();
+            Assert.False(Held.Achieves.IsPrizeAvailable(AchieveId.FinishTutorial));
+            Click(Field(achievements, "_closeButton"));
+            Assert.False(achievements.gameObject.activeSelf);
+
+            // the battle's reward, as the server's event brings it to the garage: shown, and given to the ship
+            var ship = User.CurrentShipId;
+            var exp = User.CurrentShip.Exp;
+            money = User.Wallet[Currency.Money];
+            var reward = new Reward(ship, 300, 100, 40, 20, 2, 1);
+            ((TorriRex.Common.Net.IUserEvents)Share.Client.Garage).AfterBattleReward(reward);
+            Assert.True(rewardPanel.gameObject.activeSelf);
+            Assert.Equal(money + 300, User.Wallet[Currency.Money]);
+            Assert.Equal(exp + 40, User.CurrentShip.Exp);
+            Assert.Null(Share.Client.Garage.GiveNonReceivedReward());
+        }
+    }
+}

@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using TorriRex.Model;
+using TorriRex.Model.Config;
+using TorriRex.Model.Types;
+using UnityClient;
+using UnityClient.GUI_Scripts.InGameGUI;
+using UnityClient.Managers;
+using UnityClient.Tutorial;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+    // The tutorial (DESIGN.md job 5) and the chat (job 6) from the start: the test's server on 4387, the player's
+    // boot, the login of a new user, the garage; then the jobs through the game's own classes and input.
+    [Collection("PlayerLoop")]
+    public class TutorialChatTests : IDisposable
+    {
+        private readonly GameServerStandIn.GameServer _server;
+        private readonly ITestOutputHelper _out;
+        private readonly List<string> _log = new List<string>();
+        private readonly Application.LogCallback _onLog;
+        private readonly float _fixedStep;
+        private readonly int _vSync;
+
+        public TutorialChatTests(ITestOutputHelper output)
+        {
+            _out = output;
+            PlayerLoop.Reset();
+            _fixedStep = Time.fixedDeltaTime;
+            _vSync = QualitySettings.vSyncCount; // the chat's console changes it
+            ForgetTheLastRun(false);
+            _onLog = (line, stack, type) => { lock (_log) _log.Add(type + ": " + line + (type == LogType.Exception && stack.Contains("Tutorial") ? "\n" + stack : "")); };
+            Application.logMessageReceived += _onLog;
+            _server = StartServer();
+        }
+
+        // The game's static state as a new process has it, for the next boot in this one: the loading scene's first
+        // run and its scene, the tutorial machine, Share's state and scene (left in the tutorial by a test here), the
+        // client's tutorial battle and user.
+        static void ForgetTheLastRun(bool shareIsUp)
+        {
+            const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(LoadingSceneManager).GetField("_isFirstRun", statics).SetValue(null, true);
+            LoadingSceneManager.SetSceneToLoad(default(GameScene));
+            typeof(TutorialFSM).GetField("_fsm", statics).SetValue(null, null);
+            if (!shareIsUp) return; // Share's static constructor starts the client: the boot does that
+            Share.SetCurrentState(GameState.Garage);
+            Share.CurrentScene = GameScene.Random;
+            Share.Client.Battle.StopTutorial(); // the tutorial map's battle: its end (TutorialDoneState) stops it
+            // no user until the login replies: else the next loading scene opens the garage with this one
+            var mediator = Share.Client.GetType().GetProperty("Mediator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Share.Client);
+            mediator.GetType().GetField("User", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mediator, null);
+        }
+
+        // the port is the client's own, so a test waits while another program (a helper's player) holds it
+        static GameServerStandIn.GameServer StartServer()
+        {
+            var clock = Stopwatch.StartNew();
+            while (true)
+            {
+                try { return GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port); }
+                catch (System.Net.Sockets.SocketException) when (clock.Elapsed < TimeSpan.FromMinutes(2)) { System.Threading.Thread.Sleep(500); }
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= _onLog;
+            if (_other != null) _other.Disconnect();
+            UnityPlayer.Player.Shutdown();
+            // the blank tutorial scene's manager stops in Awake before it keeps the fixed step, and gives its OnDestroy's
+            // "restore" of 0 to the engine: the next test's frames would never end their fixed steps
+            Time.fixedDeltaTime = _fixedStep;
+            QualitySettings.vSyncCount = _vSync;
+            _server.Stop();
+            ForgetTheLastRun(true);
+            lock (_log) foreach (var line in _log.Where(l => !l.StartsWith("Log") && (l.Contains("Tutorial") || l.Contains("Chat"))).Take(60)) _out.WriteLine(line);
+        }
+
+        static string ResourcesFolder([CallerFilePath] string here = "")
+            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
+
+        // the tutorial states in the order the frames found them in
+        private readonly List<StateID> _visited = new List<StateID>();
+
+        // a second player: the game's own client on its own context, polled with the frames
+        private Unity.Net.ClientContextBase _otherContext;
+        private TorriRex.Client.Net.Client _other;
+
+        private void ConnectOther(string login)
+        {
+            var type = typeof(Unity.Net.ClientContextBase).Assembly.GetType("UnityClient.ClientContext", true);
+            _otherContext = (Unity.Net.ClientContextBase)Activator.CreateInstance(type, QuietLog.Factory, new[] { UnityPlayer.Player.Host }, UnityPlayer.Player.Port);
+            _other = new TorriRex.Client.Net.Client(_otherContext);
+            _other.AuthData = login == null ? new Common.Net.AuthData() : Common.Net.AuthData.CreateVk(login, string.Empty); // null: the player's own development login
+            _other.Enter();
+        }
+
+        private void Frame()
+        {
+            PlayerLoop.RunFrame();
+            if (_otherContext != null) _otherContext.Update();
+            var state = TutorialStateId();
+            if (_visited.Count == 0 || _visited[_visited.Count - 1] != state) _visited.Add(state);
+        }
+
+        private void RunUntil(Func<bool> done, double seconds = 20, [CallerLineNumber] int line = 0)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+                Frame();
+            Assert.True(done(), "timed out at line " + line);
+        }
+
+        private void RunFrames(int frames)
+        {
+            for (int i = 0; i < frames; i++) Frame();
+        }
+
+        // the boot of the player, up to the garage of the user the server made for this device
+        private void StartToGarage()
+        {
+            Resources.RootPath = ResourcesFolder();
+            UnityPlayer.Player.StartServer(); // finds the test's one listening
+            UnityPlayer.Player.Boot();
+            SceneManager.RegisterScene(GameScene.Garage.Name(true), GarageSceneAsSaved);
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null);
+        }
+
+        // The garage scene as the player builds it, with what the real scene holds and blank placeholders lack: the
+        // scenario avatar's NGUI panel beside it and its confirm button (TutorialConfirmButton, its collider); the nick
+        // panel hidden until the garage opens it.
+        static void GarageSceneAsSaved(GameObject root)
+        {
+            typeof(UnityPlayer.Player).GetMethod("BuildGameScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { root, GameScene.Garage });
+            var garage = root.GetComponent<GarageSceneManager>();
+            var nickPanel = typeof(GarageSceneManager).GetField("_chooseNickPanel", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (nickPanel.GetValue(garage) == null)
+            {
+                var panel = new GameObject("ChooseNickPanel");
+                panel.transform.SetParent(root.transform, false);
+                panel.SetActive(false);
+                nickPanel.SetValue(garage, panel.AddComponent<UnityClient.GUI_Scripts.Garage.ChooseNickPanel>());
+            }
+            var field = typeof(GarageSceneManager).GetField("_scenarioAvatar", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (field.GetValue(garage) != null) return;
+            var avatar = new GameObject("ScenarioAvatar");
+            avatar.transform.SetParent(root.transform, false);
+            avatar.AddComponent<UIPanel>();
+            var confirm = new GameObject("confirmButton");
+            confirm.transform.SetParent(avatar.transform, false);
+            confirm.AddComponent<BoxCollider>();
+            confirm.AddComponent<TutorialConfirmButton>();
+            var scenarioAvatar = avatar.AddComponent<ScenarioAvatar>();
+            scenarioAvatar.confirmButton = confirm;
+            field.SetValue(garage, scenarioAvatar);
+        }
+
+        // TutorialFSM keeps its machine private: the state it is in
+        static StateID TutorialStateId()
+        {
+            var fsm = typeof(TutorialFSM).GetField("_fsm", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return fsm == null ? StateID.NullStateID : (StateID)fsm.GetType().GetProperty("CurrentStateID").GetValue(fsm);
+        }
+
+        // a tap on the touch screen (the platform is a mobile one): one frame down, then up
+        private void Tap()
+        {
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began });
+            Frame();
+            Input.SetTouches();
+            RunFrames(20);
+        }
+
+        [Fact]
+        public void ANewUserIsWelcomedInTheGarageAndConfirmingOpensTheTutorialMap()
+        {
+            StartToGarage();
+            var user = Share.Client.User;
+            Assert.Equal(TutorialState.Welcome, user.TutorialStage);
+            RunUntil(() => TutorialStateId() == StateID.Welcome, 5);
+            RunFrames(20); // the text is read
+
+            Tap(); // the welcome text
+            Tap(); // the second one: done
+            RunUntil(() => TutorialStateId() == StateID.MovementExplain, 10);
+
+            Assert.Equal(new[] { StateID.Welcome, StateID.LoadTutorial1Scene, StateID.MovementExplain }, _visited.SkipWhile(s => s != StateID.Welcome));
+            Assert.Equal(TutorialState.TutorialMap, _server.FindUser(user.Id).TutorialStage);
+            Assert.Equal("TutorialScene", SceneManager.GetActiveScene().name);
+            Assert.Same(Share.GameScene, UnityEngine.Object.FindObjectOfType<TutorialSceneManager>());
+        }
+
+        [Fact]
+        public void APlayerBackFromTheTutorialMapIsGivenItsRewardOnceInTheGarage()
+        {
+            // an earlier visit played the map: the player's account stands at UpgradeShip
+            ConnectOther(null);
+            RunUntil(() => _other.User != null, 5);
+            var id = _other.User.Id;
+            _other.Garage.CompleteTutorialStage(TutorialState.TutorialMap);
+            _other.Garage.CompleteTutorialStage(TutorialState.UpgradeShip);
+            RunUntil(() => _server.FindUser(id).TutorialStage == TutorialState.UpgradeShip, 5);
+            _other.Disconnect();
+            _other = null;
+            _otherContext = null;
+            var held = _server.FindUser(id);
+            var money = held.Wallet[Currency.Money];
+            Assert.True(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
+
+            StartToGarage();
+            RunUntil(() => TutorialStateId() == StateID.GetTutorialReward, 5);
+            var reward = RewardConfig.Get(RewardReason.CompleteTutorialScene1).Value;
+            RunUntil(() => held.Wallet[Currency.Money] == money + reward.Money(held.Premium), 5);
+            Assert.False(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
+            Assert.False(Share.Client.User.CanReceiveReward(RewardReason.CompleteTutorialScene1));
+            Assert.Equal(held.Wallet[Currency.Money], Share.Client.User.Wallet[Currency.Money]);
+            Assert.True(Share.GarageScene.rewardPanel.gameObject.activeSelf);
+            Assert.Equal(new[] { StateID.LoadUpgradeShipScene, StateID.GetTutorialReward }, _visited.SkipWhile(s => s != StateID.LoadUpgradeShipScene));
+        }
+
+        // a line typed on the keyboard, then Enter
+        private void Type(string line)
+        {
+            Input.AddInputString(line);
+            RunFrames(2);
+            Input.TapKey(KeyCode.Return);
+            RunFrames(2);
+        }
+
+        [Fact]
+        public void AChatLineTypedInTheGarageReachesTheRoomAndAnotherPlayersLineIsShown()
+        {
+            ConnectOther("chat-neighbour");
+            StartToGarage();
+            RunUntil(() => _other.User != null, 5);
+            _other.Garage.ChangeNick("Neighbour");
+            _other.Chat.Enter(1);
+            var chat = Share.GarageScene.Chat;
+            RunUntil(() => chat.ConnectedChat, 5);
+
+            Share.Client.Garage.ChangeNick("Captain"); // the chat sends under a valid nick only
+
+            // Enter opens the input, the line is typed, Enter sends it
+            Input.TapKey(KeyCode.Return);
+            RunFrames(2);
+            Type("ahoy all");
+            var label = chat.LabelChat.GetComponent<UILabel>();
+            Assert.Contains("|Captain|[-] ahoy all", label.text);
+            Assert.Equal("", chat.InputText.value);
+            var me = Share.Client.User.Id;
+            RunUntil(() => _other.Chat.Messages.Items.Any(m => m.Header.From == me && m.Header.Text == "ahoy all"), 5);
+            RunUntil(() => Share.Client.Chat.Messages.Items.Any(m => m.Header.From == me && m.Header.Text == "ahoy all"), 5);
+
+            // the neighbour's answer comes in under the neighbour's nick
+            _other.Chat.Message("welcome aboard");
+            RunUntil(() => label.text.Contains("|Neighbour|[-] welcome aboard"), 5);
+            Assert.Single(label.text.Split('\n'), l => l.Contains("ahoy all"));
+        }
+
+        // The chat's own rules, before anything reaches the room: a console command is answered in the chat's text and
+        // not sent; the sixth line within seven seconds is held back by the flood guard and stays in the input.
+        [Fact]
+        public void TheChatKeepsConsoleCommandsAndFloodOutOfTheRoom()
+        {
+            ConnectOther("chat-listener");
+            StartToGarage();
+            RunUntil(() => _other.User != null, 5);
+            _other.Chat.Enter(1);
+            var chat = Share.GarageScene.Chat;
+            RunUntil(() => chat.ConnectedChat, 5);
+            Share.Client.Garage.ChangeNick("Captain");
+            var label = chat.LabelChat.GetComponent<UILabel>();
+            var me = Share.Client.User.Id;
+            Func<string[]> heard = () => _other.Chat.Messages.Items.Where(m => m.Header.From == me).Select(m => m.Header.Text).ToArray();
+            Input.TapKey(KeyCode.Return);
+            RunFrames(2);
+
+            Type("/vsync 1");
+            Assert.Contains("new vsync count: 1", label.text);
+            Assert.Equal(1, QualitySettings.vSyncCount);
+
+            for (int i = 1; i <= 6; i++) Type("line " + i);
+            RunUntil(() => heard().Length == 5, 5);
+            RunFrames(10);
+            Assert.Equal(new[] { "line 1", "line 2", "line 3", "line 4", "line 5" }, heard());
+            Assert.Equal("line 6", chat.InputText.value);
+            Assert.Equal("Too many messages: wait a little", chat.SpamTitle.text);
+            Assert.DoesNotContain("line 6", label.text);
+        }
+
+        // The chat's dialogs: a click on another player's line opens the action window; its answer puts the nick into
+        // the input, its complaint asks in the dialog window and, confirmed, reaches the server.
+        [Fact]
+        public void AClickOnAnotherPlayersLineAnswersOrComplainsThroughTheChatsDialogs()
+        {
+            ConnectOther("chat-neighbour");
+            StartToGarage();
+            RunUntil(() => _other.User != null, 5);
+            _other.Garage.ChangeNick("Neighbour");
+            _other.Chat.Enter(1);
+            var chat = Share.GarageScene.Chat;
+            RunUntil(() => chat.ConnectedChat, 5);
+            _other.Chat.Message("hello");
+            var label = chat.LabelChat.GetComponent<UILabel>();
+            RunUntil(() => label.text.Contains("|Neighbour|[-] hello"), 5);
+
+            // the action window's button as the scene holds it: its sprite and its label
+            var line = chat.ChatActionWindow.OneLine;
+            line.gameObject.AddComponent<UISprite>().height = 30;
+            var caption = new GameObject("Label");
+            caption.transform.SetParent(line.transform, false);
+            caption.AddComponent<UILabel>();
+            Func<UIButton[]> buttons = () => line.transform.parent.GetComponentsInChildren<UIButton>().ToArray();
+            Action clickTheLine = () =>
+            {
+                UICamera.lastHit = new RaycastHit { point = label.transform.TransformPoint(new Vector3(0, label.height * 0.5f - chat.LabelChat.LineHeight * 0.5f, 0)) };
+                UICamera.Click(label.gameObject);
+            };
+
+            clickTheLine();
+            Assert.True(chat.ChatActionWindow.Visible);
+            Assert.Equal("Neighbour", chat.ChatActionWindow.TitleLabel.text);
+            Assert.Equal(2, buttons().Length); // answer, complain
+            buttons()[0].OnClick();
+            Assert.False(chat.ChatActionWindow.Visible);
+            Assert.Equal(">Neighbour: ", chat.InputText.value);
+
+            clickTheLine();
+            buttons()[1].OnClick();
+            Assert.True(chat.ChatDialogWin.gameObject.activeSelf);
+            Assert.Contains("Neighbour", chat.ChatDialogWin.TextLabel.text);
+            chat.ChatDialogWin.OnClickButtonOk();
+            Assert.False(chat.ChatDialogWin.gameObject.activeSelf);
+            RunUntil(() => { lock (_log) return _log.Any(l => l.Contains("ComplaintReply(1, Success)")); }, 5);
+            var neighbour = _other.User.Id;
+            Assert.Equal(TorriRex.Model.Users.ComplaintReply.AlreadyComplainted,
+                _server.FindUser(Share.Client.User.Id).Chat.SendComplaint(2, neighbour, TimeSpan.FromHours(1), 10));
+        }
+    }
+}
