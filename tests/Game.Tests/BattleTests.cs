@@ -25,14 +25,12 @@ namespace Game.Tests
         readonly GameServerStandIn.GameServer _server = GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port);
         readonly List<string> _events = new List<string>();
 
-        static string ResourcesFolder([CallerFilePath] string here = "")
-            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
 
         public BattleTests()
         {
             PlayerLoop.Reset();
             _server.FightWait = TimeSpan.FromSeconds(0.5);
-            Resources.RootPath = ResourcesFolder();
+            Resources.RootPath = TestPaths.ResourcesFolder();
         }
 
         public void Dispose()

@@ -44,8 +44,6 @@ namespace Game.Tests
         void OnLog(string line, string stack, LogType type) { lock (_log) _log.Add(line); }
         int Logged(string text) { lock (_log) return _log.Count(l => l.Contains(text)); }
 
-        static string ResourcesFolder([CallerFilePath] string here = "")
-            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
 
         // the game's internal members, as its scenes reach them
         static object Get(object target, string name)
@@ -85,7 +83,7 @@ namespace Game.Tests
         void Boot()
         {
             _server = GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port);
-            Resources.RootPath = ResourcesFolder();
+            Resources.RootPath = TestPaths.ResourcesFolder();
             UnityPlayer.Player.StartServer();
             UnityPlayer.Player.Boot();
         }

@@ -35,8 +35,6 @@ namespace Game.Tests
             if (_server != null) FirstRun(user: true); // for the tests after this one
         }
 
-        static string ResourcesFolder([CallerFilePath] string here = "")
-            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
 
         static User User => Share.Client.User;
         static GarageSceneManager Garage => Share.GarageScene;
@@ -78,7 +76,7 @@ namespace Game.Tests
                 try { _server = GameServerStandIn.GameServer.Start(Player.Port); }
                 catch (System.Net.Sockets.SocketException) when (clock.Elapsed < TimeSpan.FromMinutes(2)) { System.Threading.Thread.Sleep(500); }
             }
-            Resources.RootPath = ResourcesFolder();
+            Resources.RootPath = TestPaths.ResourcesFolder();
             Player.StartServer();
             FirstRun();
             Player.Boot();

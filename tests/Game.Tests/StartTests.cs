@@ -39,10 +39,6 @@ namespace Game.Tests
 
         class SceneMarker : MonoBehaviour { }
 
-        // the game's src/Resources, wherever the tests are built
-        static string ResourcesFolder([CallerFilePath] string here = "")
-            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
-
         [Fact]
         public void StartRunsBeforeTheFirstUpdate()
         {
@@ -91,7 +87,7 @@ namespace Game.Tests
             try
             {
                 int exceptions = PlayerLoop.ExceptionCount;
-                Resources.RootPath = ResourcesFolder();
+                Resources.RootPath = TestPaths.ResourcesFolder();
                 UnityPlayer.Player.StartServer(); // finds the one above listening
                 UnityPlayer.Player.Boot();
                 var game = Assembly.Load("Assembly-CSharp");

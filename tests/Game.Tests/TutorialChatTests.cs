@@ -85,8 +85,6 @@ namespace Game.Tests
             lock (_log) foreach (var line in _log.Where(l => !l.StartsWith("Log") && (l.Contains("Tutorial") || l.Contains("Chat"))).Take(60)) _out.WriteLine(line);
         }
 
-        static string ResourcesFolder([CallerFilePath] string here = "")
-            => System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "..", "..", "src", "Resources"));
 
         // the tutorial states in the order the frames found them in
         private readonly List<StateID> _visited = new List<StateID>();
@@ -128,7 +126,7 @@ namespace Game.Tests
         // the boot of the player, up to the garage of the user the server made for this device
         private void StartToGarage()
         {
-            Resources.RootPath = ResourcesFolder();
+            Resources.RootPath = TestPaths.ResourcesFolder();
             UnityPlayer.Player.StartServer(); // finds the test's one listening
             UnityPlayer.Player.Boot();
             SceneManager.RegisterScene(GameScene.Garage.Name(true), GarageSceneAsSaved);
