@@ -22,7 +22,7 @@ namespace Game.Tests
     [Collection("PlayerLoop")]
     public class BattleTests : IDisposable
     {
-        readonly GameServerStandIn.GameServer _server = GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port);
+        readonly GameServerStandIn.GameServer _server = TestGame.StartServer();
         readonly List<string> _events = new List<string>();
 
 

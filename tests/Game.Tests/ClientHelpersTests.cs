@@ -70,19 +70,11 @@ namespace Game.Tests
             return method.Invoke(target is Type ? null : target, args);
         }
 
-        static void RunUntil(Func<bool> done, double seconds = 10)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
-                PlayerLoop.RunFrame();
-            Assert.True(done(), "timed out");
-        }
-
         static UnityEngine.Object GameManagerInstance => (UnityEngine.Object)Get(Game.GetType("UnityClient.Managers.GameManager", true), "Instance");
 
         void Boot()
         {
-            _server = GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port);
+            _server = TestGame.StartServer();
             Resources.RootPath = TestPaths.ResourcesFolder();
             UnityPlayer.Player.StartServer();
             UnityPlayer.Player.Boot();
@@ -92,7 +84,7 @@ namespace Game.Tests
         {
             // the client is one per process (Share): after an earlier boot in this process the loading scene signs in
             // again and may open the garage before the new sign-in has entered
-            RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null && Logged("Enter with user:") > 0, 30);
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null && Logged("Enter with user:") > 0, 30);
             return UnityEngine.Object.FindObjectOfType<GarageSceneManager>();
         }
 
@@ -110,7 +102,7 @@ namespace Game.Tests
             try
             {
                 // before the garage opens: full screen and back to the window the game sets, the screen ratio follows
-                RunUntil(() => GameManagerInstance != null && Get(GameManagerInstance, "FullscreenManager") != null);
+                TestGame.RunUntil(() => GameManagerInstance != null && Get(GameManagerInstance, "FullscreenManager") != null);
                 var fullScreen = Get(GameManagerInstance, "FullscreenManager");
                 var settings = Game.GetType("UnityClient.Configs.ArenaSettings", true);
                 Screen.SetResolution(1000, 625, false);
@@ -225,9 +217,9 @@ namespace Game.Tests
 
             Call(Game.GetType("UnityClient.Network.DevelopClass", true), "AddExp", shipId);
             Assert.True(Share.Client.User.Ships[shipId].Exp > exp);
-            RunUntil(() => held.Ships[shipId].Exp == Share.Client.User.Ships[shipId].Exp);
+            TestGame.RunUntil(() => held.Ships[shipId].Exp == Share.Client.User.Ships[shipId].Exp);
             Share.Client.Admin.ForceAddMoney(TorriRex.Model.Types.Currency.Money, 500);
-            RunUntil(() => held.Wallet.Money.Equals(Share.Client.User.Wallet.Money));
+            TestGame.RunUntil(() => held.Wallet.Money.Equals(Share.Client.User.Wallet.Money));
 
             // the reset button: the default user again, on both sides
             var reset = new GameObject("ResetUser");
@@ -235,7 +227,7 @@ namespace Game.Tests
             UICamera.Click(reset);
             Assert.Equal(exp, Share.Client.User.Ships[shipId].Exp);
             Assert.Equal(money, Share.Client.User.Wallet.Money);
-            RunUntil(() => held.Ships[shipId].Exp == exp && held.Wallet.Money.Equals(money));
+            TestGame.RunUntil(() => held.Ships[shipId].Exp == exp && held.Wallet.Money.Equals(money));
             Assert.Equal(held.Ships.Ids(), Share.Client.User.Ships.Ids());
         }
 

@@ -40,23 +40,12 @@ namespace Game.Tests
         static GarageSceneManager Garage => Share.GarageScene;
         User Held => _server.FindUser(User.Id);
 
-        static void RunUntil(Func<bool> done, double seconds = 10)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                PlayerLoop.RunFrame();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.True(done(), "timed out");
-        }
-
         // runs frames until the server has answered the client's last call with the user
         void Answered(Action call, int answers = 1)
         {
             var before = _updates;
             call();
-            RunUntil(() => _updates >= before + answers);
+            TestGame.RunUntil(() => _updates >= before + answers);
         }
 
         // The game as a new process starts it (the game is one per test process): no scene shown yet, no user.
@@ -69,20 +58,14 @@ namespace Game.Tests
 
         void OpenGarage()
         {
-            // the client always talks to 4387: wait while another test process holds it
-            var clock = Stopwatch.StartNew();
-            while (_server == null)
-            {
-                try { _server = GameServerStandIn.GameServer.Start(Player.Port); }
-                catch (System.Net.Sockets.SocketException) when (clock.Elapsed < TimeSpan.FromMinutes(2)) { System.Threading.Thread.Sleep(500); }
-            }
+            _server = TestGame.StartServer();
             Resources.RootPath = TestPaths.ResourcesFolder();
             Player.StartServer();
             FirstRun();
             Player.Boot();
             PlayerLoop.RunFrame(); // the start scene brings Share up
             FirstRun(user: true);
-            RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null, 30); // after the login
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null, 30); // after the login
             Share.Client.Garage.UserUpdated += () => _updates++;
         }
 
@@ -152,14 +135,14 @@ namespace Game.Tests
             UnityClient.Tutorial.TutorialFSM.SetTutorial();
             var old = Garage;
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
-            RunUntil(() => Garage != old && Garage != null);
+            TestGame.RunUntil(() => Garage != old && Garage != null);
             CompleteTheScene();
             for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(); // the gui's first update fills the ship list
         }
 
         void AssertSameUser()
         {
-            RunUntil(() => Held.Wallet.ToString() == User.Wallet.ToString()); // the server's last answer has arrived
+            TestGame.RunUntil(() => Held.Wallet.ToString() == User.Wallet.ToString()); // the server's last answer has arrived
             var held = Held;
             Assert.Equal(held.NickName, User.NickName);
             Assert.Equal(held.Wallet.ToString(), User.Wallet.ToString());

@@ -83,7 +83,7 @@ namespace Game.Tests
             var log = new List<string>();
             Application.LogCallback onLog = (line, stack, type) => { lock (log) log.Add(line); };
             Application.logMessageReceived += onLog;
-            var server = GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port);
+            var server = TestGame.StartServer();
             try
             {
                 int exceptions = PlayerLoop.ExceptionCount;

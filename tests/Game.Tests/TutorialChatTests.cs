@@ -39,7 +39,7 @@ namespace Game.Tests
             ForgetTheLastRun(false);
             _onLog = (line, stack, type) => { lock (_log) _log.Add(type + ": " + line + (type == LogType.Exception && stack.Contains("Tutorial") ? "\n" + stack : "")); };
             Application.logMessageReceived += _onLog;
-            _server = StartServer();
+            _server = TestGame.StartServer();
         }
 
         // The game's static state as a new process has it, for the next boot in this one: the loading scene's first
@@ -58,17 +58,6 @@ namespace Game.Tests
             // no user until the login replies: else the next loading scene opens the garage with this one
             var mediator = Share.Client.GetType().GetProperty("Mediator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Share.Client);
             mediator.GetType().GetField("User", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mediator, null);
-        }
-
-        // the port is the client's own, so a test waits while another program (a helper's player) holds it
-        static GameServerStandIn.GameServer StartServer()
-        {
-            var clock = Stopwatch.StartNew();
-            while (true)
-            {
-                try { return GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port); }
-                catch (System.Net.Sockets.SocketException) when (clock.Elapsed < TimeSpan.FromMinutes(2)) { System.Threading.Thread.Sleep(500); }
-            }
         }
 
         public void Dispose()

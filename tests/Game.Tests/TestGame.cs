@@ -1,0 +1,34 @@
+using System;
+using System.Diagnostics;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // What the tests that run the game from the start share: the server on the client's own port, and frames.
+    internal static class TestGame
+    {
+        // The port is the client's own (4387): a test waits while another program (another test run, a player) holds it.
+        public static GameServerStandIn.GameServer StartServer()
+        {
+            var clock = Stopwatch.StartNew();
+            while (true)
+            {
+                try { return GameServerStandIn.GameServer.Start(UnityPlayer.Player.Port); }
+                catch (System.Net.Sockets.SocketException) when (clock.Elapsed < TimeSpan.FromMinutes(3)) { System.Threading.Thread.Sleep(500); }
+            }
+        }
+
+        // Runs frames until `done`, failing after `seconds` of wall time.
+        public static void RunUntil(Func<bool> done, double seconds = 30)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                PlayerLoop.RunFrame();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(done(), "timed out");
+        }
+    }
+}
