@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool m_Active = true;
+        internal bool m_Destroying; // Destroy deactivates the object before its OnDisable and OnDestroy, as Unity does
         internal bool isAsset;          // a prefab/resource asset: never awakened, not in the scene
         internal bool dontDestroyOnLoad;
 
@@ -39,7 +40,7 @@ namespace UnityEngine
         public bool isStatic { get; set; }
         public bool activeSelf => m_Active;
         public bool active { get => activeInHierarchy; set => SetActive(value); }
-        public bool activeInHierarchy => !isAsset && !destroyed && ActiveChain;
+        public bool activeInHierarchy => !isAsset && !destroyed && !m_Destroying && ActiveChain;
         internal bool ActiveChain
         {
             get

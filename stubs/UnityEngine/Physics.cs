@@ -1,6 +1,7 @@
 // Stand-in for Unity's 3D physics: colliders and rigidbodies hold their values. Rays and sphere overlaps are tested
 // against the sphere/box/capsule/mesh-bounds colliders of active objects; a rigidbody integrates its forces and
-// velocity in the fixed step. No contacts are solved and no collision/trigger messages are sent.
+// velocity in the fixed step. No contacts are solved and no collision messages are sent; a rigidbody's collider that
+// comes to meet a trigger collider (their bounds overlap) sends OnTriggerEnter to both objects, once until they part.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -196,6 +197,28 @@ namespace UnityEngine
                 if (rb.destroyed) { Rigidbody.all.Remove(rb); continue; }
                 if (rb.gameObject != null && rb.gameObject.activeInHierarchy) rb.Step(dt);
             }
+            Triggers();
+        }
+
+        // The pairs (a rigidbody's collider, a trigger collider) that overlapped after the last step.
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        static void Triggers()
+        {
+            var now = new HashSet<(Collider, Collider)>();
+            var bodies = Rigidbody.all.Where(rb => !rb.destroyed && rb.gameObject.activeInHierarchy)
+                .SelectMany(rb => rb.GetComponentsInChildren<Collider>().Where(c => c.enabled && c.attachedRigidbody == rb)).ToArray();
+            if (bodies.Length > 0)
+                foreach (var trigger in Colliders(~0).Where(c => c.isTrigger).ToArray())
+                    foreach (var body in bodies)
+                    {
+                        if (body == trigger || body.attachedRigidbody == trigger.attachedRigidbody || !body.bounds.Intersects(trigger.bounds)) continue;
+                        now.Add((body, trigger));
+                        if (touching.Contains((body, trigger))) continue;
+                        trigger.gameObject.SendMessage("OnTriggerEnter", body, SendMessageOptions.DontRequireReceiver);
+                        body.attachedRigidbody.gameObject.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
+                    }
+            touching = now;
         }
 
         static IEnumerable<Collider> Colliders(int mask)

@@ -132,6 +132,7 @@ namespace UnityEngine
             if (o is GameObject go)
             {
                 var tree = go.transform.Walk().ToArray();
+                foreach (var g in tree) g.m_Destroying = true;
                 foreach (var g in tree)
                     foreach (var mb in g.components.OfType<MonoBehaviour>().ToArray())
                         if (mb.enabledState) { mb.enabledState = false; Messages.Call(mb, "OnDisable"); }

@@ -27,14 +27,12 @@ namespace Game.Tests
         private readonly ITestOutputHelper _out;
         private readonly List<string> _log = new List<string>();
         private readonly Application.LogCallback _onLog;
-        private readonly float _fixedStep;
         private readonly int _vSync;
 
         public TutorialChatTests(ITestOutputHelper output)
         {
             _out = output;
             PlayerLoop.Reset();
-            _fixedStep = Time.fixedDeltaTime;
             _vSync = QualitySettings.vSyncCount; // the chat's console changes it
             ForgetTheLastRun(false);
             _onLog = (line, stack, type) => { lock (_log) _log.Add(type + ": " + line + (type == LogType.Exception && stack.Contains("Tutorial") ? "\n" + stack : "")); };
@@ -65,9 +63,6 @@ namespace Game.Tests
             Application.logMessageReceived -= _onLog;
             if (_other != null) _other.Disconnect();
             UnityPlayer.Player.Shutdown();
-            // the blank tutorial scene's manager stops in Awake before it keeps the fixed step, and gives its OnDestroy's
-            // "restore" of 0 to the engine: the next test's frames would never end their fixed steps
-            Time.fixedDeltaTime = _fixedStep;
             QualitySettings.vSyncCount = _vSync;
             _server.Stop();
             ForgetTheLastRun(true);
@@ -93,6 +88,7 @@ namespace Game.Tests
 
         private void Frame()
         {
+            UnityPlayer.Commands.Apply();
             PlayerLoop.RunFrame();
             if (_otherContext != null) _otherContext.Update();
             var state = TutorialStateId();
@@ -122,9 +118,7 @@ namespace Game.Tests
             RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null);
         }
 
-        // The garage scene as the player builds it, with what the real scene holds and blank placeholders lack: the
-        // scenario avatar's NGUI panel beside it and its confirm button (TutorialConfirmButton, its collider); the nick
-        // panel hidden until the garage opens it.
+        // The garage scene as the player builds it, with the nick panel hidden until the garage opens it.
         static void GarageSceneAsSaved(GameObject root)
         {
             typeof(UnityPlayer.Player).GetMethod("BuildGameScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { root, GameScene.Garage });
@@ -137,18 +131,6 @@ namespace Game.Tests
                 panel.SetActive(false);
                 nickPanel.SetValue(garage, panel.AddComponent<UnityClient.GUI_Scripts.Garage.ChooseNickPanel>());
             }
-            var field = typeof(GarageSceneManager).GetField("_scenarioAvatar", BindingFlags.NonPublic | BindingFlags.Instance);
-            if (field.GetValue(garage) != null) return;
-            var avatar = new GameObject("ScenarioAvatar");
-            avatar.transform.SetParent(root.transform, false);
-            avatar.AddComponent<UIPanel>();
-            var confirm = new GameObject("confirmButton");
-            confirm.transform.SetParent(avatar.transform, false);
-            confirm.AddComponent<BoxCollider>();
-            confirm.AddComponent<TutorialConfirmButton>();
-            var scenarioAvatar = avatar.AddComponent<ScenarioAvatar>();
-            scenarioAvatar.confirmButton = confirm;
-            field.SetValue(garage, scenarioAvatar);
         }
 
         // TutorialFSM keeps its machine private: the state it is in
@@ -158,34 +140,117 @@ namespace Game.Tests
             return fsm == null ? StateID.NullStateID : (StateID)fsm.GetType().GetProperty("CurrentStateID").GetValue(fsm);
         }
 
-        // a tap on the touch screen (the platform is a mobile one): one frame down, then up
-        private void Tap()
+        // Typed lines, as the player's standard input takes them. (Until the player's `touch`/`lift` commands are in:
+        // a finger put on the named object, on a joystick at an offset in its radius, and NGUI's press sent to it.)
+        private readonly Dictionary<string, int> _fingers = new Dictionary<string, int>();
+        private void Typed(params string[] lines)
         {
-            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began });
-            Frame();
-            Input.SetTouches();
-            RunFrames(20);
+            foreach (var line in lines)
+            {
+                var words = line.Split(' ');
+                if (words[0] == "touch" || words[0] == "lift") Finger(words);
+                else UnityPlayer.Commands.Enqueue(line);
+                RunFrames(3);
+            }
         }
 
+        private void Finger(string[] words)
+        {
+            var name = words[1].Substring(words[1].LastIndexOf('/') + 1);
+            var go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(o => o.name == name);
+            if (words[0] == "lift")
+            {
+                var lifted = _fingers[name];
+                _fingers.Remove(name);
+                Input.SetTouches(Input.touches.Where(t => t.fingerId != lifted).ToArray());
+                if (go != null) UICamera.Notify(go, "OnPress", false);
+                return;
+            }
+            var position = Vector2.zero;
+            var stick = go.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == "JoystickController");
+            if (stick != null)
+            {
+                var centre = (Vector3)UnityPlayer.Inspector.Get(stick, "_joystickPos");
+                var radius = (float)stick.GetType().GetProperty("JoystickRadius", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stick);
+                position = new Vector2(centre.x, centre.y) + new Vector2(float.Parse(words[2].TrimEnd('r')), float.Parse(words[3].TrimEnd('r'))) * radius;
+            }
+            var finger = _fingers.Count == 0 ? 1 : _fingers.Values.Max() + 1;
+            _fingers[name] = finger;
+            Input.SetTouches(Input.touches.Append(new Touch { fingerId = finger, position = position, phase = TouchPhase.Began }).ToArray());
+            UICamera.Notify(go, "OnPress", true);
+        }
+
+        // A state of the tutorial reached, and its text read (each text on the map pauses the game until a touch
+        // confirms it: TutorialConfirmButton).
+        private void Reach(StateID state, Func<bool> done = null)
+        {
+            RunUntil(() => TutorialStateId() == state && (done == null || done()), 30);
+            RunFrames(30);
+        }
+
+        const string Confirm = "touch ScenarioAvatar/confirmButton 0 0";
+        const string Confirmed = "lift ScenarioAvatar/confirmButton";
+
+        // The tutorial (job 5) as a new account plays it: welcomed in the garage, then on the tutorial map (its scene
+        // as the player builds it) every state from the first move to the end: the touches confirm the texts, the
+        // move joystick drives the ship through the course's invisible walls and onto the bonuses, the attack
+        // joystick shoots the targets and the helicopters, the boost button dodges the rocket; back in the garage the
+        // tutorial's reward is paid once.
         [Fact]
-        public void ANewUserIsWelcomedInTheGarageAndConfirmingOpensTheTutorialMap()
+        public void ANewUserPlaysTheTutorialMapFromTheWelcomeToItsEndAndIsRewardedInTheGarage()
         {
             StartToGarage();
-            var user = Share.Client.User;
-            Assert.Equal(TutorialState.Welcome, user.TutorialStage);
-            RunUntil(() => TutorialStateId() == StateID.Welcome, 5);
-            RunFrames(20); // the text is read
+            var held = _server.FindUser(Share.Client.User.Id);
+            var money = held.Wallet[Currency.Money];
+            Reach(StateID.Welcome);
+            Typed(Confirm, Confirmed);
+            RunFrames(30);
+            Typed(Confirm, Confirmed);
 
-            Tap(); // the welcome text
-            Tap(); // the second one: done
-            RunUntil(() => TutorialStateId() == StateID.MovementExplain, 10);
-
-            Assert.Equal(new[] { StateID.Welcome, StateID.LoadTutorial1Scene, StateID.MovementExplain }, _visited.SkipWhile(s => s != StateID.Welcome));
-            Assert.Equal(TutorialState.TutorialMap, _server.FindUser(user.Id).TutorialStage);
+            Reach(StateID.MovementExplain);
             Assert.Equal("TutorialScene", SceneManager.GetActiveScene().name);
-            Assert.Same(Share.GameScene, UnityEngine.Object.FindObjectOfType<TutorialSceneManager>());
+            Typed("touch _moveJoystick 0 1r"); // the text confirmed, the ship drives ahead to the first wall
+            Reach(StateID.AttackExplain);
+            Typed("lift _moveJoystick", "touch _attackJoystick 0 1r"); // fire at the targets
+            Reach(StateID.AttackEnemy1);
+            Typed("lift _attackJoystick", "touch _moveJoystick 0 1r"); // on to the second wall, where a helicopter rises
+            Reach(StateID.AttackEnemy1, () => Share.TutorialScene.helicopters[0].activeSelf);
+            Typed("lift _moveJoystick", Confirm, Confirmed);
+            RunFrames(30);
+            Typed("touch _attackJoystick 0 1r"); // the second text confirmed, fire at the helicopter
+            Reach(StateID.HealBonusExplain);
+            Typed("lift _attackJoystick", "touch _moveJoystick 0 1r"); // to the heal bonus
+            Reach(StateID.DDBonusExplain, () => Time.timeScale < 1f);
+            Typed("lift _moveJoystick", "touch _moveJoystick 0 1r"); // to the double damage
+            Reach(StateID.AttackEnemy2);
+            Typed("lift _moveJoystick", "touch _attackJoystick 0 1r"); // the second helicopter
+            Reach(StateID.TramplinExplain);
+            Typed("lift _attackJoystick", "touch _moveJoystick 0 1r"); // over the ramp to the third wall
+            Reach(StateID.AttackEnemy3BeforeRocket);
+            Typed("lift _moveJoystick", Confirm, Confirmed); // the third helicopter fires a rocket
+            Reach(StateID.EvadeRocket);
+            Typed("touch _leftBoostButton 0 0"); // the boost dodges it
+            Reach(StateID.AttackEnemy3AfterRocket);
+            Typed("lift _leftBoostButton", "touch _attackJoystick 0 1r");
+            Reach(StateID.TutorialDone);
+            Typed("lift _attackJoystick", Confirm, Confirmed);
+
+            Reach(StateID.GetTutorialReward);
+            Assert.Equal(new[]
+            {
+                StateID.Welcome, StateID.LoadTutorial1Scene, StateID.MovementExplain, StateID.AttackExplain, StateID.AttackEnemy1,
+                StateID.HealBonusExplain, StateID.DDBonusExplain, StateID.AttackEnemy2, StateID.TramplinExplain,
+                StateID.AttackEnemy3BeforeRocket, StateID.EvadeRocket, StateID.AttackEnemy3AfterRocket, StateID.TutorialDone,
+                StateID.LoadUpgradeShipScene, StateID.GetTutorialReward,
+            }, _visited.SkipWhile(s => s != StateID.Welcome));
+            Assert.Equal(TutorialState.UpgradeShip, held.TutorialStage);
+            var reward = RewardConfig.Get(RewardReason.CompleteTutorialScene1).Value;
+            RunUntil(() => held.Wallet[Currency.Money] == money + reward.Money(held.Premium), 5);
+            Assert.False(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
         }
 
+        // A player who left after the map (the account at UpgradeShip) is taken at the login straight to the map's
+        // reward (TutorialFSM.SetTutorial's other branch), paid once.
         [Fact]
         public void APlayerBackFromTheTutorialMapIsGivenItsRewardOnceInTheGarage()
         {
