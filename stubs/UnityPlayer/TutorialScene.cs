@@ -4,9 +4,10 @@
 //
 // The map is the server's tutorial map (its spawn points and bonuses, GameServerStandIn.MapsConfig) laid out as a
 // course from spawn point 0 along -x: the first invisible wall, the targets to the side, the second wall, the heal
-// and double-damage bonuses, the ramp and the third wall, the helicopters ahead; the boss's place near spawn point 3.
+// and double-damage bonuses, the ramp and the third wall, the helicopters ahead; the boss's place between spawn point 3 (where the boss fight starts) and the centre.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace UnityPlayer
@@ -17,7 +18,7 @@ namespace UnityPlayer
         static readonly float[] WallsX = { 50f, 30f, 0f };
         static readonly Vector3[] TargetPlaces = { new Vector3(42f, 0f, 10f), new Vector3(42f, 0f, -10f), new Vector3(38f, 0f, 14f) };
         static readonly Vector3[] HelicopterPlaces = { new Vector3(10f, 7f, 0f), new Vector3(-10f, 7f, 0f), new Vector3(-35f, 7f, 0f) };
-        static readonly Vector3 BossPlace = new Vector3(0f, 7f, 0f);
+        static readonly Vector3 BossPlace = new Vector3(-20f, 7f, 20f);
 
         // The tutorial map's own pieces: TutorialSceneManager's places and stuff (tutorialObjs), the A* host, the
         // effects pool that holds the stuff's prefabs, the invisible walls and the ramp, the curves it pauses by.
@@ -26,7 +27,7 @@ namespace UnityPlayer
             var astar = Child(root, "A*");
             astar.AddComponent<AstarPath>().enabled = false;
 
-            var objects = Activator.CreateInstance(manager.GetType().GetField("tutorialObjs", Fields).FieldType, true);
+            var objects = Activator.CreateInstance(manager.GetType().GetField("tutorialObjs", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
             Inspector.Set(manager, "tutorialObjs", objects);
             // the effects pool that the map's stuff is spawned from: a root object of the scene of its own, up before the
             // manager's Awake spawns from it (GameSceneManager instantiates a pool only when the scene has none)
@@ -40,7 +41,7 @@ namespace UnityPlayer
                 ("Piranha", Boss()), ("PiranhaShadow", Blank("TutorialPiranhaShadow", "UnityClient.Mobs.MobShadowScript")),
                 ("DeadPiranha", Resources.Load<GameObject>("TutorialDeadPiranha")),
             };
-            var stuff = Array.CreateInstance(objects.GetType().GetField("_instances", Fields).FieldType.GetElementType(), kinds.Length);
+            var stuff = Array.CreateInstance(objects.GetType().GetField("_instances", BindingFlags.Instance | BindingFlags.NonPublic).FieldType.GetElementType(), kinds.Length);
             for (int i = 0; i < kinds.Length; i++)
             {
                 var entry = Activator.CreateInstance(stuff.GetType().GetElementType(), true);
@@ -95,8 +96,6 @@ namespace UnityPlayer
             Inspector.Set(manager, "_unpauseCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
         }
 
-        const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-
         static Transform Place(GameObject root, string name, Vector3 position)
         {
             var place = Child(root, name).transform;
@@ -129,17 +128,17 @@ namespace UnityPlayer
         }
 
         // A bot's prefab: its body (collider, rigidbody) and, for a flying one, its path seeker.
-        static Component Bot(string path, string typeName)
+        static Component Bot(string path, string typeName, bool flies = true)
         {
             var bot = Prefab(path, typeName);
             if (bot.GetComponent<Rigidbody>() != null) return bot;
             bot.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 4f);
             bot.gameObject.AddComponent<Rigidbody>().useGravity = false;
-            if (bot.GetType().Name != "TutorialTarget") bot.gameObject.AddComponent<Seeker>();
+            if (flies) bot.gameObject.AddComponent<Seeker>();
             return bot;
         }
 
-        static GameObject Target() => Bot("TutorialTarget", "UnityClient.Bots.TutorialTarget").gameObject;
+        static GameObject Target() => Bot("TutorialTarget", "UnityClient.Bots.TutorialTarget", false).gameObject;
 
         static GameObject Helicopter(string path, string kind, string attack, GameObject shell)
         {
@@ -176,7 +175,7 @@ namespace UnityPlayer
             Inspector.Set(avatar, "_bubbleBorders", bubble.AddComponent<UIWidget>());
             var text = Child(bubble, "_textLabel");
             Inspector.Set(avatar, "_textLabel", text.AddComponent<TMPro.TextMeshPro>());
-            var entries = Array.CreateInstance(avatar.GetType().GetNestedType("MoveEntry", Fields), Enum.GetValues(Game.GetType("UnityClient.Tutorial.AvatarPosition", true)).Length);
+            var entries = Array.CreateInstance(avatar.GetType().GetNestedType("MoveEntry", BindingFlags.NonPublic), Enum.GetValues(Game.GetType("UnityClient.Tutorial.AvatarPosition", true)).Length);
             for (int i = 0; i < entries.Length; i++)
             {
                 var entry = Activator.CreateInstance(entries.GetType().GetElementType(), true);
