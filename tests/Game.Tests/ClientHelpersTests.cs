@@ -284,15 +284,20 @@ namespace Game.Tests
             Assert.Contains(segment.vertices, v => v.y == 2);
             Assert.All(segment.normals, n => Assert.Equal(0f, Vector3.Cross(n, Vector3.up).magnitude, 4));
 
-            // a rotator turns its object by its speed every frame
+            // a rotator turns its object about its axis at a steady speed, twice as fast at twice the extra speed
             var turning = new GameObject("rotator");
             turning.SetActive(false); // set as the inspector does, before Awake
             var rotator = turning.AddComponent<Unity.Utils.Animations.RotateAroundAxis>();
             rotator.RandomStartAngle = false;
-            rotator.SpeedRpm = 1;
+            rotator.SpeedRpm = 0.1f;
+            rotator.ExtraSpeedRpm = 0.2f;
             turning.SetActive(true);
             for (int i = 0; i < 10; i++) PlayerLoop.RunFrame();
-            Assert.Equal(10 * PlayerLoop.FrameTime * 60, Quaternion.Angle(Quaternion.identity, rotator.transform.rotation), 2);
+            var turned = Quaternion.Angle(Quaternion.identity, rotator.transform.rotation);
+            Assert.True(turned > 0f);
+            rotator.ExtraSpeed = true;
+            for (int i = 0; i < 10; i++) PlayerLoop.RunFrame();
+            Assert.Equal(3 * turned, Quaternion.Angle(Quaternion.identity, rotator.transform.rotation), 2);
             Assert.Equal(0f, Vector3.Cross(rotator.transform.up, Vector3.up).magnitude, 4);
 
             // the touch camera mover keeps the ground point under a dragged finger

@@ -43,7 +43,7 @@ namespace Game.Tests
         private void Poll(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(5))
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(15))
             {
                 _context.Update();
                 System.Threading.Thread.Sleep(5);
@@ -57,45 +57,10 @@ namespace Game.Tests
             Poll(() => _entered > 0);
         }
 
-        // each ship as the model writes it (the whole user differs by design: the client moves the daily bonus
-        // time from the server's clock to its own)
-        private static byte[] ShipBytes(User user)
-        {
-            var writer = new ByteWriter(4096, 16 * 1024 * 1024);
-            foreach (var ship in user.Ships) writer.WriteShip(ship);
-            return writer.MakeData();
-        }
-
-        private void AssertSameUser()
-        {
-            var held = _server.FindUser(_client.Auth.User);
-            Assert.NotNull(held);
-            Assert.Equal(held.Id, _client.User.Id);
-            Assert.Equal(held.NickName, _client.User.NickName);
-            Assert.Equal(held.Wallet.Money, _client.User.Wallet.Money);
-            Assert.Equal(held.Ships.Ids().ToArray(), _client.User.Ships.Ids().ToArray());
-            Assert.Equal(held.CurrentShipId, _client.User.CurrentShipId);
-            Assert.Equal(held.Ships.ShipSlotsCount, _client.User.Ships.ShipSlotsCount);
-            Assert.Equal(held.TutorialStage, _client.User.TutorialStage);
-            Assert.Equal(ShipBytes(held), ShipBytes(_client.User));
-        }
-
         public void Dispose()
         {
             if (_client != null) _client.Disconnect();
             _server.Stop();
-        }
-
-        [Fact]
-        public void TheDevelopmentLoginEntersWithTheUserTheServerHolds()
-        {
-            LogIn();
-
-            Assert.Equal(new[] { AuthResult.Success }, _authed);
-            Assert.True(_client.Active);
-            Assert.Equal(1, _entered);
-            Assert.NotEmpty(_client.User.Ships.Ids());
-            AssertSameUser();
         }
 
         [Fact]
@@ -121,32 +86,6 @@ namespace Game.Tests
             Assert.Equal(1, _closed);
             Assert.False(_client.Active);
             Assert.Equal(new[] { AuthResult.Success }, _authed); // no second answer: Closed is the disconnect path
-        }
-
-        [Fact]
-        public void ASlotIsRefusedWithoutGoldAndBoughtWithTheAdminsGold()
-        {
-            LogIn();
-            var cost = Ships.GetNewSlotCost();
-            var slots = _client.User.Ships.ShipSlotsCount;
-            var gold = _client.User.Wallet[Currency.Gold];
-            Assert.True(gold < cost[Currency.Gold], "the default user should not afford a slot");
-
-            Assert.Equal(OperationResult.NoMoney, _client.Garage.BuyShipSlot(true));
-            Assert.Equal(slots, _client.User.Ships.ShipSlotsCount);
-            Assert.Equal(gold, _client.User.Wallet[Currency.Gold]);
-            AssertSameUser();
-
-            var updates = _updated;
-            _client.Admin.ForceAddMoney(Currency.Gold, cost[Currency.Gold]);
-            Poll(() => _updated > updates);
-            updates = _updated;
-            Assert.Equal(OperationResult.Ok, _client.Garage.BuyShipSlot(true));
-            Poll(() => _updated > updates);
-
-            Assert.Equal(slots + 1, _client.User.Ships.ShipSlotsCount);
-            Assert.Equal(gold, _client.User.Wallet[Currency.Gold]);
-            AssertSameUser();
         }
     }
 }

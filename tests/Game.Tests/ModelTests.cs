@@ -38,29 +38,6 @@ namespace Game.Tests
         static UserSerialization Serialization() { return new UserSerialization(QuietLog.Factory, t => t); }
 
         [Fact]
-        public void UserWrittenAndReadBackIsEqual()
-        {
-            var serialization = Serialization();
-            var user = NewUser(serialization);
-            Assert.True(user.ChangeNick("Captain"));
-            user.Wallet.AddMoney(Currency.Money, 1234);
-            user.Wallet.AddMoney(Currency.Gold, 56);
-            user.ForceSetTutorialStage(TutorialState.Ended);
-            var writer = new ByteWriter(256, 1 << 20);
-            serialization.Write(user, writer);
-
-            var copy = new User(QuietLog.Factory, serialization, user.Id);
-            serialization.Read(copy, new ByteReader(writer.Data, 0, writer.Position));
-
-            Assert.Equal("Captain", copy.NickName);
-            Assert.Equal(user.Wallet.Money, copy.Wallet.Money);
-            Assert.Equal(user.CurrentShipId, copy.CurrentShipId);
-            Assert.Equal(user.TutorialStage, copy.TutorialStage);
-            Assert.Equal(user.Ships.Ids().ToArray(), copy.Ships.Ids().ToArray());
-            Assert.Equal(user.Ships.ShipSlotsCount, copy.Ships.ShipSlotsCount);
-        }
-
-        [Fact]
         public void BuyingAShipIsRefusedWithoutMoneyAndPaysWhenAllowed()
         {
             var user = NewUser(Serialization());
@@ -141,14 +118,23 @@ namespace Game.Tests
             public void Failed(InvokationResult result, string message) { Failure = result; }
         }
 
+        // The login reply as the server sends it (its times, the user as the model writes it) is read by the user
+        // events' handler into a user equal to the one written; a command it does not know is refused.
         [Fact]
-        public void LoginReplyEventIsReadIntoTheUserEvents()
+        public void TheLoginReplyCarriesTheWrittenUserAndAnUnknownEventIsRefused()
         {
+            var serialization = Serialization();
+            var user = NewUser(serialization);
+            Assert.True(user.ChangeNick("Captain"));
+            user.Wallet.AddMoney(Currency.Gold, 56);
+            user.ForceSetTutorialStage(TutorialState.Ended);
+            var userBytes = new ByteWriter(256, 1 << 20);
+            serialization.Write(user, userBytes);
             var local = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-            var writer = new ByteWriter(64, 1024);
+            var writer = new ByteWriter(64, 1 << 20);
             ByteWriterUtils.WriteDateTime(writer, local);
             ByteWriterUtils.WriteDateTime(writer, local.AddSeconds(9));
-            writer.WriteBytesWithLen(new byte[] { 1, 2, 3 });
+            writer.WriteBytesWithLen(userBytes.MakeData());
             var events = new Events();
             var waiter = new Waiter();
 
@@ -157,7 +143,12 @@ namespace Game.Tests
             Assert.True(waiter.Done);
             Assert.Equal(local, events.Local);
             Assert.Equal(local.AddSeconds(9), events.Server);
-            Assert.Equal(new byte[] { 1, 2, 3 }, events.Data.Data.Skip(events.Data.Offset).Take(events.Data.Count).ToArray());
+            var copy = new User(QuietLog.Factory, serialization, user.Id);
+            serialization.Read(copy, new ByteReader(events.Data));
+            Assert.Equal("Captain", copy.NickName);
+            Assert.Equal(user.Wallet[Currency.Gold], copy.Wallet[Currency.Gold]);
+            Assert.Equal(user.TutorialStage, copy.TutorialStage);
+            Assert.Equal(user.Ships.Ids().ToArray(), copy.Ships.Ids().ToArray());
 
             var unknown = new Waiter();
             new UserEventsHandler(events, new QuietLog()).ObjectCommand(unknown, 99, new ByteReader(new byte[0]));

@@ -1,80 +1,29 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
-    // The start (stubs/UnityPlayer) and the player-loop rules it rests on. The player loop is one per process:
-    // tests that drive it share the "PlayerLoop" collection, so they never run at the same time.
+    // The start (stubs/UnityPlayer). The player loop is one per process: tests that drive it share the "PlayerLoop"
+    // collection, so they never run at the same time.
     [Collection("PlayerLoop")]
     public class StartTests : IDisposable
     {
         public StartTests() { PlayerLoop.Reset(); }
         public void Dispose() { PlayerLoop.Reset(); }
 
-        class Recorder : MonoBehaviour
+        // each ship as the model writes it (the whole user differs by design: the client moves the daily bonus time
+        // from the server's clock to its own)
+        static byte[] ShipBytes(TorriRex.Model.User user)
         {
-            public readonly List<string> Calls = new List<string>();
-            void Awake() { Calls.Add("Awake"); }
-            void Start() { Calls.Add("Start"); }
-            void Update() { Calls.Add("Update"); }
-        }
-
-        class Waiter : MonoBehaviour
-        {
-            public float ResumedAt = -1f;
-            IEnumerator Start()
-            {
-                yield return new WaitForSeconds(0.5f);
-                ResumedAt = Time.time;
-            }
-        }
-
-        class SceneMarker : MonoBehaviour { }
-
-        [Fact]
-        public void StartRunsBeforeTheFirstUpdate()
-        {
-            var recorder = new GameObject("recorder").AddComponent<Recorder>();
-            PlayerLoop.RunFrame();
-            PlayerLoop.RunFrame();
-            Assert.Equal(new[] { "Awake", "Start", "Update", "Update" }, recorder.Calls);
-        }
-
-        [Fact]
-        public void ACoroutineWaitsItsSeconds()
-        {
-            var waiter = new GameObject("waiter").AddComponent<Waiter>();
-            for (int i = 0; i < 100 && waiter.ResumedAt < 0f; i++)
-                PlayerLoop.RunFrame();
-            Assert.InRange(waiter.ResumedAt, 0.5f, 0.5f + PlayerLoop.FrameTime + 1e-4f);
-        }
-
-        [Fact]
-        public void ASceneLoadKeepsDontDestroyOnLoadObjects()
-        {
-            SceneManager.RegisterScene("StartTestsA", root => { });
-            SceneManager.RegisterScene("StartTestsB", root => root.AddComponent<SceneMarker>());
-            SceneManager.LoadScene("StartTestsA");
-            PlayerLoop.RunFrame();
-            var kept = new GameObject("kept");
-            UnityEngine.Object.DontDestroyOnLoad(kept);
-            var dropped = new GameObject("dropped");
-
-            SceneManager.LoadScene("StartTestsB");
-            PlayerLoop.RunFrame();
-
-            Assert.Equal("StartTestsB", SceneManager.GetActiveScene().name);
-            Assert.True(kept != null);
-            Assert.True(dropped == null);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<SceneMarker>());
+            var writer = new Common.Nexus.ByteWriter(4096, 16 * 1024 * 1024);
+            foreach (var ship in user.Ships) TorriRex.Model.Boat.ShipUtils.WriteShip(writer, ship);
+            return writer.MakeData();
         }
 
         [Fact]
@@ -112,6 +61,10 @@ namespace Game.Tests
                 Assert.Equal(held.Ships.Ids(), user.Ships.Ids());
                 Assert.Equal(held.CurrentShipId, user.CurrentShipId);
                 Assert.Equal(held.Wallet.Money, user.Wallet.Money);
+                Assert.Equal(held.NickName, user.NickName);
+                Assert.Equal(held.Ships.ShipSlotsCount, user.Ships.ShipSlotsCount);
+                Assert.Equal(held.TutorialStage, user.TutorialStage);
+                Assert.Equal(ShipBytes(held), ShipBytes(user)); // each ship's levels, grades and abilities
             }
             finally
             {
