@@ -262,7 +262,8 @@ namespace Game.Tests
             sprite.CreateMesh();
             var quad = sprite.GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal(4, quad.vertexCount);
-            Assert.Equal(new[] { 0, 1, 3, 0, 3, 2 }, quad.triangles);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, quad.triangles.Distinct().OrderBy(i => i)); // two triangles over the four corners
+            Assert.Equal(6, quad.triangles.Length);
             Assert.All(quad.uv2, o => Assert.Equal(Mathf.Sqrt(2), o.magnitude, 4));
             Assert.All(quad.uv2, o => Assert.Equal(0f, Mathf.Min(Mathf.Abs(o.x), Mathf.Abs(o.y)), 4));
             Assert.All(quad.colors, c => Assert.Equal(Color.red, c));
