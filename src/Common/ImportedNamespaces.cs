@@ -6,8 +6,10 @@
 //   TorriRex.Model.Meghuman  - TorriRex/Model/Ships.cs, UserJournal.cs
 //   TorriRex.Model.Server    - Economy/Wallet.cs
 //   Client.Core              - SkyAssets/.../ClientBattle.cs
+//   UnityEngine.Rendering    - MeshGen_-_Utilities/InstantiateMeshReadable.cs (the engine stand-in has no type there)
 namespace Common.Nexus.LogServer { }
 namespace Common.Errors { }
 namespace TorriRex.Model.Meghuman { }
 namespace TorriRex.Model.Server { }
 namespace Client.Core { }
+namespace UnityEngine.Rendering { }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Application, Debug, Screen, Cursor, PlayerPrefs, SystemInfo and QualitySettings:
 // a console player. Debug writes to the console and raises Application.logMessageReceived; Application.Quit sets
 // a flag the player loop reads; ExternalCall logs a no-op line (no browser page hosts the game); PlayerPrefs live
-// in memory and are saved to PlayerPrefs.FilePath when it is set.
+// in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,42 +101,15 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        static string file;
 
-        // When set, the prefs are read from this file now and written back on every change (one "key\ttype\tvalue" a line).
-        public static string FilePath
-        {
-            get => file;
-            set
-            {
-                file = value;
-                values.Clear();
-                if (file == null || !File.Exists(file)) return;
-                foreach (var line in File.ReadAllLines(file))
-                {
-                    var p = line.Split('\t');
-                    if (p.Length < 3) continue;
-                    var v = string.Join("\t", p.Skip(2)).Replace("\\n", "\n");
-                    values[p[0]] = p[1] == "i" ? int.Parse(v) : p[1] == "f" ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : (object)v;
-                }
-            }
-        }
-
-        static void Set(string key, object v) { values[key] = v; if (file != null) Save(); }
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
+        public static void SetInt(string key, int value) => values[key] = value;
+        public static void SetFloat(string key, float value) => values[key] = value;
+        public static void SetString(string key, string value) => values[key] = value;
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteAll() { values.Clear(); if (file != null) Save(); }
-        public static void Save()
-        {
-            if (file == null) return;
-            File.WriteAllLines(file, values.Select(kv => kv.Key + "\t" + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
-                + (kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString().Replace("\n", "\\n"))));
-        }
+        public static void DeleteAll() => values.Clear();
     }
 
     public static class SystemInfo

@@ -14,23 +14,15 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        bool playing, paused;
+        bool playing;
         double startTime;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public float time
-        {
-            get { if (!playing) return 0f; float t = (float)(Time.m_Unscaled - startTime); return clip == null || clip.length <= 0f ? 0f : loop ? t % clip.length : Mathf.Min(t, clip.length); }
-            set => startTime = Time.m_Unscaled - value;
-        }
-        public bool isPlaying => playing && !paused && (loop || (clip != null && Time.m_Unscaled - startTime < clip.length));
-        public void Play() { playing = true; paused = false; startTime = Time.m_Unscaled; }
+        public bool isPlaying => playing && (loop || (clip != null && Time.m_Unscaled - startTime < clip.length));
+        public void Play() { playing = true; startTime = Time.m_Unscaled; }
         public void Play(ulong delay) => Play();
-        public void Stop() { playing = false; paused = false; }
-        public void Pause() { paused = true; }
+        public void Stop() { playing = false; }
     }
 
     public sealed class AudioListener : Behaviour

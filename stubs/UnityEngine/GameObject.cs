@@ -38,7 +38,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
         public bool activeSelf => m_Active;
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
         public bool activeInHierarchy => !isAsset && !destroyed && ActiveChain;
         internal bool ActiveChain
         {

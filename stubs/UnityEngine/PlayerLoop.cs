@@ -4,7 +4,6 @@
 // The start program drives it:
 //   PlayerLoop.RunFrame()            one frame: pending scene load, Time advance, Input edges, Start, FixedUpdate(s),
 //                                    Update, coroutines, LateUpdate, WaitForEndOfFrame, end-of-frame Destroy.
-//   PlayerLoop.Run(float seconds)    frames until that much game time has passed or Application.Quit() was called.
 //   PlayerLoop.FrameTime             seconds a frame advances (default 1/30); Time.fixedDeltaTime the physics step.
 //   PlayerLoop.Reset()               destroys every object, clears coroutines, input and Time (for tests; scene
 //                                    registrations stay).
@@ -29,12 +28,6 @@ namespace UnityEngine
 
         public static void RunFrame() => World.Frame();
 
-        public static void Run(float seconds)
-        {
-            double end = Time.unscaledTimeD + seconds - 1e-6;
-            while (Time.unscaledTimeD < end && !Application.quitRequested) World.Frame();
-        }
-
         public static void Reset()
         {
             foreach (var go in World.objects.Where(o => o.transform.parent == null).ToArray()) World.DestroyNow(go);
@@ -53,7 +46,6 @@ namespace UnityEngine
         internal static bool inFixedStep;
         public static float time => inFixedStep ? (float)m_FixedTime : (float)m_Time;
         public static float unscaledTime => (float)m_Unscaled;
-        internal static double unscaledTimeD => m_Unscaled;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : m_Delta;
         public static float unscaledDeltaTime => PlayerLoop.FrameTime;
         public static float fixedTime => (float)m_FixedTime;

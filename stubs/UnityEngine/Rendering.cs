@@ -21,15 +21,12 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        Color[] pixels;
         public TextureFormat format { get; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width; this.height = height; this.format = format;
-            pixels = new Color[Math.Max(0, width * height)];
         }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public byte[] EncodeToPNG() => new byte[0];
@@ -347,8 +344,6 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
-        public float range { get; set; } = 10f;
     }
 
     public static class Graphics
@@ -368,10 +363,4 @@ namespace UnityEngine
     {
         public static bool fog { get; set; }
     }
-
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 }

@@ -7,8 +7,6 @@
 //       fields given placeholders, nothing awakened); Instantiate makes the live copy. Cached per path and type.
 //     - TextAsset: the file RootPath/path.* (any extension) read as text and bytes, or null if there is none.
 //     - GameObject: a blank prefab asset; other assets (textures, clips ...): blank placeholders.
-//   Resources.RegisterPrefab(path, GameObject prefab): what Load(path) returns for that path from then on (the
-//     player's way to supply a prefab the code loads by path).
 // WWW never goes to the network: it completes at once with no error and blank content; its asset bundle is empty.
 using System;
 using System.Collections.Generic;
@@ -37,7 +35,6 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
-        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static string root;
 
         public static string RootPath
@@ -56,16 +53,9 @@ namespace UnityEngine
             set { root = value; cache.Clear(); }
         }
 
-        public static void RegisterPrefab(string path, GameObject prefab) => prefabs[path] = prefab;
-
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         static Object Load(string path, Type type)
         {
-            if (prefabs.TryGetValue(path, out var registered))
-            {
-                if (type.IsInstanceOfType(registered)) return registered;
-                if (typeof(Component).IsAssignableFrom(type) || type.IsInterface) return registered.GetComponent(type);
-            }
             if (cache.TryGetValue((path, type), out var hit) && hit != null) return hit;
             var asset = Create(path, type);
             cache[(path, type)] = asset;

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are not written, the player registers them.
 //
 //   SceneManager.RegisterScene(string name, Action<GameObject> build)
-//   SceneManager.RegisterScene(string name, params Type[] rootComponents)
-// The name "*" registers a builder for any name not registered.
 // Loading a scene (LoadScene at the start of the next frame, LoadSceneAsync over a few frames) destroys the root
 // objects not kept by DontDestroyOnLoad, makes the new active scene and a root GameObject named after the scene,
 // held inactive; `build` adds the scene's components to it and may set their serialized fields (as Unity's
@@ -28,9 +26,7 @@ namespace UnityEngine.SceneManagement
         static string pending;
 
         public static void RegisterScene(string name, Action<GameObject> build) => builders[name] = build;
-        public static void RegisterScene(string name, params Type[] rootComponents)
-            => RegisterScene(name, root => { foreach (var t in rootComponents) root.AddComponent(t); });
-        internal static bool IsRegistered(string name) => builders.ContainsKey(name) || builders.ContainsKey("*");
+        internal static bool IsRegistered(string name) => builders.ContainsKey(name);
 
         public static Scene GetActiveScene() => active;
 
@@ -76,8 +72,7 @@ namespace UnityEngine.SceneManagement
             active = new Scene { m_Name = sceneName };
             var root = new GameObject(sceneName);
             root.m_Active = false;
-            if (!builders.TryGetValue(sceneName, out var build)) build = builders["*"];
-            try { build(root); }
+            try { builders[sceneName](root); }
             catch (Exception e) { Debug.LogException(e); }
             Placeholders.Fill(root);
             root.SetActive(true);

@@ -1,14 +1,8 @@
-// Stand-in for CnControls' CnInputManager: the axes of its on-screen joysticks. None is on screen here, so an
-// axis is Unity's own input axis of that name.
-using UnityEngine;
-
+// Stand-in for CnControls' CnInputManager: CurrentPlayerController imports its namespace (CnControls) and calls
+// nothing from it, so the class is empty; it is here so that the namespace exists.
 namespace CnControls
 {
     public static class CnInputManager
     {
-        public static float GetAxis(string axisName)
-        {
-            return Input.GetAxis(axisName);
-        }
     }
 }

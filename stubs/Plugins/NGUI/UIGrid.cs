@@ -1,35 +1,22 @@
-// Stand-in for NGUI's layout helpers: UIGrid (lays out its children in cells), UIAnchor (a side of the screen
-// to keep to), UIFollowTarget (keeps a HUD element over a world object and tells whether it is on screen).
+// Stand-in for NGUI's layout helpers: UIGrid (lays out its active children in a row of cells), UIAnchor (a
+// component and its Side enum), UIFollowTarget (keeps a HUD element over a world object and tells whether it is on
+// screen).
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine;
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool hideInactive = true;
 
-    // Places the (active) children in order, cell by cell, from the grid's origin rightwards and downwards.
+    // Places the active children in order, one cell each, from the grid's origin rightwards.
     public void Reposition()
     {
-        int x = 0, y = 0;
+        int x = 0;
         var t = transform;
         for (int i = 0; i < t.childCount; ++i)
         {
             var child = t.GetChild(i);
-            if (hideInactive && !child.gameObject.activeSelf) continue;
-            float z = child.localPosition.z;
-            child.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * x, -cellHeight * y, z)
-                : new Vector3(cellWidth * y, -cellHeight * x, z);
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                ++y;
-            }
+            if (!child.gameObject.activeSelf) continue;
+            child.localPosition = new Vector3(cellWidth * x++, 0f, child.localPosition.z);
         }
     }
 }
@@ -37,8 +24,6 @@ public class UIGrid : MonoBehaviour
 public class UIAnchor : MonoBehaviour
 {
     public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
-
-    public Side side = Side.Center;
 }
 
 public class UIFollowTarget : MonoBehaviour

@@ -1,5 +1,6 @@
 // Stand-in for NGUI's tweens: UITweener runs a 0..1 factor over its duration each frame (once, looped or
-// ping-pong) and TweenScale/TweenPosition/TweenAlpha apply it to the local scale, local position or alpha.
+// ping-pong) and TweenScale/TweenPosition apply it to the local scale or local position. TweenAlpha's range is set
+// in scenes, which are not written, so it changes nothing.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
@@ -104,12 +105,7 @@ public class TweenPosition : UITweener
 
 public class TweenAlpha : UITweener
 {
-    public float from = 1f;
-    public float to = 1f;
-
     protected override void OnUpdate(float factor)
     {
-        var rect = GetComponent<UIRect>();
-        if (rect != null) rect.alpha = Mathf.Lerp(from, to, factor);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for PathologicalGames' PoolManager: SpawnPool keeps instances of prefabs, spawns (reuses a despawned
 // instance or instantiates a new one, then activates it) and despawns (deactivates, now or after a delay);
-// PoolManager.Pools holds the pools by name. A pool registers itself on Awake under its poolName, or its object's
-// name less "(Clone)". A prefab asked for by a name the pool does not hold (its list is set in the editor) is a
+// PoolManager.Pools holds the pools by name. A pool registers itself on Awake under its object's name less
+// "(Clone)". A prefab asked for by a name the pool does not hold (a real pool's list is set in the editor) is a
 // blank placeholder object of that name.
 using System.Collections;
 using System.Collections.Generic;
@@ -16,15 +16,15 @@ namespace PathologicalGames
 
     public class SpawnPool : MonoBehaviour
     {
-        public string poolName = "";
-        public readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
+        string poolName;
+        readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
         readonly List<Transform> spawned = new List<Transform>();
         readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform>();
         readonly Dictionary<Transform, List<Transform>> despawned = new Dictionary<Transform, List<Transform>>();
 
         void Awake()
         {
-            if (string.IsNullOrEmpty(poolName)) poolName = name.Replace("(Clone)", "");
+            poolName = name.Replace("(Clone)", "");
             PoolManager.Pools[poolName] = this;
         }
 

@@ -44,15 +44,14 @@ namespace TMPro
     public class TextMeshProUGUI : MonoBehaviour
     {
         static readonly Regex Tags = new Regex("<[^>]*>");
+        const float FontSize = 36f;
 
         public string text = "";
-        public Color color = Color.white;
-        public float fontSize = 36f;
 
         // The width the text needs: each visible character (rich-text tags left out) takes half the font size.
         public float preferredWidth
         {
-            get { return Tags.Replace(text ?? "", "").Length * fontSize * 0.5f; }
+            get { return Tags.Replace(text ?? "", "").Length * FontSize * 0.5f; }
         }
     }
 }
