@@ -71,7 +71,6 @@ namespace Common.Geometry
         }
 
         public static FInt Max(FInt a, FInt b) { return a.RawValue >= b.RawValue ? a : b; }
-        public static FInt Min(FInt a, FInt b) { return a.RawValue <= b.RawValue ? a : b; }
 
         /// <summary>Square root of a value given in raw*raw units (e.g. a sum of squared raw values).</summary>
         public static FInt Sqrt256(int square256)
@@ -85,11 +84,7 @@ namespace Common.Geometry
 
         public static explicit operator FInt(int value) { return new FInt(value); }
         public static explicit operator FInt(float value) { return FromRaw((int)Math.Round(value * OneRaw)); }
-        public static explicit operator FInt(double value) { return FromRaw((int)Math.Round(value * OneRaw)); }
-        public static explicit operator float(FInt value) { return value.ToFloat(); }
-        public static explicit operator int(FInt value) { return value.IntValue; }
 
-        public static FInt operator -(FInt a) { return FromRaw(-a.RawValue); }
         public static FInt operator +(FInt a, FInt b) { return FromRaw(a.RawValue + b.RawValue); }
         public static FInt operator -(FInt a, FInt b) { return FromRaw(a.RawValue - b.RawValue); }
         public static FInt operator *(FInt a, FInt b) { return FromRaw((int)(((long)a.RawValue * b.RawValue) >> Shift)); }
@@ -100,8 +95,6 @@ namespace Common.Geometry
         public static FInt operator *(FInt a, int b) { return FromRaw(a.RawValue * b); }
         public static FInt operator /(FInt a, int b) { return FromRaw(a.RawValue / b); }
         public static FInt operator +(int a, FInt b) { return b + a; }
-        public static FInt operator -(int a, FInt b) { return FromRaw((a << Shift) - b.RawValue); }
-        public static FInt operator *(int a, FInt b) { return b * a; }
 
         public static bool operator ==(FInt a, FInt b) { return a.RawValue == b.RawValue; }
         public static bool operator !=(FInt a, FInt b) { return a.RawValue != b.RawValue; }

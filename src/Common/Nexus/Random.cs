@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Common.Nexus
 {
     /// <summary>The shared random source of the model (drops, crits, spawn points).</summary>
@@ -15,11 +13,6 @@ namespace Common.Nexus
         public static int Next(int max)
         {
             lock (Source) return Source.Next(max);
-        }
-
-        public static T Next<T>(IList<T> items)
-        {
-            return items[Next(items.Count)];
         }
     }
 }

@@ -4,10 +4,9 @@ using Common.Nexus;
 
 namespace Common.Objects
 {
+    /// <summary>A serialization of T's blocks (what ModifiedBlocks&lt;T&gt; is made with).</summary>
     public interface IBlockSerialization<T>
     {
-        void ReadBlock(T obj, int block, ByteReader reader);
-        bool WriteTagged(T obj, int block, ByteWriter writer);
     }
 
     /// <summary>
@@ -45,8 +44,6 @@ namespace Common.Objects
             for (int block = first.ToInt32(null); block <= last.ToInt32(null); ++block)
                 _handlers[block] = new KeyValuePair<BlockWriter, BlockReader>(writer, reader);
         }
-
-        public IEnumerable<int> Blocks { get { return _handlers.Keys; } }
 
         /// <summary>Reads one block's content (version and data).</summary>
         public void ReadBlock(T obj, int block, ByteReader reader)

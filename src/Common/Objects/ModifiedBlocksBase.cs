@@ -1,27 +1,13 @@
 namespace Common.Objects
 {
     /// <summary>
-    /// Marks which serialization blocks (0..63) of an object changed since they were last stored or sent.
+    /// Where the model marks the serialization blocks of an object that changed, for the real server to store or
+    /// send them; nothing in the client reads the marks, so none are kept.
     /// </summary>
     public class ModifiedBlocksBase
     {
-        private ulong _blocks;
-
         public void Set(int block)
         {
-            _blocks |= 1UL << block;
-        }
-
-        public bool IsSet(int block)
-        {
-            return (_blocks & (1UL << block)) != 0;
-        }
-
-        public bool Any { get { return _blocks != 0; } }
-
-        public void Clear()
-        {
-            _blocks = 0;
         }
     }
 }

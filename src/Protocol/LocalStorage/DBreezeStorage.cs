@@ -8,7 +8,7 @@ namespace LocalStorage
     /// IStorage on a DBreeze database in a folder. Entries live in the table "{prefix}entries",
     /// list n in the table "{prefix}list{n}"; the prefix keeps the data of different users apart.
     /// </summary>
-    public class DBreezeStorage : IStorage, IDisposable
+    public class DBreezeStorage : IStorage
     {
         private readonly DBreezeEngine _engine;
         private readonly string _entries;
@@ -66,11 +66,6 @@ namespace LocalStorage
                     result.Add(new ListItem(row.Key, row.Value));
             }
             return result;
-        }
-
-        public void Dispose()
-        {
-            _engine.Dispose();
         }
 
         private static byte[] Slice(byte[] data, int offset, int count)

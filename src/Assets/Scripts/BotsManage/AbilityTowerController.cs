@@ -10,16 +10,13 @@ using UnityEngine;
 namespace UnityClient.Bots
 {
     /// <summary>The tower that a player's Tower ability puts up (the server's BotType.AbilityTower bot): it stands on
-    /// its owner's side, follows the states the server sends, hides when it disappears and bursts when it dies.</summary>
+    /// its owner's side, hides when the server's state says it disappears and bursts when it dies.</summary>
     public class AbilityTowerController : BotBase, SoundContainer
     {
         private const float BurstLifetime = 5f;
 
         private PlayerSounds_Script _sounds;
         private GameObject _burstPrefab;
-
-        public Player Owner { get; private set; }
-        public TowerState State { get; private set; }
 
         protected virtual void Awake()
         {
@@ -33,8 +30,6 @@ namespace UnityClient.Bots
             UnityConfigs.UnityInstances.Abilities.GetPrefabs(AbilityId.Tower, out shell, out burst);
             var tower = (AbilityTowerController)Make(shell, mob.Info.CreationPos.FromNet(), Quaternion.identity, mob, owner.Team, owner.Id != Share.Client.User.Id);
             tower.name = mob.Id.ToString();
-            tower.Owner = owner;
-            tower.State = mob.Info.State;
             tower._burstPrefab = burst;
             Share.GameScene.Gui.CreateTowerGuiObjs(tower.gameObject, owner.Name(), tower.Enemy);
             return tower;
@@ -42,7 +37,6 @@ namespace UnityClient.Bots
 
         public void SetStateFromServer(TowerState state)
         {
-            State = state;
             if (state == TowerState.Disappear)
             {
                 SetTeam(Team.Dead);
@@ -52,7 +46,6 @@ namespace UnityClient.Bots
 
         public override void Death()
         {
-            State = TowerState.Death;
             SetTeam(Team.Dead);
             if (_burstPrefab != null)
                 ArenaUtils.PoolDespawn(ArenaUtils.InitFromPool(_burstPrefab.transform, transform), BurstLifetime);

@@ -5,7 +5,6 @@ namespace Common.Net
     {
         Success = 0,
         Login = Success,
-        Rejected = 1,
         OldClient = 2,
         ConnectionFailure = 3,
     }

@@ -4,9 +4,7 @@ namespace Common.Net
     public enum UserCredentialsType
     {
         None = 0,
-        MailRu = 1,
         Vk = 2,
-        Ok = 7,
         Android = 9,
     }
 }

@@ -7,9 +7,10 @@ using Common.Nexus;
 namespace Common.Net
 {
     /// <summary>
-    /// Runs the packet stream over a WebSocket (RFC 6455) on top of another connection: the opening
-    /// HTTP handshake (the client asks, the server answers 101), then each SendData goes out as one
-    /// binary frame (masked from the client side) and the payloads of the frames that arrive are passed on.
+    /// Runs the packet stream over a WebSocket (RFC 6455) on top of another connection, from the client
+    /// side (the one the game uses; `server` must be false): the opening HTTP handshake (the client asks,
+    /// the server answers 101), then each SendData goes out as one masked binary frame and the payloads
+    /// of the server's (unmasked) frames that arrive are passed on.
     /// </summary>
     public class WebSocketConnection : ConnectionBase
     {
@@ -17,7 +18,6 @@ namespace Common.Net
 
         private readonly ILogger _log;
         private readonly IConnection _inner;
-        private readonly bool _server;
         private readonly object _mutex = new object();
         private readonly ByteWriter _pending = new ByteWriter(256, 0);
         private readonly ByteWriter _frame = new ByteWriter(256, 0);
@@ -30,7 +30,6 @@ namespace Common.Net
         {
             _log = LogMaker.GetClassLogger(logFactory, typeof(WebSocketConnection));
             _inner = inner;
-            _server = server;
             _inner.Data += HandleData;
             _inner.Closed += NotifyClosed;
         }
@@ -41,14 +40,11 @@ namespace Common.Net
         public override void Start()
         {
             _inner.Start();
-            if(!_server)
-            {
-                var nonce = new byte[16];
-                _random.NextBytes(nonce);
-                _key = Convert.ToBase64String(nonce);
-                SendText("GET / HTTP/1.1\r\nHost: " + RemoteEndPoint + "\r\nUpgrade: websocket\r\nConnection: Upgrade\r\n" +
-                         "Sec-WebSocket-Key: " + _key + "\r\nSec-WebSocket-Version: 13\r\n\r\n");
-            }
+            var nonce = new byte[16];
+            _random.NextBytes(nonce);
+            _key = Convert.ToBase64String(nonce);
+            SendText("GET / HTTP/1.1\r\nHost: " + RemoteEndPoint + "\r\nUpgrade: websocket\r\nConnection: Upgrade\r\n" +
+                     "Sec-WebSocket-Key: " + _key + "\r\nSec-WebSocket-Version: 13\r\n\r\n");
         }
 
         public override void StopReceiving()
@@ -81,7 +77,7 @@ namespace Common.Net
         {
             _frame.Reset();
             _frame.WriteUInt8(0x80 | opcode);
-            var mask = _server ? 0 : 0x80;
+            const int mask = 0x80;
             if(count < 126)
             {
                 _frame.WriteUInt8(mask | count);
@@ -100,22 +96,14 @@ namespace Common.Net
                     _frame.WriteUInt8((int)(((long)count >> shift) & 0xFF));
                 }
             }
+            var key = new byte[4];
+            _random.NextBytes(key);
+            _frame.WriteBytes(key);
             var start = _frame.Position;
-            if(_server)
+            _frame.WriteBytes(data, offset, count);
+            for(var i = 0; i != count; i++)
             {
-                _frame.WriteBytes(data, offset, count);
-            }
-            else
-            {
-                var key = new byte[4];
-                _random.NextBytes(key);
-                _frame.WriteBytes(key);
-                start = _frame.Position;
-                _frame.WriteBytes(data, offset, count);
-                for(var i = 0; i != count; i++)
-                {
-                    _frame.Data[start + i] ^= key[i & 3];
-                }
+                _frame.Data[start + i] ^= key[i & 3];
             }
             _inner.SendData(_frame.Data, 0, _frame.Position);
         }
@@ -143,13 +131,7 @@ namespace Common.Net
             }
             reader.Skip(end + 4);
             var head = text.Substring(0, end);
-            if(_server)
-            {
-                var key = Header(head, "Sec-WebSocket-Key");
-                SendText("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\n" +
-                         "Sec-WebSocket-Accept: " + Accept(key) + "\r\n\r\n");
-            }
-            else if(!head.StartsWith("HTTP/1.1 101", StringComparison.Ordinal) || Header(head, "Sec-WebSocket-Accept") != Accept(_key))
+            if(!head.StartsWith("HTTP/1.1 101", StringComparison.Ordinal) || Header(head, "Sec-WebSocket-Accept") != Accept(_key))
             {
                 _log.Error("Handshake refused: {0}", head);
                 _inner.StopReceiving();
@@ -178,8 +160,7 @@ namespace Common.Net
             var second = reader.ReadUInt8();
             long length = second & 0x7F;
             var lengthBytes = length == 126 ? 2 : length == 127 ? 8 : 0;
-            var masked = (second & 0x80) != 0;
-            if(reader.Left < lengthBytes + (masked ? 4 : 0))
+            if(reader.Left < lengthBytes)
             {
                 reader.Rewind(start);
                 return false;
@@ -192,11 +173,6 @@ namespace Common.Net
                     length = (length << 8) | reader.ReadUInt8();
                 }
             }
-            var key = new byte[4];
-            if(masked)
-            {
-                reader.ReadBytes(key);
-            }
             if(reader.Left < length)
             {
                 reader.Rewind(start);
@@ -204,13 +180,6 @@ namespace Common.Net
             }
             var count = (int)length;
             var payload = reader.Position;
-            if(masked)
-            {
-                for(var i = 0; i != count; i++)
-                {
-                    reader.Data[payload + i] ^= key[i & 3];
-                }
-            }
             reader.Skip(count);
             switch(first & 0x0F)
             {

@@ -19,7 +19,6 @@ namespace Client.Net {
     private readonly string _application;
     private bool _awaiting;
 
-    public readonly IAuthentication Server;
     public AuthData Data;
 
     public ObjectId User { get; private set; }
@@ -28,10 +27,9 @@ namespace Client.Net {
     /// <summary>The connection of a signed-in session was lost.</summary>
     public event Action Closed;
 
-    internal AuthService(LogMaker.Factory logFactory, Session session, IAuthentication server, int clientVersion, string application) {
+    internal AuthService(LogMaker.Factory logFactory, Session session, int clientVersion, string application) {
       _log = LogMaker.GetClassLogger(logFactory, typeof(AuthService));
       _session = session;
-      Server = server;
       _clientVersion = clientVersion;
       _application = application;
       session.ListenInactivePacket(HandleReply);

@@ -8,6 +8,8 @@ namespace Client.Net {
   /// <summary>
   /// Holds what every client service shares: the log factory, the session to the server, the sign-in
   /// (AuthService), the chat message factory, local storage and the host's main-loop queue.
+  /// makeAuth makes the authentication calls to the server (the link and switch requests), which this client
+  /// never sends: the sign-in is AuthService's packet, so it is not called.
   /// </summary>
   public abstract class MediatorBase {
     private readonly IClientContextBase _context;
@@ -26,7 +28,7 @@ namespace Client.Net {
       _context = context;
       LogFactory = context.CreateLogFactory();
       Session = new Session(LogFactory, context.Connect, context.RequiresEnqueue ? (Action<Action>)context.Enqueue : null);
-      Auth = new AuthService(LogFactory, Session, makeAuth(Session), clientVersion, application);
+      Auth = new AuthService(LogFactory, Session, clientVersion, application);
       MessageFactory = new MessageFactory(LogFactory, readBody);
     }
 

@@ -75,7 +75,6 @@ namespace Common.Geometry
 		public static Vector3Net operator -(Vector3Net a, Vector3Net b) { return new Vector3Net(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
 		public static Vector3Net operator -(Vector3Net a) { return new Vector3Net(-a.X, -a.Y, -a.Z); }
 		public static Vector3Net operator *(Vector3Net a, float k) { return new Vector3Net(a.X * k, a.Y * k, a.Z * k); }
-		public static Vector3Net operator *(float k, Vector3Net a) { return new Vector3Net(a.X * k, a.Y * k, a.Z * k); }
 		public static Vector3Net operator /(Vector3Net a, float k) { return new Vector3Net(a.X / k, a.Y / k, a.Z / k); }
 	}
 }
