@@ -30,7 +30,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var joinData = RoomEventsIo.ReadJoinRoomData(
-					data__);
+					data:data__);
 				impl__.ChangeRoomReply(
 					joinData:joinData);
 				waiter__.Processed();
@@ -48,7 +48,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var joinData = RoomEventsIo.ReadJoinRoomData(
-					data__);
+					data:data__);
 				impl__.JoinRoomReply(
 					joinData:joinData);
 				waiter__.Processed();
@@ -81,7 +81,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var stat = RoomEventsIo.ReadGameStatistic(
-					data__);
+					data:data__);
 				var needCommit = ByteReaderUtils.ReadBool(
 					data__);
 				impl__.GameStats(
@@ -102,7 +102,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var stat = RoomEventsIo.ReadGameStatistic(
-					data__);
+					data:data__);
 				impl__.Summary(
 					stat:stat);
 				waiter__.Processed();

@@ -30,7 +30,7 @@ namespace TorriRex.Common.Net.RPC
 		{
 			try {
 				var reward = UserEventsIo.ReadReward(
-					data__);
+					data:data__);
 				impl__.AfterBattleReward(
 					reward:reward);
 				waiter__.Processed();

@@ -18,7 +18,6 @@ using Common.Nexus;
 using UnityClient.SoundScripts;
 using UnityClient.Tutorial;
 using UnityClient.PlayerScripts;
-using static UnityClient.Share;
 
 namespace UnityClient.Utility
 {

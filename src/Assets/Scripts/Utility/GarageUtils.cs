@@ -1,4 +1,3 @@
-using static UnityClient.Share;
 using TorriRex.Model;
 using TorriRex.Model.Boat;
 using TorriRex.Model.Config;

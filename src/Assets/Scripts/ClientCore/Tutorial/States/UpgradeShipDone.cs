@@ -15,7 +15,7 @@ namespace UnityClient.Tutorial.States {
       if (avatar == null || !avatar.gameObject.activeInHierarchy) {
         avatar = SetAvatar(AvatarPosition.Left, false, false, false);
       }
-      avatar.SetText(GetText(ScenarioTexts.AfterBuyAbilityText2), true);
+      avatar.SetText(GetText(ScenarioTexts.AfterBuyAbilityText2), animateNewText : true);
       avatar.SetConfirmAction(() => isDone = true);
       BacklightScenarioAvatar();
     }

@@ -63,7 +63,7 @@ namespace UnityClient.Tutorial.States {
 
     void OnSetFullscreen() {
       var avatar = GetAvatar(true);
-      avatar.SetText(GetText(ScenarioTexts.WelcomeTextFullScreen2), true);
+      avatar.SetText(GetText(ScenarioTexts.WelcomeTextFullScreen2), animateNewText : true);
       avatar.ConfirmButton.ConfirmOnCancel = true;
       avatar.SetConfirmAction(OnSecondConfirm);
       BacklightScenarioAvatar();
@@ -75,7 +75,7 @@ namespace UnityClient.Tutorial.States {
 
     void OnSecondConfirm() {
       var avatar = GetAvatar(true);
-      avatar.SetText(GetText(ScenarioTexts.WelcomeText2), true);
+      avatar.SetText(GetText(ScenarioTexts.WelcomeText2), animateNewText : true);
       avatar.DisableImage();
       avatar.SetConfirmAction(OnDone);
       BacklightScenarioAvatar();
