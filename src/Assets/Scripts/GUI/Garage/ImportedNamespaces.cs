@@ -10,6 +10,9 @@
 //   TorriRex.Model.Config.Extensions                              - AchievementEntry, AchievesPanel
 //   TorriRex.Model.DB                                             - GUIUtils
 //   TorriRex.Model.Game, TorriRex.Model.Message.ClientGateway     - MobileShipPanel
+//   Logic.Weapons                                                 - PanelWeaponRechargeScript
+//   UnityClient.Lobby.Friends, UnityClient.Multiplayer.Battles,
+//   UnityClient.Photon                                            - FriendEntry
 namespace NetworkPacket.RoomPacket { }
 namespace TorriRex.Model.Stat { }
 namespace UnityClient.GUI_Scripts.Animal { }
@@ -23,3 +26,7 @@ namespace TorriRex.Model.Config.Extensions { }
 namespace TorriRex.Model.DB { }
 namespace TorriRex.Model.Game { }
 namespace TorriRex.Model.Message.ClientGateway { }
+namespace Logic.Weapons { }
+namespace UnityClient.Lobby.Friends { }
+namespace UnityClient.Multiplayer.Battles { }
+namespace UnityClient.Photon { }

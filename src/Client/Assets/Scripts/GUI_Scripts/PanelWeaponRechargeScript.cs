@@ -6,7 +6,6 @@ using UnityClient.Extensions;
 using UnityClient.Managers;
 using UnityClient.Configs;
 using UnityClient.GUI_Scripts.InGameGUI;
-using UnityClient.Input;
 
 namespace UnityClient.GUI_Scripts
 {

@@ -4,7 +4,6 @@ using UnityClient.Lobby.Friends;
 using UnityClient.Managers;
 using UnityClient.Multiplayer.Battles;
 using UnityClient.Photon;
-using UnityClient.Resources;
 using UnityEngine;
 using Unity.Localization;
 
