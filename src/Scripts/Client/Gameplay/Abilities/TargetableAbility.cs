@@ -2,10 +2,10 @@ using UnityEngine;
 
 namespace UnityClient.Effects.Abilities
 {
-    /// <summary>An ability shell aimed at an object or at a point.</summary>
-    public interface TargetableAbility
-    {
-        void SetTarget(Transform targetTransform);
-        void SetTarget(Vector3 targetPosition);
-    }
+	/// <summary>An ability shell aimed at an object or at a point.</summary>
+	public interface TargetableAbility
+	{
+		void SetTarget(Transform targetTransform);
+		void SetTarget(Vector3 targetPosition);
+	}
 }
