@@ -118,23 +118,16 @@ namespace Game.Tests
             public void Failed(InvokationResult result, string message) { Failure = result; }
         }
 
-        // The login reply as the server sends it (its times, the user as the model writes it) is read by the user
-        // events' handler into a user equal to the one written; a command it does not know is refused.
+        // The login reply (the server's times, the user's bytes, which GarageService.MakeUser reads: the start test) is
+        // read by the user events' handler into IUserEvents; a command it does not know is refused.
         [Fact]
-        public void TheLoginReplyCarriesTheWrittenUserAndAnUnknownEventIsRefused()
+        public void TheLoginReplyIsReadIntoTheUserEventsAndAnUnknownEventIsRefused()
         {
-            var serialization = Serialization();
-            var user = NewUser(serialization);
-            Assert.True(user.ChangeNick("Captain"));
-            user.Wallet.AddMoney(Currency.Gold, 56);
-            user.ForceSetTutorialStage(TutorialState.Ended);
-            var userBytes = new ByteWriter(256, 1 << 20);
-            serialization.Write(user, userBytes);
             var local = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-            var writer = new ByteWriter(64, 1 << 20);
+            var writer = new ByteWriter(64, 1024);
             ByteWriterUtils.WriteDateTime(writer, local);
             ByteWriterUtils.WriteDateTime(writer, local.AddSeconds(9));
-            writer.WriteBytesWithLen(userBytes.MakeData());
+            writer.WriteBytesWithLen(new byte[] { 1, 2, 3 });
             var events = new Events();
             var waiter = new Waiter();
 
@@ -143,12 +136,7 @@ namespace Game.Tests
             Assert.True(waiter.Done);
             Assert.Equal(local, events.Local);
             Assert.Equal(local.AddSeconds(9), events.Server);
-            var copy = new User(QuietLog.Factory, serialization, user.Id);
-            serialization.Read(copy, new ByteReader(events.Data));
-            Assert.Equal("Captain", copy.NickName);
-            Assert.Equal(user.Wallet[Currency.Gold], copy.Wallet[Currency.Gold]);
-            Assert.Equal(user.TutorialStage, copy.TutorialStage);
-            Assert.Equal(user.Ships.Ids().ToArray(), copy.Ships.Ids().ToArray());
+            Assert.Equal(new byte[] { 1, 2, 3 }, events.Data.MakeData());
 
             var unknown = new Waiter();
             new UserEventsHandler(events, new QuietLog()).ObjectCommand(unknown, 99, new ByteReader(new byte[0]));

@@ -96,19 +96,5 @@ namespace Common.Objects
             foreach (var block in blocks)
                 WriteTagged(obj, block, writer);
         }
-
-        /// <summary>Reads tagged blocks until the reader is spent.</summary>
-        public void Read(T obj, ByteReader reader)
-        {
-            var block = new ByteReader();
-            while (reader.Left > 0)
-            {
-                var tag = reader.ReadUInt8();
-                var size = reader.ReadInt32();
-                reader.InitSubReader(block, size);
-                ReadBlock(obj, tag, block);
-                reader.Skip(size);
-            }
-        }
     }
 }
