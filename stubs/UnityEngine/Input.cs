@@ -1,7 +1,9 @@
-// Stand-in for UnityEngine.Input, KeyCode and Touch: the player program presses keys and moves the mouse through
-// Input.SetKey / TapKey / SetMouseButton / SetMousePosition / SetAxis / SetTouches / AddInputString; the game reads
-// the usual static API. Down/up edges are seen during the next frame (a press and release between two frames still
-// gives one GetKeyDown and one GetKeyUp).
+// Stand-in for UnityEngine.Input, KeyCode and Touch: the player program presses keys, moves the mouse, types
+// characters and puts fingers on the touch screen through Input.SetKey / TapKey / SetMousePosition / AddInputString /
+// PutFinger / LiftFinger (or SetTouches); the game reads the usual static API. What the player does between two frames
+// is seen during the next one: key down/up edges (a press and release between two frames still gives one GetKeyDown
+// and one GetKeyUp), the typed characters, a finger's phase (Began when put down, Moved when put elsewhere, then
+// Stationary; Ended for one frame when lifted, then gone; one change a finger a frame, the next waits a frame).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,11 +24,11 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), releaseAfterFrame = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Vector3 mouse, lastMouse, mouseDelta;
-        static float scroll, pendingScroll;
         static string pendingString = "", frameString = "";
-        static Touch[] m_Touches = new Touch[0];
+        static List<Touch> m_Touches = new List<Touch>();
+        static Touch[] pendingTouches;
+        static readonly List<(int finger, Vector2? position)> pendingFingers = new List<(int, Vector2?)>();
 
         // ---- the player's side ----
         public static void SetKey(KeyCode key, bool pressed)
@@ -35,18 +37,19 @@ namespace UnityEngine
             else if (held.Remove(key)) pendingUp.Add(key);
         }
         public static void TapKey(KeyCode key) { SetKey(key, true); releaseAfterFrame.Add(key); }
-        public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
         public static void SetMousePosition(Vector3 position) { mouse = position; }
-        public static void Scroll(float delta) { pendingScroll += delta; }
-        public static void SetAxis(string axisName, float value) { if (value == 0f) axes.Remove(axisName); else axes[axisName] = value; }
-        public static void SetTouches(params Touch[] touches) { m_Touches = touches ?? new Touch[0]; }
         public static void AddInputString(string s) { pendingString += s; }
-        public static void ReleaseAll() { foreach (var k in held.ToArray()) SetKey(k, false); axes.Clear(); }
+        // the touches as given, phases included, from the next frame on
+        public static void SetTouches(params Touch[] touches) { pendingTouches = touches ?? new Touch[0]; pendingFingers.Clear(); }
+        // a finger put down at a screen position (Began), or put elsewhere if it is down (Moved)
+        public static void PutFinger(int fingerId, Vector2 position) => pendingFingers.Add((fingerId, position));
+        public static void LiftFinger(int fingerId) => pendingFingers.Add((fingerId, null));
 
         internal static void Clear()
         {
             foreach (var s in new[] { held, pendingDown, pendingUp, down, up, releaseAfterFrame }) s.Clear();
-            axes.Clear(); mouse = lastMouse = mouseDelta = Vector3.zero; scroll = pendingScroll = 0f; pendingString = frameString = ""; m_Touches = new Touch[0];
+            mouse = lastMouse = mouseDelta = Vector3.zero; pendingString = frameString = "";
+            m_Touches.Clear(); pendingTouches = null; pendingFingers.Clear();
         }
 
         internal static void BeginFrame()
@@ -54,8 +57,38 @@ namespace UnityEngine
             down.Clear(); down.UnionWith(pendingDown); pendingDown.Clear();
             up.Clear(); up.UnionWith(pendingUp); pendingUp.Clear();
             mouseDelta = mouse - lastMouse; lastMouse = mouse;
-            scroll = pendingScroll; pendingScroll = 0f;
             frameString = pendingString; pendingString = "";
+            BeginTouches();
+        }
+
+        static void BeginTouches()
+        {
+            if (pendingTouches != null)
+            {
+                m_Touches = pendingTouches.ToList();
+                pendingTouches = null;
+                return;
+            }
+            m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            for (int i = 0; i < m_Touches.Count; i++) m_Touches[i] = With(m_Touches[i], TouchPhase.Stationary, m_Touches[i].position);
+            var changed = new HashSet<int>();
+            foreach (var (finger, position) in pendingFingers.ToArray())
+            {
+                if (!changed.Add(finger)) continue;
+                pendingFingers.Remove((finger, position));
+                int i = m_Touches.FindIndex(t => t.fingerId == finger);
+                if (i < 0 && position.HasValue)
+                    m_Touches.Add(new Touch { fingerId = finger, position = position.Value, phase = TouchPhase.Began });
+                else if (i >= 0)
+                    m_Touches[i] = With(m_Touches[i], position.HasValue ? TouchPhase.Moved : TouchPhase.Ended, position ?? m_Touches[i].position);
+            }
+        }
+
+        static Touch With(Touch touch, TouchPhase phase, Vector2 position)
+        {
+            touch.phase = phase;
+            touch.position = position;
+            return touch;
         }
         internal static void EndFrame()
         {
@@ -78,21 +111,19 @@ namespace UnityEngine
         public static bool mousePresent => true;
         public static bool touchSupported => false;
         public static string inputString => frameString;
-        public static int touchCount => m_Touches.Length;
+        public static int touchCount => m_Touches.Count;
         public static Touch[] touches => m_Touches.ToArray();
         public static Touch GetTouch(int index) => m_Touches[index];
         public static Vector3 acceleration => Vector3.zero;
 
         public static float GetAxis(string name)
         {
-            if (axes.TryGetValue(name, out var v)) return v;
             switch (name)
             {
                 case "Horizontal": return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
                 case "Vertical": return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
                 case "Mouse X": return mouseDelta.x * 0.1f;
                 case "Mouse Y": return mouseDelta.y * 0.1f;
-                case "Mouse ScrollWheel": return scroll;
                 case "Fire1": return GetKey(KeyCode.Mouse0) || GetKey(KeyCode.LeftControl) ? 1f : 0f;
                 case "Jump": return GetKey(KeyCode.Space) ? 1f : 0f;
                 default: return 0f;

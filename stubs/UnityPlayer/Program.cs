@@ -1,7 +1,9 @@
-// The start (stand-in for the Unity player's executable): `dotnet run --project stubs/UnityPlayer [-- --seconds N]`.
+// The start (stand-in for the Unity player's executable):
+// `dotnet run --project stubs/UnityPlayer [-- [--seconds N] [--test-build]]`.
 // Starts the game server's stand-in on 127.0.0.1:4387 when nothing listens there, loads the first scene and runs
 // frames in step with the clock; the engine stand-in prints the log. With --seconds N it quits after N seconds of game
-// time; without, when `quit` is typed, standard input ends or the game calls Application.Quit. Typed lines: Commands.cs.
+// time; without, when `quit` is typed, standard input ends or the game calls Application.Quit. --test-build makes the
+// build a test build (DevelopManager's inspector setting): the tutorial offers its skip button. Typed lines: Commands.cs.
 using System;
 using System.Globalization;
 using System.Threading;
@@ -17,9 +19,11 @@ namespace UnityPlayer
             for (int i = 0; i < args.Length; i++)
                 if (args[i] == "--seconds" && i + 1 < args.Length)
                     seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "--test-build")
+                    Player.TestBuild = true;
                 else
                 {
-                    Console.Error.WriteLine("usage: UnityPlayer [--seconds N]");
+                    Console.Error.WriteLine("usage: UnityPlayer [--seconds N] [--test-build]");
                     return 2;
                 }
 

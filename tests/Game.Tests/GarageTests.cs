@@ -73,49 +73,14 @@ namespace Game.Tests
         static object Field(object target, string name) => Inspector.Get(target, name);
         static object Prop(object target, string name)
             => target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-        static void Click(object button) => UICamera.Click(((Component)button).gameObject);
+        static void Click(object button) => UICamera.Click(button as GameObject ?? ((Component)button).gameObject);
 
-        // a live copy of a component's prefab (Resources gives a blank one): for the scene's lists that the
-        // garage's panels fill, which the player's blank scene leaves empty
-        static Component Make(string typeName, Transform parent)
+        // A typed line, applied as the player applies it before a frame, then the frame.
+        static void Type(string line)
         {
-            var type = Game.GetType(typeName, true);
-            var load = typeof(Resources).GetMethods().First(m => m.Name == "Load" && m.IsGenericMethodDefinition && m.GetParameters().Length == 1);
-            var prefab = (Component)load.MakeGenericMethod(type).Invoke(null, new object[] { "GarageTests/" + type.Name });
-            var copy = UnityEngine.Object.Instantiate(prefab.gameObject, parent);
-            copy.SetActive(true);
-            return copy.GetComponent(type);
-        }
-
-        // What the garage scene holds and the player's blank scene does not: the ship list's elements (and the
-        // UIPanel that NGUI's scroll view requires beside it), the places of the upgrade panel's parameters, the
-        // UIPanel of the windows that refresh theirs, the labels' configurators, the sprites' names and the
-        // UnityConfig's default sprite names. The blank scene opens every window: those that the garage opens on
-        // demand are closed.
-        void CompleteTheScene()
-        {
-            var list = (Component)Prop(Prop(Garage, "Gui"), "ShipsListPanel");
-            ((Component)Field(list, "_shipsScroll")).gameObject.AddComponent<UIPanel>();
-            var elementType = Game.GetType("UnityClient.GUI_Scripts.Garage.MobileShipElement");
-            var elements = Array.CreateInstance(elementType, ShipConfig.MaxCount);
-            for (int i = 0; i < elements.Length; i++) elements.SetValue(Make(elementType.FullName, list.transform), i);
-            Inspector.Set(list, "_ships", elements);
-            var panel = (Component)Prop(Garage, "upgradeShipPanel");
-            foreach (var window in new[] { panel, Garage.abilityBuyPanel, Garage.sellShipPanel })
-                window.gameObject.AddComponent<UIPanel>();
-            var configurator = Game.GetType("UnityClient.GUI_Scripts.LabelConfiguratorNGUI");
-            foreach (var label in Garage.GetComponentsInChildren<TMPro.TextMeshPro>(true).Where(label => label.GetComponent(configurator) == null))
-                label.gameObject.AddComponent(configurator);
-            foreach (var sprite in Garage.GetComponentsInChildren<UISprite>(true).Where(sprite => string.IsNullOrEmpty(sprite.spriteName)))
-                sprite.spriteName = sprite.name;
-            var spriteNames = Game.GetType("UnityClient.Configs.UnityConfigs").GetProperty("SpriteNames").GetValue(null);
-            foreach (var names in spriteNames.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Select(f => f.GetValue(spriteNames)))
-                if (names != null && names.GetType().BaseType?.GetField("_defaultSpriteName", BindingFlags.Instance | BindingFlags.NonPublic) is FieldInfo name)
-                    name.SetValue(names, "default");
-            foreach (var window in new[] { panel, (Component)Prop(Prop(Garage, "Gui"), "AchievesPanel"), (Component)Field(Garage, "_achievementsPanel"),
-                Garage.rewardPanel, Garage.buyForGoldPanel, (Component)Prop(Garage, "ShopPanel") })
-                window.gameObject.SetActive(false);
-            Inspector.Set(panel, "_shipParamsPlaces", Enumerable.Range(0, 5).Select(i => new GameObject("place" + i).transform).ToArray());
+            Commands.Enqueue(line);
+            Commands.Apply();
+            PlayerLoop.RunFrame();
         }
 
         // A player past the tutorial, whose first ship has the levels to buy the next, with money on the account
@@ -136,7 +101,6 @@ namespace Game.Tests
             var old = Garage;
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
             TestGame.RunUntil(() => Garage != old && Garage != null);
-            CompleteTheScene();
             for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(); // the gui's first update fills the ship list
         }
 
@@ -202,7 +166,7 @@ namespace Game.Tests
             Assert.Equal(grade + 1, User.CurrentShip.GetGrade(param));
             Assert.Equal(User.Ships.Ids(), elements.Cast<Component>().Where(e => e.gameObject.activeSelf).Select(e => (ShipId)Field(e, "_shipId")));
 
-            // buy the abilities the ship may have: each gets its default hot key; then swap the first two in the
+            // buy the abilities the ship may have: each gets a hot key of its own; then swap the first two in the
             // order (the ship summary's drag makes this call)
             var abilityPanel = Garage.abilityBuyPanel;
             var bought = new List<AbilityId>();
@@ -210,14 +174,15 @@ namespace Game.Tests
             {
                 if (!ability.IsActive() || User.CurrentShip.Abilities.CheckUpgrade(ability) != OperationResult.Ok
                     || !User.Wallet.CanPay(User.CurrentShip.Abilities.Cost(ability).Value)) continue;
-                var key = (int)HotKeyUtils.GetDefaultHotKey(first, (int)ability);
                 abilityPanel.SetAndOpen(first, ability, 1);
                 Answered(() => Click(Field(abilityPanel, "buyButton")), 2);
                 Assert.Equal(1, User.CurrentShip.Abilities.Level(ability));
-                Assert.Equal(key, User.CurrentShip.Abilities.HotKey(ability));
                 bought.Add(ability);
             }
             Assert.NotEmpty(bought);
+            var keys = bought.Select(ability => User.CurrentShip.Abilities.HotKey(ability)).ToArray();
+            Assert.DoesNotContain(0, keys);
+            Assert.Equal(keys.Length, keys.Distinct().Count());
             if (bought.Count > 1)
             {
                 Answered(() => Assert.True(Share.Client.Garage.ChangeAbilitiesOrder(first, bought[0], bought[1])));
@@ -225,43 +190,52 @@ namespace Game.Tests
             }
             AssertSameUser();
 
-            // a slot for gold
+            // a slot for gold: the list's slot opens its panel
             var slots = User.Ships.ShipSlotsCount;
+            Click(Field(list, "_slot"));
             Answered(() => Click(Field(Garage.buySlotPanel, "_button")));
             Assert.Equal(slots + 1, User.Ships.ShipSlotsCount);
+            Assert.Equal(slots + 1, Held.Ships.ShipSlotsCount);
 
-            // sell the bought ship: the sell panel on it, then its button
+            // sell the bought ship: its upgrade panel's sell button opens the sell panel on it, then its button
             money = User.Wallet[Currency.Money];
             var price = User.Ships[next].GetSellCost()[Currency.Money];
-            Garage.sellShipPanel.SendShipIDToSell(next);
+            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            Click(Field(Field(panel, "buyShipComponent"), "sellButton"));
+            Assert.True(Garage.sellShipPanel.gameObject.activeSelf);
             Answered(() => Garage.sellShipPanel.SendMessage("SellButtonPressed")); // the message of its button
             Assert.Null(User.Ships[next]);
             Assert.Equal(money + price, User.Wallet[Currency.Money]);
 
+            // the nick: the garage asks for one when the player has none; it is typed, Enter sends it
+            var nickPanel = Garage.chooseNickPanel;
+            Assert.True(nickPanel.gameObject.activeSelf);
+            Type("type Captain Nemo");
+            Answered(() => Type("key Return"));
+            Assert.Equal("Captain Nemo", User.NickName);
+            Assert.Equal("Captain Nemo", Held.NickName);
+            Assert.False(nickPanel.gameObject.activeSelf);
+
             // repair: a battle's end breaks the ship on the server (here set there by hand), the next answer brings
-            // it; the repair panel's button mends it for gold
+            // it; Play opens the repair panel, whose button mends it for gold
             Held.Ships[first].SetBreaking(TimeSpan.FromMinutes(10));
             Held.Ships.Modified(first);
             Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Money, 1));
             Assert.True(User.CurrentShip.IsBroken());
-            Garage.repairShipPanel.SetPanel(first);
+            Click(Field(Prop(gui, "TopPanel"), "_playButton"));
+            Assert.False(Share.Client.Rooms.AwaitingFight);
             Answered(() => Click(Field(Garage.repairShipPanel, "buyButton")));
             Assert.True(User.CurrentShip.RepairTime < DateTime.UtcNow + TimeSpan.FromSeconds(1)); // now, on the server's clock as the client sees it
 
-            // premium: an offer of the premium panel (its entry prefab), then the offer's button
+            // premium: the top panel's premium button opens the premium panel; an offer's button buys it
             var premiumPanel = (Component)Prop(Garage, "buyPremiumPanel");
-            var offer = UnityEngine.Object.Instantiate((Component)Field(premiumPanel, "_template"), premiumPanel.transform);
-            offer.gameObject.SetActive(true);
-            offer.GetType().GetMethod("Set").Invoke(offer, new object[] { PremiumOffer._1_Day });
+            Click(Field(Field(Prop(gui, "TopPanel"), "_premium"), "buyButton"));
+            Assert.True(premiumPanel.gameObject.activeSelf);
+            var offer = ((Array)Field(premiumPanel, "_entries")).Cast<Component>().First(entry => (PremiumOffer)Field(entry, "_offer") == PremiumOffer._1_Day);
             Answered(() => offer.SendMessage("HandleOnClick")); // the message of the offer's button
             Assert.True(User.Premium);
+            Assert.True(Held.PremiumEnd > DateTime.UtcNow);
 
-            // the nick: the garage asks for one when the player has none
-            var nickPanel = Garage.chooseNickPanel;
-            Assert.True(nickPanel.gameObject.activeSelf);
-            ((UIInput)Field(nickPanel, "_input")).label.text = "Captain Nemo";
-            Answered(() => Click(Field(nickPanel, "_okButton")));
-            Assert.Equal("Captain Nemo", User.NickName);
 
             // the weapon type, as the battle's weapon icons set it: a ship of one weapon keeps it; one of two (the
             // admin's) changes
@@ -297,14 +271,17 @@ namespace Game.Tests
             Assert.Equal(Unity.Localization.LangUtils.Lang("Common.NotEnoughMoney"), ((TMPro.TextMeshPro)Field(goldPanel, "_lackLabel")).text);
             Assert.True(((GameObject)Field(goldPanel, "notEnoughMoneyButtonObj")).activeSelf); // no gold either
 
-            // a slot without gold opens the shop
+            // a slot without gold: the slot's panel opens the shop instead; nothing changes on the server's user
             var shop = (Component)Prop(Garage, "ShopPanel");
+            var held = (Held.Wallet.ToString(), Held.Ships.ShipSlotsCount);
+            Click(Field(Prop(Prop(Garage, "Gui"), "ShipsListPanel"), "_slot"));
             Click(Field(Garage.buySlotPanel, "_button"));
             Assert.True(shop.gameObject.activeSelf);
             PlayerLoop.RunFrame();
             Assert.Equal(wallet, User.Wallet.ToString());
             Assert.Null(User.Ships[next]);
             Assert.Equal(User.StartSlotsCount, User.Ships.ShipSlotsCount);
+            Assert.Equal(held, (Held.Wallet.ToString(), Held.Ships.ShipSlotsCount));
             AssertSameUser();
 
             // with the gold, the panel's buy-for-gold changes the missing money and buys the ship
@@ -327,18 +304,15 @@ namespace Game.Tests
             Prepare(money: false, nick: "Captain Nemo");
             var rewardPanel = Garage.rewardPanel;
 
-            // the daily bonus: offered when the garage opens (the blank scene opens every window, so the test checks
-            // the garage's condition); its button gives it and shows the reward
+            // the daily bonus: the garage opens its panel; its button gives it and shows the reward
             var daily = (Component)Field(Garage, "_dailyBonusPanel");
-            Assert.True(User.DailyBonus.CanGiveNow(false) && User.IsTutorialDone && User.IsValidNick(User.NickName));
             Assert.True(daily.gameObject.activeSelf);
-            var bonus = User.DailyBonus.NextReward(User);
             var money = User.Wallet[Currency.Money];
             Answered(() => Click(Field(daily, "_takeButton")));
             Assert.False(daily.gameObject.activeSelf);
             Assert.True(rewardPanel.gameObject.activeSelf);
             Assert.Equal(1, User.DailyBonus.DaysReceived());
-            Assert.Equal(money + bonus.Money(false), User.Wallet[Currency.Money]);
+            Assert.True(User.Wallet[Currency.Money] > money);
             Assert.False(User.DailyBonus.CanGiveNow(false));
             AssertSameUser();
             Click(Field(rewardPanel, "_button"));

@@ -1,0 +1,75 @@
+// Stand-in for the garage's Unity scene (MobileGarageScene): its manager, and what the game's panels look up that
+// blank placeholders lack, given as the saved scene holds it before anything wakes. Nothing here is art.
+using System;
+using System.Linq;
+using TorriRex.Model.Config;
+using UnityEngine;
+
+namespace UnityPlayer
+{
+    public static partial class Player
+    {
+        const string Garage = "UnityClient.GUI_Scripts.Garage.";
+
+        // The camera orbits the ship (TBOrbit). The scene's inspector values: the mobile top panel and ship list, one
+        // window for the slot and one for selling that the manager and its GUI share, the lists' elements (ships, the
+        // ship summary's parameters and abilities, the upgrade panel's parameter places, the premium panel's offers and
+        // their places).
+        static void BuildGarageScene(GameObject root, GameObject camera)
+        {
+            camera.AddComponent<TBOrbit>();
+            var garage = Add(root, "UnityClient.Managers.GarageSceneManager");
+            var gui = Place(garage, "_gui", "UnityClient.Managers.GarageSceneGui");
+            Place(gui, "_topPanel", Garage + "MobileTopGaragePanel");
+            Inspector.Set(garage, "_buySlotPanel", Place(gui, "_buySlotPanel", "UnityClient.GUI_Scripts.BuySlotPanel"));
+            Inspector.Set(garage, "_sellShipPanel", Place(gui, "_sellShipPanel", "UnityClient.GUI_Scripts.SellShipPanel"));
+            var list = Place(gui, "_shipsListPanel", Garage + "MobileShipsListPanel");
+            Inspector.Set(list, "_ships", Parts(list.gameObject, Garage + "MobileShipElement", ShipConfig.MaxCount));
+            var summary = Place(gui, "_shipSummaryPanel", Garage + "ShipSummaryPanel");
+            Inspector.Set(summary, "_shipParams", Parts(summary.gameObject, Garage + "ShipDescriptionParameter", 5));
+            Inspector.Set(summary, "_shipAbils", Parts(summary.gameObject, Garage + "GarageAbilityIcon", 5));
+            var upgrade = Place(garage, "_upgradeShipPanel", "UnityClient.GUI_Scripts.UpgradeShip.UpgradeShipPanel2");
+            Inspector.Set(upgrade, "_shipParamsPlaces", Enumerable.Range(0, 5).Select(i => Child(upgrade.gameObject, "place" + i).transform).ToArray());
+            var premium = Place(garage, "_buyPremiumPanel", Garage + "BuyPremiumPanel");
+            var offers = Enum.GetValues(typeof(PremiumOffer)).Cast<PremiumOffer>().Where(offer => offer != PremiumOffer.Unknown).ToArray();
+            Inspector.Set(premium, "_entryTypes", offers);
+            Inspector.Set(premium, "_places", offers.Select(offer => Child(premium.gameObject, "place" + offer).transform).ToArray());
+        }
+
+        // A child named after the owner's serialized field, carrying the component that the field holds.
+        static Component Place(Component owner, string field, string typeName)
+        {
+            var part = Add(Child(owner.gameObject, field), typeName);
+            Inspector.Set(owner, field, part);
+            return part;
+        }
+
+        // The windows that the garage opens on demand, fields of the manager and of its GUI, closed; with them two
+        // obsolete panels that nothing opens (ShipsPanel, PlayerParametersPanel).
+        static readonly string[] GarageWindows =
+        {
+            "_scenarioAvatar", "_shipsTree", "_upgradeShipPanel", "_abilityBuyPanel", "_buyForGoldPanel", "_shopPanel",
+            "_buyPremiumPanel", "_notEnoughMoneyPanel", "_repairShipPanel", "_chooseNickPanel", "_achievementsPanel",
+            "_dailyBonusPanel", "_awaitingGamePanel", "_rewardPanel", "shipsPanel", "_playerParametersPanel",
+        };
+        static readonly string[] GarageGuiWindows =
+        {
+            "_settingsPanel", "_buySlotPanel", "_sellShipPanel", "_shipDamagedPanel", "_backlighter", "_focusPanel",
+            "_achievesPanel", "_messagePanel", "_exitPanel",
+        };
+
+        // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
+        // with its ActionButton.
+        static void CompleteGarageScene(GameObject root)
+        {
+            var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
+            if (garage == null) return;
+            var gui = Inspector.Get(garage, "_gui");
+            Close(garage, GarageWindows);
+            Close(gui, GarageGuiWindows);
+            Close(Inspector.Get(gui, "_shipSummaryPanel"), "_tooltip");
+            var sell = (GameObject)Inspector.Get(Inspector.Get(Inspector.Get(garage, "_upgradeShipPanel"), "buyShipComponent"), "sellButton");
+            sell.AddComponent(Game.GetType("UnityClient.GUI_Scripts.ActionButton", true));
+        }
+    }
+}
