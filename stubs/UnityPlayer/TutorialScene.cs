@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's own part (the host), the tutorial's pieces of its scenes: the tutorial map
-// (TutorialScene) as its Unity scene holds it beyond a battle map, and the scenario avatar that the tutorial's states
-// talk through in the garage and on the map. Blank objects at plain places; no art.
+// (TutorialScene) as its Unity scene holds it beyond a battle map, and the layouts of the scenario avatar that the
+// tutorial's states talk through in the garage and on the map. Blank objects at plain places; no art.
 //
 // The map is the server's tutorial map (its spawn points and bonuses, GameServerStandIn.MapsConfig) laid out as a
 // course from spawn point 0 along -x: the first invisible wall, the targets to the side, the second wall, the heal
@@ -57,13 +57,13 @@ namespace UnityPlayer
             rockets.SetValue(rocket, 0);
             Inspector.Set(Inspector.Get(manager, "_shells"), "rockets", rockets);
 
-            Inspector.Set(objects, "_attackTargetPlaces", TargetPlaces.Select((p, i) => Place(root, "AttackTargetPlace" + i, p)).ToArray());
-            Inspector.Set(objects, "_helicopterPlaces", HelicopterPlaces.Select((p, i) => Place(root, "HelicopterPlace" + i, p)).ToArray());
-            Inspector.Set(objects, "_bossPlace", Place(root, "BossPlace", BossPlace));
-            Inspector.Set(objects, "_moveTargets", WallsX.Select((x, i) => Place(root, "MoveTarget" + i, new Vector3(x, 0f, 0f)).gameObject).ToArray());
+            Inspector.Set(objects, "_attackTargetPlaces", TargetPlaces.Select((p, i) => PlaceAt(root, "AttackTargetPlace" + i, p)).ToArray());
+            Inspector.Set(objects, "_helicopterPlaces", HelicopterPlaces.Select((p, i) => PlaceAt(root, "HelicopterPlace" + i, p)).ToArray());
+            Inspector.Set(objects, "_bossPlace", PlaceAt(root, "BossPlace", BossPlace));
+            Inspector.Set(objects, "_moveTargets", WallsX.Select((x, i) => PlaceAt(root, "MoveTarget" + i, new Vector3(x, 0f, 0f)).gameObject).ToArray());
             for (int i = 0; i < WallsX.Length; i++)
             {
-                var wall = Place(root, "InvisibleWall" + (i + 1), new Vector3(WallsX[i], 0f, 0f)).gameObject;
+                var wall = PlaceAt(root, "InvisibleWall" + (i + 1), new Vector3(WallsX[i], 0f, 0f)).gameObject;
                 var box = wall.AddComponent<BoxCollider>();
                 box.size = new Vector3(2f, 40f, 400f);
                 box.isTrigger = true;
@@ -79,14 +79,13 @@ namespace UnityPlayer
                 bonus.gameObject.SetActive(false);
                 Inspector.Set(objects, field, bonus);
             }
-            var ramp = Place(root, "Tramplin", new Vector3(WallsX[2] + 8f, 0f, 0f)).gameObject;
+            var ramp = PlaceAt(root, "Tramplin", new Vector3(WallsX[2] + 8f, 0f, 0f)).gameObject;
             Emerge(ramp);
             var rampTrigger = Child(ramp, "TramplinSpeed");
             rampTrigger.AddComponent<BoxCollider>().isTrigger = true;
             Add(rampTrigger, "UnityClient.Tutorial.TramplinSpeedScript");
             Inspector.Set(objects, "_tramplinObj", ramp);
 
-            Inspector.Set(objects, "_scenarioAvatar", ScenarioAvatar(((Component)Inspector.Get(manager, "_guiManager")).gameObject));
             foreach (var hud in new[] { "_targetHUD", "_helicopterHUD", "_piraniaHUD" })
                 Inspector.Set(objects, hud, Hud("Tutorial" + hud));
 
@@ -96,7 +95,7 @@ namespace UnityPlayer
             Inspector.Set(manager, "_unpauseCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
         }
 
-        static Transform Place(GameObject root, string name, Vector3 position)
+        static Transform PlaceAt(GameObject root, string name, Vector3 position)
         {
             var place = Child(root, name).transform;
             place.position = position;
@@ -158,36 +157,28 @@ namespace UnityPlayer
             return boss.gameObject;
         }
 
-        // The scenario avatar (ScenarioAvatar) under an NGUI panel: its text, its confirm button (a touch or a click
-        // anywhere confirms: TutorialConfirmButton), the borders its layouts anchor, and a layout for each place it
-        // stands (AvatarPosition): the avatar shown and the button on, less where it moves aside of the joystick.
-        static Component ScenarioAvatar(GameObject parent)
+        // The scenario avatars (ScenarioAvatar: the garage's and the map's) get a layout for each place they stand
+        // (AvatarPosition): the avatar shown and its confirm button on, less where it moves aside of the joystick. The
+        // map's avatar is closed until a state shows it.
+        static void CompleteTutorialScene(GameObject root)
         {
-            var avatarObject = Child(parent, "ScenarioAvatar");
-            avatarObject.AddComponent<UIPanel>();
-            var avatar = Add(avatarObject, "UnityClient.Tutorial.ScenarioAvatar");
-            var confirm = Child(avatarObject, "confirmButton");
-            confirm.AddComponent<BoxCollider>();
-            Add(confirm, "UnityClient.GUI_Scripts.InGameGUI.TutorialConfirmButton");
-            Inspector.Set(avatar, "confirmButton", confirm);
-            var bubble = Child(avatarObject, "_bubbleBorders");
-            bubble.AddComponent<BoxCollider>();
-            Inspector.Set(avatar, "_bubbleBorders", bubble.AddComponent<UIWidget>());
-            var text = Child(bubble, "_textLabel");
-            Inspector.Set(avatar, "_textLabel", text.AddComponent<TMPro.TextMeshPro>());
-            var entries = Array.CreateInstance(avatar.GetType().GetNestedType("MoveEntry", BindingFlags.NonPublic), Enum.GetValues(Game.GetType("UnityClient.Tutorial.AvatarPosition", true)).Length);
-            for (int i = 0; i < entries.Length; i++)
+            var positions = Game.GetType("UnityClient.Tutorial.AvatarPosition", true);
+            foreach (var avatar in root.GetComponentsInChildren(Game.GetType("UnityClient.Tutorial.ScenarioAvatar", true), true))
             {
-                var entry = Activator.CreateInstance(entries.GetType().GetElementType(), true);
-                var position = Enum.ToObject(Game.GetType("UnityClient.Tutorial.AvatarPosition", true), i);
-                Inspector.Set(entry, "_position", position);
-                Inspector.Set(entry, "_avatarActiveState", true);
-                Inspector.Set(entry, "_confirmButtonActiveState", position.ToString() != "MovedJoystick");
-                entries.SetValue(entry, i);
+                var entries = Array.CreateInstance(avatar.GetType().GetNestedType("MoveEntry", BindingFlags.NonPublic), Enum.GetValues(positions).Length);
+                for (int i = 0; i < entries.Length; i++)
+                {
+                    var entry = Activator.CreateInstance(entries.GetType().GetElementType(), true);
+                    var position = Enum.ToObject(positions, i);
+                    Inspector.Set(entry, "_position", position);
+                    Inspector.Set(entry, "_avatarActiveState", true);
+                    Inspector.Set(entry, "_confirmButtonActiveState", position.ToString() != "MovedJoystick");
+                    entries.SetValue(entry, i);
+                }
+                Inspector.Set(avatar, "moveEntries", entries);
             }
-            Inspector.Set(avatar, "moveEntries", entries);
-            avatarObject.SetActive(false);
-            return avatar;
+            var manager = root.GetComponent(Game.GetType("UnityClient.Managers.TutorialSceneManager", true));
+            if (manager != null) Close(Inspector.Get(manager, "tutorialObjs"), "_scenarioAvatar");
         }
     }
 }

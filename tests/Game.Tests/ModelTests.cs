@@ -38,29 +38,6 @@ namespace Game.Tests
         static UserSerialization Serialization() { return new UserSerialization(QuietLog.Factory, t => t); }
 
         [Fact]
-        public void UserWrittenAndReadBackIsEqual()
-        {
-            var serialization = Serialization();
-            var user = NewUser(serialization);
-            Assert.True(user.ChangeNick("Captain"));
-            user.Wallet.AddMoney(Currency.Money, 1234);
-            user.Wallet.AddMoney(Currency.Gold, 56);
-            user.ForceSetTutorialStage(TutorialState.Ended);
-            var writer = new ByteWriter(256, 1 << 20);
-            serialization.Write(user, writer);
-
-            var copy = new User(QuietLog.Factory, serialization, user.Id);
-            serialization.Read(copy, new ByteReader(writer.Data, 0, writer.Position));
-
-            Assert.Equal("Captain", copy.NickName);
-            Assert.Equal(user.Wallet.Money, copy.Wallet.Money);
-            Assert.Equal(user.CurrentShipId, copy.CurrentShipId);
-            Assert.Equal(user.TutorialStage, copy.TutorialStage);
-            Assert.Equal(user.Ships.Ids().ToArray(), copy.Ships.Ids().ToArray());
-            Assert.Equal(user.Ships.ShipSlotsCount, copy.Ships.ShipSlotsCount);
-        }
-
-        [Fact]
         public void BuyingAShipIsRefusedWithoutMoneyAndPaysWhenAllowed()
         {
             var user = NewUser(Serialization());
@@ -141,8 +118,10 @@ namespace Game.Tests
             public void Failed(InvokationResult result, string message) { Failure = result; }
         }
 
+        // The login reply (the server's times, the user's bytes, which GarageService.MakeUser reads: the start test) is
+        // read by the user events' handler into IUserEvents; a command it does not know is refused.
         [Fact]
-        public void LoginReplyEventIsReadIntoTheUserEvents()
+        public void TheLoginReplyIsReadIntoTheUserEventsAndAnUnknownEventIsRefused()
         {
             var local = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
             var writer = new ByteWriter(64, 1024);
@@ -157,7 +136,7 @@ namespace Game.Tests
             Assert.True(waiter.Done);
             Assert.Equal(local, events.Local);
             Assert.Equal(local.AddSeconds(9), events.Server);
-            Assert.Equal(new byte[] { 1, 2, 3 }, events.Data.Data.Skip(events.Data.Offset).Take(events.Data.Count).ToArray());
+            Assert.Equal(new byte[] { 1, 2, 3 }, events.Data.MakeData());
 
             var unknown = new Waiter();
             new UserEventsHandler(events, new QuietLog()).ObjectCommand(unknown, 99, new ByteReader(new byte[0]));

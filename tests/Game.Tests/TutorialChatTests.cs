@@ -114,23 +114,7 @@ namespace Game.Tests
             Resources.RootPath = TestPaths.ResourcesFolder();
             UnityPlayer.Player.StartServer(); // finds the test's one listening
             UnityPlayer.Player.Boot();
-            SceneManager.RegisterScene(GameScene.Garage.Name(true), GarageSceneAsSaved);
             RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null);
-        }
-
-        // The garage scene as the player builds it, with the nick panel hidden until the garage opens it.
-        static void GarageSceneAsSaved(GameObject root)
-        {
-            typeof(UnityPlayer.Player).GetMethod("BuildGameScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { root, GameScene.Garage });
-            var garage = root.GetComponent<GarageSceneManager>();
-            var nickPanel = typeof(GarageSceneManager).GetField("_chooseNickPanel", BindingFlags.NonPublic | BindingFlags.Instance);
-            if (nickPanel.GetValue(garage) == null)
-            {
-                var panel = new GameObject("ChooseNickPanel");
-                panel.transform.SetParent(root.transform, false);
-                panel.SetActive(false);
-                nickPanel.SetValue(garage, panel.AddComponent<UnityClient.GUI_Scripts.Garage.ChooseNickPanel>());
-            }
         }
 
         // TutorialFSM keeps its machine private: the state it is in
@@ -140,44 +124,14 @@ namespace Game.Tests
             return fsm == null ? StateID.NullStateID : (StateID)fsm.GetType().GetProperty("CurrentStateID").GetValue(fsm);
         }
 
-        // Typed lines, as the player's standard input takes them. (Until the player's `touch`/`lift` commands are in:
-        // a finger put on the named object, on a joystick at an offset in its radius, and NGUI's press sent to it.)
-        private readonly Dictionary<string, int> _fingers = new Dictionary<string, int>();
+        // Typed lines, as the player's standard input takes them (Frame applies them, one a frame).
         private void Typed(params string[] lines)
         {
             foreach (var line in lines)
             {
-                var words = line.Split(' ');
-                if (words[0] == "touch" || words[0] == "lift") Finger(words);
-                else UnityPlayer.Commands.Enqueue(line);
+                UnityPlayer.Commands.Enqueue(line);
                 RunFrames(3);
             }
-        }
-
-        private void Finger(string[] words)
-        {
-            var name = words[1].Substring(words[1].LastIndexOf('/') + 1);
-            var go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(o => o.name == name);
-            if (words[0] == "lift")
-            {
-                var lifted = _fingers[name];
-                _fingers.Remove(name);
-                Input.SetTouches(Input.touches.Where(t => t.fingerId != lifted).ToArray());
-                if (go != null) UICamera.Notify(go, "OnPress", false);
-                return;
-            }
-            var position = Vector2.zero;
-            var stick = go.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == "JoystickController");
-            if (stick != null)
-            {
-                var centre = (Vector3)UnityPlayer.Inspector.Get(stick, "_joystickPos");
-                var radius = (float)stick.GetType().GetProperty("JoystickRadius", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stick);
-                position = new Vector2(centre.x, centre.y) + new Vector2(float.Parse(words[2].TrimEnd('r')), float.Parse(words[3].TrimEnd('r'))) * radius;
-            }
-            var finger = _fingers.Count == 0 ? 1 : _fingers.Values.Max() + 1;
-            _fingers[name] = finger;
-            Input.SetTouches(Input.touches.Append(new Touch { fingerId = finger, position = position, phase = TouchPhase.Began }).ToArray());
-            UICamera.Notify(go, "OnPress", true);
         }
 
         // A state of the tutorial reached, and its text read (each text on the map pauses the game until a touch
@@ -188,8 +142,8 @@ namespace Game.Tests
             RunFrames(30);
         }
 
-        const string Confirm = "touch ScenarioAvatar/confirmButton 0 0";
-        const string Confirmed = "lift ScenarioAvatar/confirmButton";
+        const string Confirm = "touch _scenarioAvatar/confirmButton 0 0";
+        const string Confirmed = "lift _scenarioAvatar/confirmButton";
 
         // The tutorial (job 5) as a new account plays it: welcomed in the garage, then on the tutorial map (its scene
         // as the player builds it) every state from the first move to the end: the touches confirm the texts, the
@@ -209,39 +163,42 @@ namespace Game.Tests
 
             Reach(StateID.MovementExplain);
             Assert.Equal("TutorialScene", SceneManager.GetActiveScene().name);
-            Typed("touch _moveJoystick 0 1r"); // the text confirmed, the ship drives ahead to the first wall
+            Typed("touch _moveJoystick 0 0.8r"); // the text confirmed, the ship drives ahead to the first wall
             Reach(StateID.AttackExplain);
-            Typed("lift _moveJoystick", "touch _attackJoystick 0 1r"); // fire at the targets
+            Typed("lift _moveJoystick", "touch _attackJoystick 0 0.8r"); // fire at the targets
             Reach(StateID.AttackEnemy1);
-            Typed("lift _attackJoystick", "touch _moveJoystick 0 1r"); // on to the second wall, where a helicopter rises
+            Typed("lift _attackJoystick", "touch _moveJoystick 0 0.8r"); // on to the second wall, where a helicopter rises
             Reach(StateID.AttackEnemy1, () => Share.TutorialScene.helicopters[0].activeSelf);
             Typed("lift _moveJoystick", Confirm, Confirmed);
             RunFrames(30);
-            Typed("touch _attackJoystick 0 1r"); // the second text confirmed, fire at the helicopter
+            Typed("touch _attackJoystick 0 0.8r"); // the second text confirmed, fire at the helicopter
             Reach(StateID.HealBonusExplain);
-            Typed("lift _attackJoystick", "touch _moveJoystick 0 1r"); // to the heal bonus
+            Typed("lift _attackJoystick", "touch _moveJoystick 0 0.8r"); // to the heal bonus
             Reach(StateID.DDBonusExplain, () => Time.timeScale < 1f);
-            Typed("lift _moveJoystick", "touch _moveJoystick 0 1r"); // to the double damage
+            Typed("lift _moveJoystick", "touch _moveJoystick 0 0.8r"); // to the double damage
             Reach(StateID.AttackEnemy2);
-            Typed("lift _moveJoystick", "touch _attackJoystick 0 1r"); // the second helicopter
+            Typed("lift _moveJoystick", "touch _attackJoystick 0 0.8r"); // the second helicopter
             Reach(StateID.TramplinExplain);
-            Typed("lift _attackJoystick", "touch _moveJoystick 0 1r"); // over the ramp to the third wall
+            Typed("lift _attackJoystick", "touch _moveJoystick 0 0.8r"); // over the ramp to the third wall
             Reach(StateID.AttackEnemy3BeforeRocket);
             Typed("lift _moveJoystick", Confirm, Confirmed); // the third helicopter fires a rocket
             Reach(StateID.EvadeRocket);
             Typed("touch _leftBoostButton 0 0"); // the boost dodges it
             Reach(StateID.AttackEnemy3AfterRocket);
-            Typed("lift _leftBoostButton", "touch _attackJoystick 0 1r");
+            Typed("lift _leftBoostButton", "touch _attackJoystick 0 0.8r");
             Reach(StateID.TutorialDone);
             Typed("lift _attackJoystick", Confirm, Confirmed);
 
             Reach(StateID.GetTutorialReward);
+            Assert.True(Share.GarageScene.rewardPanel.gameObject.activeSelf);
+            Typed("click _rewardPanel/_button"); // the reward's OK: the garage's part of the tutorial goes on
+            Reach(StateID.UpgradeShip);
             Assert.Equal(new[]
             {
                 StateID.Welcome, StateID.LoadTutorial1Scene, StateID.MovementExplain, StateID.AttackExplain, StateID.AttackEnemy1,
                 StateID.HealBonusExplain, StateID.DDBonusExplain, StateID.AttackEnemy2, StateID.TramplinExplain,
                 StateID.AttackEnemy3BeforeRocket, StateID.EvadeRocket, StateID.AttackEnemy3AfterRocket, StateID.TutorialDone,
-                StateID.LoadUpgradeShipScene, StateID.GetTutorialReward,
+                StateID.LoadUpgradeShipScene, StateID.GetTutorialReward, StateID.UpgradeShip,
             }, _visited.SkipWhile(s => s != StateID.Welcome));
             Assert.Equal(TutorialState.UpgradeShip, held.TutorialStage);
             var reward = RewardConfig.Get(RewardReason.CompleteTutorialScene1).Value;

@@ -1,8 +1,8 @@
 // Stand-in for PathologicalGames' PoolManager: SpawnPool keeps instances of prefabs, spawns (reuses a despawned
 // instance or instantiates a new one, then activates it) and despawns (deactivates, now or after a delay);
-// PoolManager.Pools holds the pools by name. A pool registers itself on Awake under its poolName, or its object's
-// name less "(Clone)". A prefab asked for by a name the pool does not hold (its list is set in the editor) is a
-// blank placeholder object of that name.
+// PoolManager.Pools holds the pools by name. A pool registers itself on Awake under its object's name less
+// "(Clone)". Its prefabs by name are the list a real pool is given in the editor (a scene's pool: the player fills
+// it); a prefab asked for by a name the pool does not hold is a blank placeholder object of that name.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,7 +16,7 @@ namespace PathologicalGames
 
     public class SpawnPool : MonoBehaviour
     {
-        public string poolName = "";
+        string poolName;
         public readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
         readonly List<Transform> spawned = new List<Transform>();
         readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform>();
@@ -24,7 +24,7 @@ namespace PathologicalGames
 
         void Awake()
         {
-            if (string.IsNullOrEmpty(poolName)) poolName = name.Replace("(Clone)", "");
+            poolName = name.Replace("(Clone)", "");
             PoolManager.Pools[poolName] = this;
         }
 
