@@ -12,6 +12,7 @@
 //                    OnPress(true). A second `touch` on the same Name moves that finger. One finger a Name.
 //   lift Name        lifts the finger on Name: OnPress(false), and OnClick if the finger did not move
 //   buttons          lists the active objects that take a click
+//   labels Name      prints the texts of the active labels in the active object Name (what the screen would show)
 //   wait N           applies the lines after it once N more seconds of game time have passed
 //   quit             quits (Application.Quit)
 using System;
@@ -85,11 +86,14 @@ namespace UnityPlayer
                     case "buttons":
                         foreach (var go in Clickable()) Debug.Log("button: " + Path(go));
                         break;
+                    case "labels":
+                        Labels(rest);
+                        break;
                     case "wait":
                         _waitUntil = Time.unscaledTime + float.Parse(rest, CultureInfo.InvariantCulture);
                         break;
                     default:
-                        Debug.LogWarning("unknown command '" + line + "' (key, mouse, click, type, touch, lift, buttons, wait, quit)");
+                        Debug.LogWarning("unknown command '" + line + "' (key, mouse, click, type, touch, lift, buttons, labels, wait, quit)");
                         break;
                 }
             }
@@ -160,6 +164,16 @@ namespace UnityPlayer
             Fingers.Remove(name);
             Debug.Log("lift " + name + ", finger " + finger.Id);
             Input.LiftFinger(finger.Id);
+        }
+
+        static void Labels(string name)
+        {
+            var go = Find("labels", name);
+            if (go == null) return;
+            foreach (var label in go.GetComponentsInChildren<TMPro.TextMeshPro>())
+                if (!string.IsNullOrEmpty(label.text)) Debug.Log("label: " + Path(label.gameObject) + ": " + label.text);
+            foreach (var label in go.GetComponentsInChildren<UILabel>())
+                if (!string.IsNullOrEmpty(label.text)) Debug.Log("label: " + Path(label.gameObject) + ": " + label.text);
         }
 
         // The active object of that name, or whose path ends with it (Parent/Child).

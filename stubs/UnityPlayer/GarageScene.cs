@@ -12,7 +12,7 @@ namespace UnityPlayer
         const string Garage = "UnityClient.GUI_Scripts.Garage.";
 
         // The camera orbits the ship (TBOrbit). The scene's inspector values: the mobile top panel and ship list, one
-        // window for the slot and one for selling that the manager and its GUI share, the lists' elements (ships, the
+        // window for the slot, one for selling and one ship panel that the manager and its GUI share, the lists' elements (ships, the
         // ship summary's parameters and abilities, the upgrade panel's parameter places, the premium panel's offers and
         // their places).
         static void BuildGarageScene(GameObject root, GameObject camera)
@@ -29,6 +29,7 @@ namespace UnityPlayer
             Inspector.Set(summary, "_shipParams", Parts(summary.gameObject, Garage + "ShipDescriptionParameter", 5));
             Inspector.Set(summary, "_shipAbils", Parts(summary.gameObject, Garage + "GarageAbilityIcon", 5));
             var upgrade = Place(garage, "_upgradeShipPanel", "UnityClient.GUI_Scripts.UpgradeShip.UpgradeShipPanel2");
+            Inspector.Set(gui, "_shipPanel", upgrade);
             Inspector.Set(upgrade, "_shipParamsPlaces", Enumerable.Range(0, 5).Select(i => Child(upgrade.gameObject, "place" + i).transform).ToArray());
             var premium = Place(garage, "_buyPremiumPanel", Garage + "BuyPremiumPanel");
             var offers = Enum.GetValues(typeof(PremiumOffer)).Cast<PremiumOffer>().Where(offer => offer != PremiumOffer.Unknown).ToArray();
@@ -59,7 +60,8 @@ namespace UnityPlayer
         };
 
         // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
-        // with its ActionButton.
+        // with its ActionButton; the reward panel's premium part set as the premium one; the abilities trees' icons
+        // made from the icon prefab (an asset, as Resources gives it).
         static void CompleteGarageScene(GameObject root)
         {
             var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
@@ -70,6 +72,11 @@ namespace UnityPlayer
             Close(Inspector.Get(gui, "_shipSummaryPanel"), "_tooltip");
             var sell = (GameObject)Inspector.Get(Inspector.Get(Inspector.Get(garage, "_upgradeShipPanel"), "buyShipComponent"), "sellButton");
             sell.AddComponent(Game.GetType("UnityClient.GUI_Scripts.ActionButton", true));
+            Inspector.Set(Inspector.Get(Inspector.Get(garage, "_rewardPanel"), "_premiumAccountReward"), "_isPremium", true);
+            var icon = Prefab("AbilityTreeElement", "UnityClient.GUI_Scripts.UpgradeShip.AbilityTreeElement").gameObject;
+            CompleteParts(icon);
+            foreach (var tree in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.UpgradeShip.AbilitiesTreePanel", true), true))
+                Inspector.Set(tree, "abilityIconPrefab", icon);
         }
     }
 }
