@@ -52,7 +52,10 @@ namespace GameServerStandIn
             GameServer.Log("room {0}: {1} with {2} bots until {3:T}", Id, map.Scene, bots, EndTime);
         }
 
-        public bool Open { get { return _closeTime == DateTime.MaxValue && Users.Count() < _map.MaxPlayers; } }
+        public bool Open { get { return !Finished && Users.Count() < _map.MaxPlayers; } }
+
+        /// <summary>The battle is over: the room shows its summary until it closes.</summary>
+        public bool Finished { get { return _closeTime != DateTime.MaxValue; } }
 
         /// <summary>When the room's present state ends: the battle, then its summary.</summary>
         public DateTime StateEndTime { get { return _closeTime == DateTime.MaxValue ? EndTime : _closeTime; } }

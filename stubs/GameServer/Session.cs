@@ -505,7 +505,9 @@ namespace GameServerStandIn
         void ICombatRoom.GameStats()
         {
             if (Room == null) return;
-            RoomEvents.GameStats(Room.Statistics(Room.Places(), Room.StateEndTime), true);
+            // the window is asked for once the statistics are final (the summary): during the battle the client's GUI
+            // closes the panel each frame unless a key or its button holds it, and each opening asks again
+            RoomEvents.GameStats(Room.Statistics(Room.Places(), Room.StateEndTime), Room.Finished);
         }
 
         void ICombatRoom.ForceRespawn(Cost cost)

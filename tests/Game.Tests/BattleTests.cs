@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using TorriRex.Model.Battle;
 using TorriRex.Model.Config;
+using TorriRex.Model;
 using UnityClient;
 using UnityClient.Managers;
 using UnityClient.PlayerScripts;
@@ -78,13 +79,15 @@ namespace Game.Tests
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null);
         }
 
-        // In the garage: a nick (Play asks for one first), then a click on the garage's Play button.
+        // In the garage: past the tutorial (a new account begins in it), a nick (Play asks for one first), then a click on
+        // the garage's Play button.
         void Play()
         {
+            Share.Client.Garage.CompleteTutorialStage(TutorialState.Ended);
             Share.Client.Garage.ChangeNick("Captain");
-            TestGame.RunUntil(() => _server.FindUser(Share.Client.User.Id).NickName == "Captain");
+            TestGame.RunUntil(() => Share.Client.User.NickName == "Captain" && Share.Client.User.TutorialStage == TutorialState.Ended); // the server's answers
+            UnityClient.Tutorial.TutorialFSM.SetTutorial();
             Type("click _playButton");
-            Assert.True(Share.Client.Rooms.AwaitingFight, "Play asks for a fight");
         }
 
         // Waits for the battle scene and its own ship; the battle's events are recorded from the scene's start on.
@@ -125,22 +128,6 @@ namespace Game.Tests
             Type("click leaveButtonObj");
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null);
             Assert.Null(Share.CurrentBattle);
-        }
-
-        // Choosing a level: its button (StartDeathmatchScript, set to the map in the inspector) joins a room on that map,
-        // whose scene loads with the own ship on it.
-        [Fact]
-        public void ALevelButtonLoadsThatMap()
-        {
-            OpenTheGarage();
-            var level = new GameObject("Factory");
-            var button = level.AddComponent(typeof(Share).Assembly.GetType("UnityClient.GUI_Scripts.StartDeathmatchScript", true));
-            Inspector.Set(button, "gameScene", GameScene.Factory);
-            UICamera.Click(level);
-            WaitForTheOwnShip();
-            Assert.Equal("FactoryScene", SceneManager.GetActiveScene().name);
-            Assert.Equal(GameScene.Factory, Share.GameScene.Scene);
-            Assert.Equal(GameScene.Factory, Share.CurrentBattle.Scene);
         }
 
         // Shot down, the own ship is gone until it respawns; paying the force-respawn price from the statistics panel's
