@@ -61,7 +61,8 @@ namespace UnityPlayer
 
         // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
         // with its ActionButton; the reward panel's premium part set as the premium one; the abilities trees' icons
-        // made from the icon prefab (an asset, as Resources gives it).
+        // made from the icon prefab (an asset, as Resources gives it); the chat's action window's button, which its other
+        // buttons are made from, with its sprite and its label.
         static void CompleteGarageScene(GameObject root)
         {
             var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
@@ -77,6 +78,12 @@ namespace UnityPlayer
             CompleteParts(icon);
             foreach (var tree in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.UpgradeShip.AbilitiesTreePanel", true), true))
                 Inspector.Set(tree, "abilityIconPrefab", icon);
+            foreach (var window in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.Chat.ChatActionWin", true), true))
+            {
+                var line = ((Component)Inspector.Get(window, "OneLine")).gameObject;
+                line.AddComponent<UISprite>();
+                Child(line, "Label").AddComponent<UILabel>();
+            }
         }
     }
 }

@@ -322,18 +322,14 @@ namespace Game.Tests
             var label = chat.LabelChat.GetComponent<UILabel>();
             RunUntil(() => label.text.Contains("|Neighbour|[-] hello"), 5);
 
-            // the action window's button as the scene holds it: its sprite and its label
             var line = chat.ChatActionWindow.OneLine;
-            line.gameObject.AddComponent<UISprite>().height = 30;
-            var caption = new GameObject("Label");
-            caption.transform.SetParent(line.transform, false);
-            caption.AddComponent<UILabel>();
             Func<UIButton[]> buttons = () => line.transform.parent.GetComponentsInChildren<UIButton>().ToArray();
-            Action clickTheLine = () =>
-            {
-                UICamera.lastHit = new RaycastHit { point = label.transform.TransformPoint(new Vector3(0, label.height * 0.5f - chat.LabelChat.LineHeight * 0.5f, 0)) };
-                UICamera.Click(label.gameObject);
-            };
+            // a tap on the label's top line, the neighbour's: its offset on the screen from the label's centre
+            var camera = UICamera.mainCamera;
+            var top = camera.WorldToScreenPoint(label.transform.TransformPoint(new Vector3(0, label.height * 0.5f - chat.LabelChat.LineHeight * 0.5f, 0)))
+                - camera.WorldToScreenPoint(label.transform.position);
+            var finger = chat.name + "/" + label.name;
+            Action clickTheLine = () => Typed(FormattableString.Invariant($"touch {finger} {top.x} {top.y}"), "lift " + finger);
 
             clickTheLine();
             Assert.True(chat.ChatActionWindow.Visible);

@@ -3,7 +3,8 @@
 // (hover, press, release, "OnClick") that the player's typed clicks and the tests use. Touches: the first UI camera's
 // Update sends OnPress(true) to the object under a finger that went down this frame, and OnPress(false) when it is
 // lifted, then OnClick if the finger did not move. NGUI finds that object by a raycast through the widgets' colliders;
-// nothing is drawn here, so whoever puts the finger down names it (SetTouchedObject).
+// nothing is drawn here, so whoever puts the finger down names it (SetTouchedObject); the touched point on that object's
+// plane is the last hit's point, as the raycast's would be.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -77,6 +78,9 @@ public class UICamera : MonoBehaviour
         foreach (var touch in Input.touches)
         {
             if (!touchedObjects.TryGetValue(touch.fingerId, out var go)) continue;
+            var ray = GetComponent<Camera>().ScreenPointToRay(touch.position);
+            if (new Plane(go.transform.forward, go.transform.position).Raycast(ray, out var enter))
+                lastHit = new RaycastHit { point = ray.GetPoint(enter) };
             if (touch.phase == TouchPhase.Began)
             {
                 hoveredObject = go;
