@@ -4,7 +4,8 @@
 //
 // The map is the server's tutorial map (its spawn points and bonuses, GameServerStandIn.MapsConfig) laid out as a
 // course from spawn point 0 along -x: the first invisible wall, the targets to the side, the second wall, the heal
-// and double-damage bonuses, the ramp and the third wall, the helicopters ahead; the boss's place between spawn point 3 (where the boss fight starts) and the centre.
+// and double-damage bonuses, the ramp and the third wall, the helicopters ahead; the boss's place between spawn point
+// 3 (where the boss fight starts) and the centre, the pointer and the cannonball's prefabs of the boss fight.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -86,6 +87,13 @@ namespace UnityPlayer
             Add(rampTrigger, "UnityClient.Tutorial.TramplinSpeedScript");
             Inspector.Set(objects, "_tramplinObj", ramp);
 
+            // the pointer that the boss fight sets at the cannonball's icon, swinging by its tween
+            var pointer = Child(root, "Pointer");
+            pointer.AddComponent<TweenPosition>();
+            pointer.SetActive(false);
+            Inspector.Set(objects, "_pointer", pointer);
+            Cannonball();
+
             foreach (var hud in new[] { "_targetHUD", "_helicopterHUD", "_piraniaHUD" })
                 Inspector.Set(objects, hud, Hud("Tutorial" + hud));
 
@@ -115,6 +123,22 @@ namespace UnityPlayer
 
         // The rocket that the helicopters and the boss fire (its shell a mesh).
         static GameObject Rocket() => Meshes(Prefab("TutorialRocket", "UnityClient.Weapons.TutorialRocket"), "shellController").gameObject;
+
+        // The cannonball that the boss fight teaches (the battle's ability prefabs, UnityInstancesConfig): its shell flies
+        // as a body with its shadow below, its burst deals the damage around it.
+        static void Cannonball()
+        {
+            var entry = Inspector.Get(Inspector.Get(Instances(), "_abilities"), "_cannonball");
+            var shell = Prefab("TutorialCannonball", "UnityClient.Effects.Abilities.Cannonball");
+            if (shell.GetComponent<Rigidbody>() == null)
+            {
+                shell.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+                shell.gameObject.AddComponent<Rigidbody>();
+                Inspector.Set(shell, "CannonBallShadow", Blank("TutorialCannonballShadow", "UnityClient.Mobs.MobShadowScript"));
+            }
+            Inspector.Set(entry, "_shell", shell.gameObject);
+            Inspector.Set(entry, "_burst", Blank("TutorialCannonballBurst", "UnityClient.Effects.AbilityBurstExplosionController"));
+        }
 
         // A HUD prefab that follows its object and shows its damage.
         static Component Hud(string path)

@@ -8,6 +8,7 @@ using TorriRex.Model;
 using TorriRex.Model.Config;
 using TorriRex.Model.Types;
 using UnityClient;
+using UnityClient.Controllers;
 using UnityClient.GUI_Scripts.InGameGUI;
 using UnityClient.Managers;
 using UnityClient.Tutorial;
@@ -206,22 +207,29 @@ namespace Game.Tests
             Assert.False(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
         }
 
+        // An earlier visit played the map: the player's account (the development login) stands at UpgradeShip, and the
+        // garage's calls of that visit are made; the server's user once it holds them.
+        private User EarlierVisit(Action garage, Func<User, bool> done)
+        {
+            ConnectOther(null);
+            RunUntil(() => _other.User != null, 5);
+            var held = _server.FindUser(_other.User.Id);
+            _other.Garage.CompleteTutorialStage(TutorialState.TutorialMap);
+            _other.Garage.CompleteTutorialStage(TutorialState.UpgradeShip);
+            garage();
+            RunUntil(() => held.TutorialStage == TutorialState.UpgradeShip && done(held), 5);
+            _other.Disconnect();
+            _other = null;
+            _otherContext = null;
+            return held;
+        }
+
         // A player who left after the map (the account at UpgradeShip) is taken at the login straight to the map's
         // reward (TutorialFSM.SetTutorial's other branch), paid once.
         [Fact]
         public void APlayerBackFromTheTutorialMapIsGivenItsRewardOnceInTheGarage()
         {
-            // an earlier visit played the map: the player's account stands at UpgradeShip
-            ConnectOther(null);
-            RunUntil(() => _other.User != null, 5);
-            var id = _other.User.Id;
-            _other.Garage.CompleteTutorialStage(TutorialState.TutorialMap);
-            _other.Garage.CompleteTutorialStage(TutorialState.UpgradeShip);
-            RunUntil(() => _server.FindUser(id).TutorialStage == TutorialState.UpgradeShip, 5);
-            _other.Disconnect();
-            _other = null;
-            _otherContext = null;
-            var held = _server.FindUser(id);
+            var held = EarlierVisit(() => { }, user => user.TutorialStage == TutorialState.UpgradeShip);
             var money = held.Wallet[Currency.Money];
             Assert.True(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
 
@@ -234,6 +242,47 @@ namespace Game.Tests
             Assert.Equal(held.Wallet[Currency.Money], Share.Client.User.Wallet[Currency.Money]);
             Assert.True(Share.GarageScene.rewardPanel.gameObject.activeSelf);
             Assert.Equal(new[] { StateID.LoadUpgradeShipScene, StateID.GetTutorialReward }, _visited.SkipWhile(s => s != StateID.LoadUpgradeShipScene));
+        }
+
+        // The boss fight (the tutorial map's second visit): an account that did the garage's part on an earlier visit
+        // (the map's reward taken, the gun upgraded, the cannonball bought, the premium given) confirms the farewell in
+        // the garage and is taken to the map again (UpgradeShipDoneState: the stage Exam); there the ship shoots the
+        // boss, its cannonball breaks the boss's armour, the boss dies and the tutorial ends in the garage.
+        [Fact]
+        public void APlayerBackFromTheGarageFightsTheBossOnTheTutorialMapToItsEnd()
+        {
+            var held = EarlierVisit(() =>
+            {
+                _other.Garage.GiveReward(RewardReason.CompleteTutorialScene1);
+                _other.Garage.UpgradeShip(ShipParameterType.GunDamage, ShipId.Fisher, false, true);
+                _other.Garage.UpgradeAbility(ShipId.Fisher, AbilityId.Cannonball, false, true);
+                _other.Garage.GiveReward(RewardReason.TutorialPresentPremium);
+            }, user => user.Premium && user.Ships[ShipId.Fisher].Abilities.Level(AbilityId.Cannonball) > 0);
+
+            StartToGarage();
+            Reach(StateID.UpgradeShipDone);
+            Typed(Confirm, Confirmed); // the farewell confirmed: the stage Exam, the map again
+            Reach(StateID.BossFight);
+            Assert.Equal("TutorialScene", SceneManager.GetActiveScene().name);
+            Assert.Equal(TutorialState.Exam, held.TutorialStage);
+            var boss = Share.TutorialScene.boss.GetComponent<GamePlayObject>().Id;
+            Typed(Confirm, Confirmed);
+            RunFrames(30);
+            Typed("touch _attackJoystick 0 0.8r"); // the second text confirmed, fire at the boss
+            Typed("click _attackJoystick/SceneAbilityIcon0"); // the cannonball breaks its armour
+            Reach(StateID.ExamDone);
+            lock (_log) Assert.Contains(_log, l => l.Contains("Victim: " + boss + ",") && l.Contains("DamageType: Effect"));
+            Typed("lift _attackJoystick", Confirm, Confirmed);
+
+            Reach(StateID.TutorialComplete);
+            Assert.Equal("MobileGarageScene", SceneManager.GetActiveScene().name);
+            Assert.Equal(TutorialState.Complete, held.TutorialStage);
+            RunUntil(() => !held.CanReceiveReward(RewardReason.CompleteTutorialScene2), 5);
+            Assert.Equal(new[]
+            {
+                StateID.UpgradeShipDone, StateID.LoadTutorial2Scene, StateID.BossFight, StateID.ExamDone,
+                StateID.LoadTutorialCompleteScene, StateID.TutorialComplete,
+            }, _visited.SkipWhile(s => s != StateID.UpgradeShipDone));
         }
 
         // a line typed on the keyboard, then Enter
