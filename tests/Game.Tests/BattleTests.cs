@@ -62,17 +62,6 @@ namespace Game.Tests
 
         bool Recorded(string line) { lock (_events) return _events.Contains(line); }
 
-        // Typed lines, each applied as the player applies it before a frame, then the frame.
-        static void Type(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                UnityPlayer.Commands.Enqueue(line);
-                UnityPlayer.Commands.Apply();
-                PlayerLoop.RunFrame();
-            }
-        }
-
         static void OpenTheGarage()
         {
             UnityPlayer.Player.Boot();
@@ -87,7 +76,7 @@ namespace Game.Tests
             Share.Client.Garage.ChangeNick("Captain");
             TestGame.RunUntil(() => Share.Client.User.NickName == "Captain" && Share.Client.User.TutorialStage == TutorialState.Ended); // the server's answers
             UnityClient.Tutorial.TutorialFSM.SetTutorial();
-            Type("click _playButton");
+            TestGame.Type("click _playButton");
         }
 
         // Waits for the battle scene and its own ship; the battle's events are recorded from the scene's start on.
@@ -116,16 +105,16 @@ namespace Game.Tests
             TestGame.RunUntil(() => !ship.Model.Effects.IsActive(EffectId.StartInvul)); // the start invulnerability passes
             var start = ship.transform.position;
 
-            Type("touch _moveJoystick 0 0.8r");
+            TestGame.Type("touch _moveJoystick 0 0.8r");
             TestGame.RunUntil(() => Vector2.Distance(Flat(start), Flat(ship.transform.position)) > 1f);
 
-            Type("touch _attackJoystick 0.8r 0");
+            TestGame.Type("touch _attackJoystick 0.8r 0");
             TestGame.RunUntil(() => Recorded("Shot " + Share.Client.User.Id)); // the own shot comes back from the server
 
             // the game menu (Escape) and its leave button
-            Type("lift _attackJoystick", "lift _moveJoystick", "key Escape");
+            TestGame.Type("lift _attackJoystick", "lift _moveJoystick", "key Escape");
             TestGame.RunUntil(() => GameGui("_gameSettings").gameObject.activeSelf);
-            Type("click leaveButtonObj");
+            TestGame.Type("click leaveButtonObj");
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<GarageSceneManager>() != null);
             Assert.Null(Share.CurrentBattle);
         }

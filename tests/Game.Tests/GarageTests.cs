@@ -75,14 +75,6 @@ namespace Game.Tests
             => target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
         static void Click(object button) => UICamera.Click(button as GameObject ?? ((Component)button).gameObject);
 
-        // A typed line, applied as the player applies it before a frame, then the frame.
-        static void Type(string line)
-        {
-            Commands.Enqueue(line);
-            Commands.Apply();
-            PlayerLoop.RunFrame();
-        }
-
         // A player past the tutorial, whose first ship has the levels to buy the next, with money on the account
         // (the admin's commands) and a nick if given, back in a fresh garage.
         void Prepare(bool money = true, string nick = null)
@@ -210,8 +202,8 @@ namespace Game.Tests
             // the nick: the garage asks for one when the player has none; it is typed, Enter sends it
             var nickPanel = Garage.chooseNickPanel;
             Assert.True(nickPanel.gameObject.activeSelf);
-            Type("type Captain Nemo");
-            Answered(() => Type("key Return"));
+            TestGame.Type("type Captain Nemo");
+            Answered(() => TestGame.Type("key Return"));
             Assert.Equal("Captain Nemo", User.NickName);
             Assert.Equal("Captain Nemo", Held.NickName);
             Assert.False(nickPanel.gameObject.activeSelf);

@@ -19,6 +19,17 @@ namespace Game.Tests
             }
         }
 
+        // Typed lines, each applied as the player applies it before a frame, then the frame.
+        public static void Type(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                UnityPlayer.Commands.Enqueue(line);
+                UnityPlayer.Commands.Apply();
+                PlayerLoop.RunFrame();
+            }
+        }
+
         // Runs frames until `done`, failing after `seconds` of wall time.
         public static void RunUntil(Func<bool> done, double seconds = 30)
         {

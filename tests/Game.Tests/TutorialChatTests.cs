@@ -285,25 +285,26 @@ namespace Game.Tests
             }, _visited.SkipWhile(s => s != StateID.UpgradeShipDone));
         }
 
-        // a line typed on the keyboard, then Enter
-        private void Type(string line)
+        // a line typed into the selected input, then Enter
+        private void Type(string line) => Typed("type " + line, "key Return");
+
+        // The garage with another player in the chat's room (under a nick, if given): the garage's chat, connected.
+        private UnityClient.GUI_Scripts.Chat.ChatPanelBase WithANeighbourInTheChat(string login, string nick)
         {
-            Input.AddInputString(line);
-            RunFrames(2);
-            Input.TapKey(KeyCode.Return);
-            RunFrames(2);
+            ConnectOther(login);
+            StartToGarage();
+            RunUntil(() => _other.User != null, 5);
+            if (nick != null) _other.Garage.ChangeNick(nick);
+            _other.Chat.Enter(1);
+            var chat = Share.GarageScene.Chat;
+            RunUntil(() => chat.ConnectedChat, 5);
+            return chat;
         }
 
         [Fact]
         public void AChatLineTypedInTheGarageReachesTheRoomAndAnotherPlayersLineIsShown()
         {
-            ConnectOther("chat-neighbour");
-            StartToGarage();
-            RunUntil(() => _other.User != null, 5);
-            _other.Garage.ChangeNick("Neighbour");
-            _other.Chat.Enter(1);
-            var chat = Share.GarageScene.Chat;
-            RunUntil(() => chat.ConnectedChat, 5);
+            var chat = WithANeighbourInTheChat("chat-neighbour", "Neighbour");
 
             Share.Client.Garage.ChangeNick("Captain"); // the chat sends under a valid nick only
 
@@ -329,12 +330,7 @@ namespace Game.Tests
         [Fact]
         public void TheChatKeepsConsoleCommandsAndFloodOutOfTheRoom()
         {
-            ConnectOther("chat-listener");
-            StartToGarage();
-            RunUntil(() => _other.User != null, 5);
-            _other.Chat.Enter(1);
-            var chat = Share.GarageScene.Chat;
-            RunUntil(() => chat.ConnectedChat, 5);
+            var chat = WithANeighbourInTheChat("chat-listener", null);
             Share.Client.Garage.ChangeNick("Captain");
             var label = chat.LabelChat.GetComponent<UILabel>();
             var me = Share.Client.User.Id;
@@ -360,13 +356,7 @@ namespace Game.Tests
         [Fact]
         public void AClickOnAnotherPlayersLineAnswersOrComplainsThroughTheChatsDialogs()
         {
-            ConnectOther("chat-neighbour");
-            StartToGarage();
-            RunUntil(() => _other.User != null, 5);
-            _other.Garage.ChangeNick("Neighbour");
-            _other.Chat.Enter(1);
-            var chat = Share.GarageScene.Chat;
-            RunUntil(() => chat.ConnectedChat, 5);
+            var chat = WithANeighbourInTheChat("chat-neighbour", "Neighbour");
             _other.Chat.Message("hello");
             var label = chat.LabelChat.GetComponent<UILabel>();
             RunUntil(() => label.text.Contains("|Neighbour|[-] hello"), 5);
