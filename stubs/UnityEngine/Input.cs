@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Input, KeyCode and Touch: the player program presses keys, moves the mouse, types
 // characters and puts fingers on the touch screen through Input.SetKey / TapKey / SetMousePosition / AddInputString /
-// PutFinger / LiftFinger (or SetTouches); the game reads the usual static API. What the player does between two frames
+// PutFinger / LiftFinger; the game reads the usual static API. What the player does between two frames
 // is seen during the next one: key down/up edges (a press and release between two frames still gives one GetKeyDown
 // and one GetKeyUp), the typed characters, a finger's phase (Began when put down, Moved when put elsewhere, then
 // Stationary; Ended for one frame when lifted, then gone; one change a finger a frame, the next waits a frame).
@@ -27,7 +27,6 @@ namespace UnityEngine
         static Vector3 mouse, lastMouse, mouseDelta;
         static string pendingString = "", frameString = "";
         static List<Touch> m_Touches = new List<Touch>();
-        static Touch[] pendingTouches;
         static readonly List<(int finger, Vector2? position)> pendingFingers = new List<(int, Vector2?)>();
 
         // ---- the player's side ----
@@ -40,7 +39,6 @@ namespace UnityEngine
         public static void SetMousePosition(Vector3 position) { mouse = position; }
         public static void AddInputString(string s) { pendingString += s; }
         // the touches as given, phases included, from the next frame on
-        public static void SetTouches(params Touch[] touches) { pendingTouches = touches ?? new Touch[0]; pendingFingers.Clear(); }
         // a finger put down at a screen position (Began), or put elsewhere if it is down (Moved)
         public static void PutFinger(int fingerId, Vector2 position) => pendingFingers.Add((fingerId, position));
         public static void LiftFinger(int fingerId) => pendingFingers.Add((fingerId, null));
@@ -49,7 +47,7 @@ namespace UnityEngine
         {
             foreach (var s in new[] { held, pendingDown, pendingUp, down, up, releaseAfterFrame }) s.Clear();
             mouse = lastMouse = mouseDelta = Vector3.zero; pendingString = frameString = "";
-            m_Touches.Clear(); pendingTouches = null; pendingFingers.Clear();
+            m_Touches.Clear(); pendingFingers.Clear();
         }
 
         internal static void BeginFrame()
@@ -63,12 +61,6 @@ namespace UnityEngine
 
         static void BeginTouches()
         {
-            if (pendingTouches != null)
-            {
-                m_Touches = pendingTouches.ToList();
-                pendingTouches = null;
-                return;
-            }
             m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < m_Touches.Count; i++) m_Touches[i] = With(m_Touches[i], TouchPhase.Stationary, m_Touches[i].position);
             var changed = new HashSet<int>();
