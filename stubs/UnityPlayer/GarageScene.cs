@@ -20,6 +20,7 @@ namespace UnityPlayer
             camera.AddComponent<TBOrbit>();
             var garage = Add(root, "UnityClient.Managers.GarageSceneManager");
             var gui = Place(garage, "_gui", "UnityClient.Managers.GarageSceneGui");
+            DeveloperButtons(gui);
             Place(gui, "_topPanel", Garage + "MobileTopGaragePanel");
             Inspector.Set(garage, "_buySlotPanel", Place(gui, "_buySlotPanel", "UnityClient.GUI_Scripts.BuySlotPanel"));
             Inspector.Set(garage, "_sellShipPanel", Place(gui, "_sellShipPanel", "UnityClient.GUI_Scripts.SellShipPanel"));
@@ -43,6 +44,16 @@ namespace UnityPlayer
             var part = Add(Child(owner.gameObject, field), typeName);
             Inspector.Set(owner, field, part);
             return part;
+        }
+
+        // The test build's panel of developer buttons (GarageSceneGui shows it in a test build): add money, add exp, reset
+        // the user, restart the tutorial, each a click component on a collider.
+        static void DeveloperButtons(Component gui)
+        {
+            var panel = Child(gui.gameObject, "_testButtonsPanel");
+            Inspector.Set(gui, "_testButtonsPanel", panel);
+            foreach (var button in new[] { "UnityClient.test.DevelopAddMoney", "UnityClient.test.DevelopAddExp", "UnityClient.test.ResetUser", "UnityClient.GUI_Scripts.RestartTutorialButton" })
+                Add(Child(panel, button.Substring(button.LastIndexOf('.') + 1)), button).gameObject.AddComponent<BoxCollider>();
         }
 
         // The windows that the garage opens on demand, fields of the manager and of its GUI, closed; with them two

@@ -33,6 +33,7 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
+            UnityPlayer.Player.TestBuild = false;
             if (_server != null)
             {
                 UnityPlayer.Player.Shutdown();
@@ -204,27 +205,29 @@ namespace Game.Tests
             Assert.Equal(1, Logged("flurry event: Auth AuthState=Success"));
         }
 
-        // Job 9: add exp through AdminService and reset through the garage service, the developer buttons' paths
-        // (add money: LoginTests)
+        // Job 9: the test build's developer buttons in the garage's test panel: add exp (to the ship of the upgrade panel)
+        // and money through AdminService, reset the user through the garage service
         [Fact]
         public void TheDeveloperButtonsAddExpAndResetTheUser()
         {
+            UnityPlayer.Player.TestBuild = true;
             StartToGarage();
+            for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(); // the gui's first update fills the ship summary
             var shipId = Share.Client.User.CurrentShipId;
             var held = _server.FindUser(Share.Client.User.Id);
             var exp = Share.Client.User.Ships[shipId].Exp;
             var money = Share.Client.User.Wallet.Money;
+            int answers = 0;
+            Share.Client.Garage.UserUpdated += () => answers++;
 
-            Call(Game.GetType("UnityClient.Network.DevelopClass", true), "AddExp", shipId);
+            TestGame.Type("click _upgradeButton", "click DevelopAddExp", "click _backButton", "click DevelopAddMoney");
             Assert.True(Share.Client.User.Ships[shipId].Exp > exp);
-            TestGame.RunUntil(() => held.Ships[shipId].Exp == Share.Client.User.Ships[shipId].Exp);
-            Share.Client.Admin.ForceAddMoney(TorriRex.Model.Types.Currency.Money, 500);
-            TestGame.RunUntil(() => held.Wallet.Money.Equals(Share.Client.User.Wallet.Money));
+            TestGame.RunUntil(() => answers >= 2); // the server's user after each
+            Assert.Equal(held.Ships[shipId].Exp, Share.Client.User.Ships[shipId].Exp);
+            Assert.NotEqual(money, held.Wallet.Money);
 
             // the reset button: the default user again, on both sides
-            var reset = new GameObject("ResetUser");
-            reset.AddComponent(Game.GetType("UnityClient.test.ResetUser", true));
-            UICamera.Click(reset);
+            TestGame.Type("click ResetUser");
             Assert.Equal(exp, Share.Client.User.Ships[shipId].Exp);
             Assert.Equal(money, Share.Client.User.Wallet.Money);
             TestGame.RunUntil(() => held.Ships[shipId].Exp == exp && held.Wallet.Money.Equals(money));
