@@ -36,6 +36,7 @@ namespace UnityClient.GUI_Scripts.Garage
         {
             var user = Share.Client.User;
             Reward reward = user.DailyBonus.NextReward(user);
+            reward.ShipId = user.CurrentShipId; // the reward panel shows a reward on a ship
             Share.Client.Garage.GiveDailyBonus(friends);
             GUIUtils.SetActive(false, gameObject);
             if (Share.GarageScene)
