@@ -92,7 +92,6 @@ namespace UnityPlayer
             pointer.AddComponent<TweenPosition>();
             pointer.SetActive(false);
             Inspector.Set(objects, "_pointer", pointer);
-            Cannonball();
 
             foreach (var hud in new[] { "_targetHUD", "_helicopterHUD", "_piraniaHUD" })
                 Inspector.Set(objects, hud, Hud("Tutorial" + hud));
