@@ -207,17 +207,16 @@ namespace Game.Tests
             Assert.False(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
         }
 
-        // An earlier visit played the map: the player's account (the development login) stands at UpgradeShip, and the
-        // garage's calls of that visit are made; the server's user once it holds them.
-        private User EarlierVisit(Action garage, Func<User, bool> done)
+        // An earlier visit played the map: the player's account (the development login) stands at UpgradeShip; the
+        // server's user once it holds that.
+        private User EarlierVisit()
         {
             ConnectOther(null);
             RunUntil(() => _other.User != null, 5);
             var held = _server.FindUser(_other.User.Id);
             _other.Garage.CompleteTutorialStage(TutorialState.TutorialMap);
             _other.Garage.CompleteTutorialStage(TutorialState.UpgradeShip);
-            garage();
-            RunUntil(() => held.TutorialStage == TutorialState.UpgradeShip && done(held), 5);
+            RunUntil(() => held.TutorialStage == TutorialState.UpgradeShip, 5);
             _other.Disconnect();
             _other = null;
             _otherContext = null;
@@ -229,7 +228,7 @@ namespace Game.Tests
         [Fact]
         public void APlayerBackFromTheTutorialMapIsGivenItsRewardOnceInTheGarage()
         {
-            var held = EarlierVisit(() => { }, user => user.TutorialStage == TutorialState.UpgradeShip);
+            var held = EarlierVisit();
             var money = held.Wallet[Currency.Money];
             Assert.True(held.CanReceiveReward(RewardReason.CompleteTutorialScene1));
 
@@ -244,23 +243,34 @@ namespace Game.Tests
             Assert.Equal(new[] { StateID.LoadUpgradeShipScene, StateID.GetTutorialReward }, _visited.SkipWhile(s => s != StateID.LoadUpgradeShipScene));
         }
 
-        // The boss fight (the tutorial map's second visit): an account that did the garage's part on an earlier visit
-        // (the map's reward taken, the gun upgraded, the cannonball bought, the premium given) confirms the farewell in
-        // the garage and is taken to the map again (UpgradeShipDoneState: the stage Exam); there the ship shoots the
-        // boss, its cannonball breaks the boss's armour, the boss dies and the tutorial ends in the garage.
+        // The garage's part and the boss fight (the tutorial map's second visit), typed as the README's session types
+        // them: a player back from the map takes its reward; the backlit upgrade button, a touch on the wallet, the gun
+        // upgraded, the cannonball bought, the premium present; the farewell confirmed takes the ship to the map again
+        // (the stage Exam); there it shoots the boss, its cannonball breaks the boss's armour, the boss dies; in the
+        // garage the tutorial's reward and the nick that the last farewell asks end the tutorial.
         [Fact]
-        public void APlayerBackFromTheGarageFightsTheBossOnTheTutorialMapToItsEnd()
+        public void APlayerBackFromTheTutorialMapPlaysTheGarageAndTheBossFightToTheTutorialsEnd()
         {
-            var held = EarlierVisit(() =>
-            {
-                _other.Garage.GiveReward(RewardReason.CompleteTutorialScene1);
-                _other.Garage.UpgradeShip(ShipParameterType.GunDamage, ShipId.Fisher, false, true);
-                _other.Garage.UpgradeAbility(ShipId.Fisher, AbilityId.Cannonball, false, true);
-                _other.Garage.GiveReward(RewardReason.TutorialPresentPremium);
-            }, user => user.Premium && user.Ships[ShipId.Fisher].Abilities.Level(AbilityId.Cannonball) > 0);
-
+            var held = EarlierVisit();
             StartToGarage();
+            Reach(StateID.GetTutorialReward);
+            Typed("click _rewardPanel/_button");
+            Reach(StateID.UpgradeShip);
+            Typed("click _shipSummaryPanel/_upgradeButton");
+            RunFrames(30);
+            Typed("touch _moneysBack 0 0", "lift _moneysBack");
+            RunFrames(30);
+            Typed("click _shipParamTemplate(Clone)0/_upgradeButton");
+            Reach(StateID.BuyAbility);
+            Typed("click AbilityTreeElement(Clone)", "click _abilityBuyPanel/buyButton");
+            RunFrames(30);
+            Typed(Confirm, Confirmed);
+            Reach(StateID.PresentPremium);
+            Typed(Confirm, Confirmed);
+            RunFrames(30);
+            Typed("touch _premiumWidget 0 0", "lift _premiumWidget");
             Reach(StateID.UpgradeShipDone);
+            Assert.True(held.Premium && held.Ships[ShipId.Fisher].Abilities.Level(AbilityId.Cannonball) > 0);
             Typed(Confirm, Confirmed); // the farewell confirmed: the stage Exam, the map again
             Reach(StateID.BossFight);
             Assert.Equal("TutorialScene", SceneManager.GetActiveScene().name);
@@ -278,11 +288,17 @@ namespace Game.Tests
             Assert.Equal("MobileGarageScene", SceneManager.GetActiveScene().name);
             Assert.Equal(TutorialState.Complete, held.TutorialStage);
             RunUntil(() => !held.CanReceiveReward(RewardReason.CompleteTutorialScene2), 5);
+            Typed("click _rewardPanel/_button");
+            RunFrames(30);
+            Typed(Confirm, Confirmed); // the farewell asks for a nick
+            RunFrames(30);
+            Typed("type Captain", "key Return");
+            RunUntil(() => held.TutorialStage == TutorialState.Ended && held.NickName == "Captain", 5);
             Assert.Equal(new[]
             {
-                StateID.UpgradeShipDone, StateID.LoadTutorial2Scene, StateID.BossFight, StateID.ExamDone,
-                StateID.LoadTutorialCompleteScene, StateID.TutorialComplete,
-            }, _visited.SkipWhile(s => s != StateID.UpgradeShipDone));
+                StateID.UpgradeShip, StateID.BuyAbility, StateID.PresentPremium, StateID.UpgradeShipDone, StateID.LoadTutorial2Scene,
+                StateID.BossFight, StateID.ExamDone, StateID.LoadTutorialCompleteScene, StateID.TutorialComplete, StateID.EndTutorial,
+            }, _visited.SkipWhile(s => s != StateID.UpgradeShip));
         }
 
         // a line typed into the selected input, then Enter
