@@ -1,7 +1,9 @@
 // Stand-in for the garage's Unity scene (MobileGarageScene): its manager, and what the game's panels look up that
 // blank placeholders lack, given as the saved scene holds it before anything wakes. Nothing here is art.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using TorriRex.Model.Config;
 using UnityEngine;
 
@@ -13,8 +15,8 @@ namespace UnityPlayer
 
         // The camera orbits the ship (TBOrbit). The scene's inspector values: the mobile top panel and ship list, one
         // window for the slot, one for selling and one ship panel that the manager and its GUI share, the lists' elements (ships, the
-        // ship summary's parameters and abilities, the upgrade panel's parameter places, the premium panel's offers and
-        // their places).
+        // ship summary's parameters and abilities, the upgrade panel's parameter places, the
+        // premium panel's offers and their places, the mobile achievements window's entries, one for each achievement).
         static void BuildGarageScene(GameObject root, GameObject camera)
         {
             camera.AddComponent<TBOrbit>();
@@ -35,6 +37,11 @@ namespace UnityPlayer
             var offers = Enum.GetValues(typeof(PremiumOffer)).Cast<PremiumOffer>().Where(offer => offer != PremiumOffer.Unknown).ToArray();
             Inspector.Set(premium, "_entryTypes", offers);
             Inspector.Set(premium, "_places", offers.Select(offer => Child(premium.gameObject, "place" + offer).transform).ToArray());
+            var achieves = Place(gui, "_achievesPanel", "UnityClient.GUI_Scripts.Achievements.AchievesPanel");
+            var entries = (IList)Activator.CreateInstance(achieves.GetType().GetField("_entries", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+            foreach (var entry in Parts(achieves.gameObject, "UnityClient.GUI_Scripts.Achievements.AchieveEntry", AchieveConfig.Count(AchieveGroup.All)))
+                entries.Add(entry);
+            Inspector.Set(achieves, "_entries", entries);
         }
 
         // A child named after the owner's serialized field, carrying the component that the field holds.

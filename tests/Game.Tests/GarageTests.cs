@@ -310,13 +310,15 @@ namespace Game.Tests
             Click(Field(rewardPanel, "_button"));
             Assert.False(rewardPanel.gameObject.activeSelf);
 
-            // the achievements: finishing the tutorial has a prize; its entry in the panel gets the button that takes it
+            // the achievements: finishing the tutorial has a prize; the top panel's button opens the achievements
+            // window, where the prize's entry shows the button that takes it
             Assert.True(User.Achieves.IsPrizeAvailable(AchieveId.FinishTutorial));
             var before = User.Wallet.ToString();
-            var achievements = (Component)Field(Garage, "_achievementsPanel");
-            Garage.OpenAchievePanel();
+            var achievements = (Component)Prop(Prop(Garage, "Gui"), "AchievesPanel");
+            Click(Field(Prop(Prop(Garage, "Gui"), "TopPanel"), "_achievesButton"));
+            Assert.True(achievements.gameObject.activeSelf);
             var take = ((System.Collections.IEnumerable)Field(achievements, "_entries")).Cast<Component>()
-                .Select(e => (UIButton)Field(Field(e, "_progress"), "_getRewardButton")).Where(b => b.onClick.Count > 0).ToArray();
+                .Select(e => (UIButton)Field(e, "_getRewardButton")).Where(b => b.gameObject.activeInHierarchy).ToArray();
             Assert.Single(take);
             Answered(() => Click(take[0]));
             Assert.False(User.Achieves.IsPrizeAvailable(AchieveId.FinishTutorial));
