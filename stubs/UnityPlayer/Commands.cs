@@ -12,7 +12,8 @@
 //                    OnPress(true). A second `touch` on the same Name moves that finger. One finger a Name.
 //   lift Name        lifts the finger on Name: OnPress(false), and OnClick if the finger did not move
 //   buttons          lists the active objects that take a click
-//   labels Name      prints the texts of the active labels in the active object Name (what the screen would show)
+//   labels Name      prints the texts of the active labels in the active object Name (what the screen would show), and
+//                    the values of its sliders
 //   wait N           applies the lines after it once N more seconds of game time have passed
 //   quit             quits (Application.Quit)
 using System;
@@ -174,6 +175,8 @@ namespace UnityPlayer
                 if (!string.IsNullOrEmpty(label.text)) Debug.Log("label: " + Path(label.gameObject) + ": " + label.text);
             foreach (var label in go.GetComponentsInChildren<UILabel>())
                 if (!string.IsNullOrEmpty(label.text)) Debug.Log("label: " + Path(label.gameObject) + ": " + label.text);
+            foreach (var slider in go.GetComponentsInChildren<UISlider>())
+                Debug.Log("slider: " + Path(slider.gameObject) + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
         }
 
         // The active object of that name, or whose path ends with it (Parent/Child).

@@ -68,8 +68,9 @@ namespace UnityPlayer
 
         // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
         // with its ActionButton; the reward panel's premium part set as the premium one; the abilities trees' icons
-        // made from the icon prefab (an asset, as Resources gives it); the chat's action window's button, which its other
-        // buttons are made from, with its sprite and its label.
+        // made from the icon prefab (an asset, as Resources gives it); the settings' sound and music sliders, each under
+        // its root (named after its field), their saved onChange calling the panel's SetSoundValue / SetMusicValue; the
+        // chat's action window's button, which its other buttons are made from, with its sprite and its label.
         static void CompleteGarageScene(GameObject root)
         {
             var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
@@ -85,6 +86,15 @@ namespace UnityPlayer
             CompleteParts(icon);
             foreach (var tree in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.UpgradeShip.AbilitiesTreePanel", true), true))
                 Inspector.Set(tree, "abilityIconPrefab", icon);
+            var settings = (Component)Inspector.Get(gui, "_settingsPanel");
+            foreach (var (field, setter) in new[] { ("soundSlider", "SetSoundValue"), ("musicSlider", "SetMusicValue") })
+            {
+                var place = (Transform)Inspector.Get(Inspector.Get(settings, field), "_root");
+                place.name = field;
+                var slider = (UISlider)Inspector.Get(Inspector.Get(settings, field), "slider");
+                slider.transform.SetParent(place, false);
+                slider.onChange.Add(new EventDelegate(() => settings.SendMessage(setter)));
+            }
             foreach (var window in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.Chat.ChatActionWin", true), true))
             {
                 var line = ((Component)Inspector.Get(window, "OneLine")).gameObject;

@@ -121,17 +121,13 @@ namespace Game.Tests
                 Share.Sound.SetSoundValue(0.25f);
                 Call(panel, "Open");
                 Assert.True(panel.gameObject.activeSelf);
-                var soundSlider = (UISlider)Get(Get(panel, "soundSlider"), "slider");
-                var musicSlider = (UISlider)Get(Get(panel, "musicSlider"), "slider");
-                Assert.Equal(0.25f, soundSlider.value);
-                soundSlider.value = 0.8f;
-                Call(panel, "SetSoundValue");
-                musicSlider.value = 0.1f;
-                Call(panel, "SetMusicValue");
-                Assert.Equal(0.8f, Share.Sound.GetAudioValue(MainSoundManager.AudioType.Sound));
-                Assert.Equal(0.1f, Share.Sound.GetAudioValue(MainSoundManager.AudioType.Music));
-                Assert.Equal(0.8f, PlayerPrefs.GetFloat("SoundValue"));
-                Assert.Equal(0.1f, PlayerPrefs.GetFloat("MusicValue"));
+                Assert.Equal(0.25f, ((UISlider)Get(Get(panel, "soundSlider"), "slider")).value);
+                // a touch sets a slider's value at the finger (its bar: 100 units, a pixel each on this screen 1000 wide)
+                TestGame.Type("touch soundSlider/slider 30 0", "lift soundSlider/slider", "touch musicSlider/slider -40 0", "lift musicSlider/slider");
+                Assert.Equal(0.8f, Share.Sound.GetAudioValue(MainSoundManager.AudioType.Sound), 3);
+                Assert.Equal(0.1f, Share.Sound.GetAudioValue(MainSoundManager.AudioType.Music), 3);
+                Assert.Equal(0.8f, PlayerPrefs.GetFloat("SoundValue"), 3);
+                Assert.Equal(0.1f, PlayerPrefs.GetFloat("MusicValue"), 3);
                 var hd = (Component)Get(panel, "hdGraphicToggle"); // its state is the graphics mode, a click flips and saves it
                 var expected = (GraphicsMode)Get(settings, "GraphicsMode") == GraphicsMode.Hd ? GraphicsMode.Sd : GraphicsMode.Hd;
                 UICamera.Click(hd.gameObject);

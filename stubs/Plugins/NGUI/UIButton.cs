@@ -1,5 +1,6 @@
 // Stand-in for NGUI's controls: UIButtonColor/UIButton (state, enabled state, onClick delegates run on a click),
-// UIImageButton, UIToggle (checked state), UIProgressBar/UISlider (value 0..1).
+// UIImageButton, UIToggle (checked state), UIProgressBar/UISlider (value 0..1, onChange delegates run on a change; a
+// press on a slider sets its value at the pressed point).
 // A click reaches them as Unity's "OnClick" message (see UICamera.Click), or by calling OnClick() directly.
 using System.Collections.Generic;
 using UnityEngine;
@@ -83,21 +84,31 @@ public class UIProgressBar : MonoBehaviour
 {
     float mValue = 1f;
     [SerializeField] UISprite mFG;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     public UIWidget foregroundWidget { get { return mFG; } }
 
-    // The foreground shows the value as its fill.
+    // The foreground shows the value as its fill; a change of an active bar's value runs its onChange.
     public float value
     {
         get { return mValue; }
         set
         {
+            var before = mValue;
             mValue = Mathf.Clamp01(value);
             if (mFG != null) mFG.fillAmount = mValue;
+            if (mValue != before && isActiveAndEnabled) EventDelegate.Execute(onChange);
         }
     }
 }
 
 public class UISlider : UIProgressBar
 {
+    // A press (a finger put down on it) sets the value at the pressed point (the UI camera's last hit): 0 at the
+    // foreground's left edge, 1 at its right edge.
+    void OnPress(bool pressed)
+    {
+        var fg = foregroundWidget;
+        if (pressed && fg != null) value = fg.transform.InverseTransformPoint(UICamera.lastHit.point).x / fg.width + 0.5f;
+    }
 }
