@@ -4,8 +4,8 @@
 //   key W            taps a key (down this frame, up the next); names as Input.GetKey takes them, or KeyCode names
 //   key W down       holds a key until `key W up`
 //   mouse X Y        moves the mouse to screen position X, Y
-//   click Name       clicks the active object of that name (or path A/B, the end of its path): its OnPointerClick
-//                    handlers, else NGUI's OnClick message (UICamera.Click)
+//   click Name       clicks the active object of that name (or path A/B, the end of its path; Name#2: the second
+//                    of that name): its OnPointerClick handlers, else NGUI's OnClick message (UICamera.Click)
 //   type some text   types the characters into the selected input (Input.inputString), as a keyboard does
 //   touch Name X Y   puts a finger on the active object Name at X, Y from its centre on the screen, in pixels, or in
 //                    the widget's radius with the suffix r (`touch _moveJoystick 0 0.8r`); the UI camera sends it
@@ -179,10 +179,13 @@ namespace UnityPlayer
                 Debug.Log("slider: " + Path(slider.gameObject) + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
         }
 
-        // The active object of that name, or whose path ends with it (Parent/Child).
+        // The active object of that name, or whose path ends with it (Parent/Child); Name#N: the N-th of them (from 1).
         static GameObject Find(string verb, string name)
         {
-            var go = Objects().FirstOrDefault(o => o.name == name) ?? Objects().FirstOrDefault(o => ("/" + Path(o)).EndsWith("/" + name));
+            var nth = name.Contains('#') ? int.Parse(name.Substring(name.LastIndexOf('#') + 1)) : 1;
+            name = name.Contains('#') ? name.Substring(0, name.LastIndexOf('#')) : name;
+            var named = Objects().Where(o => o.name == name).ToArray();
+            var go = (named.Length > 0 ? named : Objects().Where(o => ("/" + Path(o)).EndsWith("/" + name)).ToArray()).Skip(nth - 1).FirstOrDefault();
             if (go == null) Debug.LogWarning(verb + ": no active object named '" + name + "'");
             return go;
         }
