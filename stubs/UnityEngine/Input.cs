@@ -4,6 +4,7 @@
 // is seen during the next one: key down/up edges (a press and release between two frames still gives one GetKeyDown
 // and one GetKeyUp), the typed characters, a finger's phase (Began when put down, Moved when put elsewhere, then
 // Stationary; Ended for one frame when lifted, then gone; one change a finger a frame, the next waits a frame).
+// As Unity simulates the mouse with touches, the mouse's position is the first finger's while a finger is down.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -99,7 +100,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static bool anyKeyDown => down.Count > 0;
-        public static Vector3 mousePosition => mouse;
+        public static Vector3 mousePosition => m_Touches.Count > 0 ? (Vector3)m_Touches[0].position : mouse;
         public static bool mousePresent => true;
         public static bool touchSupported => false;
         public static string inputString => frameString;

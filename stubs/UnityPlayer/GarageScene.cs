@@ -15,7 +15,7 @@ namespace UnityPlayer
 
         // The camera orbits the ship (TBOrbit). The scene's inspector values: the mobile top panel and ship list, one
         // window for the slot, one for selling and one ship panel that the manager and its GUI share, the lists' elements (ships, the
-        // ship summary's parameters and abilities, the upgrade panel's parameter places, the
+        // ship summary's parameters and abilities (these at their places), the upgrade panel's parameter places, the
         // premium panel's offers and their places, the mobile achievements window's entries, one for each achievement).
         static void BuildGarageScene(GameObject root, GameObject camera)
         {
@@ -30,6 +30,8 @@ namespace UnityPlayer
             var summary = Place(gui, "_shipSummaryPanel", Garage + "ShipSummaryPanel");
             Inspector.Set(summary, "_shipParams", Parts(summary.gameObject, Garage + "ShipDescriptionParameter", 5));
             Inspector.Set(summary, "_shipAbils", Parts(summary.gameObject, Garage + "GarageAbilityIcon", 5));
+            foreach (var (icon, place) in ((Component[])Inspector.Get(summary, "_shipAbils")).Zip((Vector3[])Inspector.Get(summary, "_abilPositions")))
+                icon.transform.localPosition = place;
             var upgrade = Place(garage, "_upgradeShipPanel", "UnityClient.GUI_Scripts.UpgradeShip.UpgradeShipPanel2");
             Inspector.Set(gui, "_shipPanel", upgrade);
             Inspector.Set(upgrade, "_shipParamsPlaces", Enumerable.Range(0, 5).Select(i => Child(upgrade.gameObject, "place" + i).transform).ToArray());

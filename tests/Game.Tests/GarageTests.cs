@@ -158,28 +158,28 @@ namespace Game.Tests
             Assert.Equal(grade + 1, User.CurrentShip.GetGrade(param));
             Assert.Equal(User.Ships.Ids(), elements.Cast<Component>().Where(e => e.gameObject.activeSelf).Select(e => (ShipId)Field(e, "_shipId")));
 
-            // buy the abilities the ship may have: each gets a hot key of its own; then swap the first two in the
-            // order (the ship summary's drag makes this call)
+            // at level 5 the ship may have its abilities, two of them active: each bought (in the tree's order, the
+            // passive ones lead to the next); each active one gets a hot key of its own; then the ship summary's first
+            // icon, dragged onto the second (64 units to the right: 82 pixels), swaps them in the order
+            while (User.CurrentShip.GetLevel() < 5)
+                Answered(() => Share.Client.Admin.ForceAddExp(first));
             var abilityPanel = Garage.abilityBuyPanel;
             var bought = new List<AbilityId>();
             foreach (AbilityId ability in ShipConfig.Get(first).Abilities.abilities.Select(a => a.Id).Distinct())
             {
-                if (!ability.IsActive() || User.CurrentShip.Abilities.CheckUpgrade(ability) != OperationResult.Ok
+                if (User.CurrentShip.Abilities.CheckUpgrade(ability) != OperationResult.Ok
                     || !User.Wallet.CanPay(User.CurrentShip.Abilities.Cost(ability).Value)) continue;
                 abilityPanel.SetAndOpen(first, ability, 1);
-                Answered(() => Click(Field(abilityPanel, "buyButton")), 2);
+                Answered(() => Click(Field(abilityPanel, "buyButton")), ability.IsActive() ? 2 : 1);
                 Assert.Equal(1, User.CurrentShip.Abilities.Level(ability));
-                bought.Add(ability);
+                if (ability.IsActive()) bought.Add(ability);
             }
-            Assert.NotEmpty(bought);
+            Assert.Equal(2, bought.Count);
             var keys = bought.Select(ability => User.CurrentShip.Abilities.HotKey(ability)).ToArray();
             Assert.DoesNotContain(0, keys);
             Assert.Equal(keys.Length, keys.Distinct().Count());
-            if (bought.Count > 1)
-            {
-                Answered(() => Assert.True(Share.Client.Garage.ChangeAbilitiesOrder(first, bought[0], bought[1])));
-                Assert.Equal(new[] { bought[1], bought[0] }, User.CurrentShip.Abilities.MakeOrdered().Take(2));
-            }
+            Answered(() => TestGame.Type("touch GarageAbilityIcon0 0 0", "touch GarageAbilityIcon0 82 0", "lift GarageAbilityIcon0"));
+            Assert.Equal(new[] { bought[1], bought[0] }, User.CurrentShip.Abilities.MakeOrdered());
             AssertSameUser();
 
             // a slot for gold: the list's slot opens its panel

@@ -4,7 +4,7 @@
 // Update sends OnPress(true) to the object under a finger that went down this frame, and OnPress(false) when it is
 // lifted, then OnClick if the finger did not move. NGUI finds that object by a raycast through the widgets' colliders;
 // nothing is drawn here, so whoever puts the finger down names it (SetTouchedObject); the touched point on that object's
-// plane is the last hit's point, as the raycast's would be.
+// plane is the last hit's point, as the raycast's would be. The camera that sends a touch's events is the current one.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -78,6 +78,7 @@ public class UICamera : MonoBehaviour
         foreach (var touch in Input.touches)
         {
             if (!touchedObjects.TryGetValue(touch.fingerId, out var go)) continue;
+            currentCamera = GetComponent<Camera>();
             var ray = GetComponent<Camera>().ScreenPointToRay(touch.position);
             if (new Plane(go.transform.forward, go.transform.position).Raycast(ray, out var enter))
                 lastHit = new RaycastHit { point = ray.GetPoint(enter) };
