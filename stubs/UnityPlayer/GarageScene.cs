@@ -1,7 +1,9 @@
 // Stand-in for the garage's Unity scene (MobileGarageScene): its manager, and what the game's panels look up that
 // blank placeholders lack, given as the saved scene holds it before anything wakes. Nothing here is art.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using TorriRex.Model.Config;
 using UnityEngine;
 
@@ -13,8 +15,8 @@ namespace UnityPlayer
 
         // The camera orbits the ship (TBOrbit). The scene's inspector values: the mobile top panel and ship list, one
         // window for the slot, one for selling and one ship panel that the manager and its GUI share, the lists' elements (ships, the
-        // ship summary's parameters and abilities, the upgrade panel's parameter places, the premium panel's offers and
-        // their places).
+        // ship summary's parameters and abilities (these at their places), the upgrade panel's parameter places, the
+        // premium panel's offers and their places, the mobile achievements window's entries, one for each achievement).
         static void BuildGarageScene(GameObject root, GameObject camera)
         {
             camera.AddComponent<TBOrbit>();
@@ -29,6 +31,8 @@ namespace UnityPlayer
             var summary = Place(gui, "_shipSummaryPanel", Garage + "ShipSummaryPanel");
             Inspector.Set(summary, "_shipParams", Parts(summary.gameObject, Garage + "ShipDescriptionParameter", 5));
             Inspector.Set(summary, "_shipAbils", Parts(summary.gameObject, Garage + "GarageAbilityIcon", 5));
+            foreach (var (icon, place) in ((Component[])Inspector.Get(summary, "_shipAbils")).Zip((Vector3[])Inspector.Get(summary, "_abilPositions")))
+                icon.transform.localPosition = place;
             var upgrade = Place(garage, "_upgradeShipPanel", "UnityClient.GUI_Scripts.UpgradeShip.UpgradeShipPanel2");
             Inspector.Set(gui, "_shipPanel", upgrade);
             Inspector.Set(upgrade, "_shipParamsPlaces", Enumerable.Range(0, 5).Select(i => Child(upgrade.gameObject, "place" + i).transform).ToArray());
@@ -36,6 +40,11 @@ namespace UnityPlayer
             var offers = Enum.GetValues(typeof(PremiumOffer)).Cast<PremiumOffer>().Where(offer => offer != PremiumOffer.Unknown).ToArray();
             Inspector.Set(premium, "_entryTypes", offers);
             Inspector.Set(premium, "_places", offers.Select(offer => Child(premium.gameObject, "place" + offer).transform).ToArray());
+            var achieves = Place(gui, "_achievesPanel", "UnityClient.GUI_Scripts.Achievements.AchievesPanel");
+            var entries = (IList)Activator.CreateInstance(achieves.GetType().GetField("_entries", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+            foreach (var entry in Parts(achieves.gameObject, "UnityClient.GUI_Scripts.Achievements.AchieveEntry", AchieveConfig.Count(AchieveGroup.All)))
+                entries.Add(entry);
+            Inspector.Set(achieves, "_entries", entries);
         }
 
         // A child named after the owner's serialized field, carrying the component that the field holds.
@@ -72,8 +81,9 @@ namespace UnityPlayer
 
         // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
         // with its ActionButton; the reward panel's premium part set as the premium one; the abilities trees' icons
-        // made from the icon prefab (an asset, as Resources gives it); the chat's action window's button, which its other
-        // buttons are made from, with its sprite and its label.
+        // made from the icon prefab (an asset, as Resources gives it); the settings' sound and music sliders, each under
+        // its root (named after its field), their saved onChange calling the panel's SetSoundValue / SetMusicValue; the
+        // chat's action window's button, which its other buttons are made from, with its sprite and its label.
         static void CompleteGarageScene(GameObject root)
         {
             var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
@@ -89,6 +99,15 @@ namespace UnityPlayer
             CompleteParts(icon);
             foreach (var tree in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.UpgradeShip.AbilitiesTreePanel", true), true))
                 Inspector.Set(tree, "abilityIconPrefab", icon);
+            var settings = (Component)Inspector.Get(gui, "_settingsPanel");
+            foreach (var (field, setter) in new[] { ("soundSlider", "SetSoundValue"), ("musicSlider", "SetMusicValue") })
+            {
+                var place = (Transform)Inspector.Get(Inspector.Get(settings, field), "_root");
+                place.name = field;
+                var slider = (UISlider)Inspector.Get(Inspector.Get(settings, field), "slider");
+                slider.transform.SetParent(place, false);
+                slider.onChange.Add(new EventDelegate(() => settings.SendMessage(setter)));
+            }
             foreach (var window in root.GetComponentsInChildren(Game.GetType("UnityClient.GUI_Scripts.Chat.ChatActionWin", true), true))
             {
                 var line = ((Component)Inspector.Get(window, "OneLine")).gameObject;
