@@ -13,8 +13,8 @@ namespace UnityPlayer
 
         // The camera orbits the ship (TBOrbit). The scene's inspector values: the mobile top panel and ship list, one
         // window for the slot, one for selling and one ship panel that the manager and its GUI share, the lists' elements (ships, the
-        // ship summary's parameters and abilities, the upgrade panel's parameter places, the premium panel's offers and
-        // their places).
+        // ships tree's: one for each ship of the config, named after it, with its type; the ship summary's parameters and
+        // abilities, the upgrade panel's parameter places, the premium panel's offers and their places).
         static void BuildGarageScene(GameObject root, GameObject camera)
         {
             camera.AddComponent<TBOrbit>();
@@ -25,6 +25,16 @@ namespace UnityPlayer
             Inspector.Set(garage, "_sellShipPanel", Place(gui, "_sellShipPanel", "UnityClient.GUI_Scripts.SellShipPanel"));
             var list = Place(gui, "_shipsListPanel", Garage + "MobileShipsListPanel");
             Inspector.Set(list, "_ships", Parts(list.gameObject, Garage + "MobileShipElement", ShipConfig.MaxCount));
+            var tree = Place(garage, "_shipsTree", Garage + "ShipTreePanel");
+            var treeShips = ShipConfig.GetValues().Select(ship => ship.Id).ToArray();
+            var treeElements = Parts(tree.gameObject, Garage + "ShipTreeElement", treeShips.Length);
+            for (int i = 0; i < treeShips.Length; i++)
+            {
+                var element = (Component)treeElements.GetValue(i);
+                element.name = treeShips[i].ToString();
+                Inspector.Set(element, "type", treeShips[i]);
+            }
+            Inspector.Set(tree, "ships", treeElements);
             var summary = Place(gui, "_shipSummaryPanel", Garage + "ShipSummaryPanel");
             Inspector.Set(summary, "_shipParams", Parts(summary.gameObject, Garage + "ShipDescriptionParameter", 5));
             Inspector.Set(summary, "_shipAbils", Parts(summary.gameObject, Garage + "GarageAbilityIcon", 5));
@@ -60,9 +70,11 @@ namespace UnityPlayer
         };
 
         // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
-        // with its ActionButton; the reward panel's premium part set as the premium one; the abilities trees' icons
-        // made from the icon prefab (an asset, as Resources gives it); the chat's action window's button, which its other
-        // buttons are made from, with its sprite and its label.
+        // with its ActionButton; the buttons whose saved OnClick calls their panel: the sell panel's (SellButtonPressed),
+        // the premium offers' template's (the offer's HandleOnClick), the buy-for-gold panel's (BuyForGold); the reward
+        // panel's premium part set as the premium one; the abilities trees' icons made from the icon prefab (an asset, as
+        // Resources gives it); the chat's action window's button, which its other buttons are made from, with its sprite
+        // and its label.
         static void CompleteGarageScene(GameObject root)
         {
             var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
@@ -73,6 +85,13 @@ namespace UnityPlayer
             Close(Inspector.Get(gui, "_shipSummaryPanel"), "_tooltip");
             var sell = (GameObject)Inspector.Get(Inspector.Get(Inspector.Get(garage, "_upgradeShipPanel"), "buyShipComponent"), "sellButton");
             sell.AddComponent(Game.GetType("UnityClient.GUI_Scripts.ActionButton", true));
+            var sellPanel = (Component)Inspector.Get(garage, "_sellShipPanel");
+            Child(sellPanel.gameObject, "sellButton").AddComponent<UIButton>().onClick.Add(new EventDelegate(() => sellPanel.SendMessage("SellButtonPressed")));
+            var offer = ((Component)Inspector.Get(Inspector.Get(garage, "_buyPremiumPanel"), "_template")).gameObject;
+            offer.AddComponent<UIButton>();
+            offer.AddComponent<SavedOnClick>().Set(offer.GetComponent(Game.GetType(Garage + "BuyPremiumComponent", true)), "HandleOnClick");
+            var goldPanel = (Component)Inspector.Get(garage, "_buyForGoldPanel");
+            ((GameObject)Inspector.Get(goldPanel, "enoughMoneyButtonObj")).AddComponent<UIButton>().onClick.Add(new EventDelegate(() => goldPanel.SendMessage("BuyForGold")));
             Inspector.Set(Inspector.Get(Inspector.Get(garage, "_rewardPanel"), "_premiumAccountReward"), "_isPremium", true);
             var icon = Prefab("AbilityTreeElement", "UnityClient.GUI_Scripts.UpgradeShip.AbilityTreeElement").gameObject;
             CompleteParts(icon);
@@ -84,6 +103,22 @@ namespace UnityPlayer
                 line.AddComponent<UISprite>();
                 Child(line, "Label").AddComponent<UILabel>();
             }
+        }
+
+        // A saved OnClick of the button beside it (NGUI's event of a target and its method): a copy of the object, as
+        // Instantiate maps the target to the copy's, calls its own.
+        sealed class SavedOnClick : MonoBehaviour
+        {
+            [SerializeField] Component _target;
+            [SerializeField] string _method;
+
+            public void Set(Component target, string method)
+            {
+                _target = target;
+                _method = method;
+            }
+
+            void Awake() => GetComponent<UIButton>().onClick.Add(new EventDelegate(() => _target.SendMessage(_method)));
         }
     }
 }
