@@ -75,6 +75,9 @@ namespace Game.Tests
             => target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
         static void Click(object button) => UICamera.Click(button as GameObject ?? ((Component)button).gameObject);
 
+        // the ship list's button opens the ships tree; the ship's element there opens its upgrade panel
+        static void OpenFromTree(ShipId ship) => TestGame.Type("click _shipsTreeButton", "click _shipsTree/" + ship);
+
         // A player past the tutorial, whose first ship has the levels to buy the next, with money on the account
         // (the admin's commands) and a nick if given, back in a fresh garage.
         void Prepare(bool money = true, string nick = null)
@@ -134,10 +137,11 @@ namespace Game.Tests
             Assert.Equal(first, (ShipId)Prop(panel, "shipId"));
             Assert.Equal(UnityClient.Utility.ArenaUtils.DefaultName(ShipConfig.Get(first)), ((TMPro.TextMeshPro)Field(panel, "_shipName")).text);
 
-            // buy the next ship from its panel: it becomes the current one
+            // buy the next ship from its panel, opened from the ships tree: it becomes the current one
             var next = User.Ships.GetAvailableToBuyShips().First();
             var money = User.Wallet[Currency.Money];
-            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            OpenFromTree(next);
+            Assert.Equal(next, (ShipId)Prop(panel, "shipId"));
             Answered(() => Click(Field(Field(panel, "buyShipComponent"), "buyButton")));
             Assert.NotNull(User.Ships[next]);
             Assert.Equal(next, User.CurrentShipId);
@@ -147,9 +151,8 @@ namespace Game.Tests
             Answered(() => Click(elements.Cast<Component>().First(e => (ShipId)Field(e, "_shipId") == first)));
             Assert.Equal(first, User.CurrentShipId);
 
-            // upgrade a parameter: its button on the upgrade panel of the current ship
-            Garage.OpenUpgradeShipPanel(first, GarageSceneManager.OpeningSource.UpgradeButton);
-            PlayerLoop.RunFrame(); // the parameters' Start
+            // upgrade a parameter: its button on the upgrade panel of the current ship (the ship summary's upgrade button)
+            TestGame.Type("click _shipSummaryPanel/_upgradeButton"); // and a frame: the parameters' Start
             var param = new[] { ShipParameterType.Armor, ShipParameterType.Energy, ShipParameterType.Speed }
                 .First(t => User.Ships.CheckUpgrade(t, first, User.Wallet, false) == OperationResult.Ok);
             var grade = User.CurrentShip.GetGrade(param);
@@ -192,12 +195,14 @@ namespace Game.Tests
             // sell the bought ship: its upgrade panel's sell button opens the sell panel on it, then its button
             money = User.Wallet[Currency.Money];
             var price = User.Ships[next].GetSellCost()[Currency.Money];
-            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            OpenFromTree(next);
             Click(Field(Field(panel, "buyShipComponent"), "sellButton"));
             Assert.True(Garage.sellShipPanel.gameObject.activeSelf);
-            Answered(() => Garage.sellShipPanel.SendMessage("SellButtonPressed")); // the message of its button
+            Answered(() => TestGame.Type("click _sellShipPanel/sellButton"));
             Assert.Null(User.Ships[next]);
             Assert.Equal(money + price, User.Wallet[Currency.Money]);
+            TestGame.Type("click _backButton"); // the top panel's back button closes the ships tree
+            Assert.False(Garage.shipsTree.gameObject.activeSelf);
 
             // the nick: the garage asks for one when the player has none; it is typed, Enter sends it
             var nickPanel = Garage.chooseNickPanel;
@@ -224,7 +229,7 @@ namespace Game.Tests
             Click(Field(Field(Prop(gui, "TopPanel"), "_premium"), "buyButton"));
             Assert.True(premiumPanel.gameObject.activeSelf);
             var offer = ((Array)Field(premiumPanel, "_entries")).Cast<Component>().First(entry => (PremiumOffer)Field(entry, "_offer") == PremiumOffer._1_Day);
-            Answered(() => offer.SendMessage("HandleOnClick")); // the message of the offer's button
+            Answered(() => Click(offer));
             Assert.True(User.Premium);
             Assert.True(Held.PremiumEnd > DateTime.UtcNow);
 
@@ -254,7 +259,7 @@ namespace Game.Tests
 
             // the ship's panel offers the not-enough-money button; it opens the buy-for-gold panel, nothing is bought
             var panel = (Component)Prop(Garage, "upgradeShipPanel");
-            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            OpenFromTree(next);
             var buying = Field(panel, "buyShipComponent");
             Assert.False(((Component)Field(buying, "buyButton")).gameObject.activeSelf);
             var goldPanel = Garage.buyForGoldPanel;
@@ -279,10 +284,10 @@ namespace Game.Tests
             // with the gold, the panel's buy-for-gold changes the missing money and buys the ship
             var gold = User.Wallet.GoldToChangeForPrice(cost);
             Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Gold, gold));
-            Garage.OpenUpgradeShipPanel(next, GarageSceneManager.OpeningSource.ShipsTree);
+            OpenFromTree(next);
             Click(Field(buying, "cantBuyButton"));
             Assert.True(((GameObject)Field(goldPanel, "enoughMoneyButtonObj")).activeSelf);
-            Answered(() => goldPanel.SendMessage("BuyForGold")); // the message of the panel's button
+            Answered(() => Click(Field(goldPanel, "enoughMoneyButtonObj")));
             Assert.NotNull(User.Ships[next]);
             Assert.Equal(0, User.Wallet[Currency.Gold]);
             Assert.False(goldPanel.gameObject.activeSelf);
