@@ -92,11 +92,12 @@ namespace UnityPlayer
 
         // The garage's windows that open on demand, closed as the saved scene has them; the upgrade panel's sell button
         // with its ActionButton; the buttons whose saved OnClick calls their panel: the sell panel's (SellButtonPressed),
-        // the premium offers' template's (the offer's HandleOnClick), the buy-for-gold panel's (BuyForGold); the reward
-        // panel's premium part set as the premium one; the abilities trees' icons made from the icon prefab (an asset, as
-        // Resources gives it); the settings' sound and music sliders, each under its root (named after its field), their
-        // saved onChange calling the panel's SetSoundValue / SetMusicValue; the chat's action window's button, which its
-        // other buttons are made from, with its sprite and its label.
+        // the premium offers' template's (the offer's HandleOnClick), the damaged ship panel's (BuyRepair; its label in
+        // it), the buy-for-gold panel's (BuyForGold); the reward panel's premium part set as the premium one; the
+        // abilities trees' icons made from the icon prefab (an asset, as Resources gives it); the settings' sound and
+        // music sliders, each under its root (named after its field), their saved onChange calling the panel's
+        // SetSoundValue / SetMusicValue; the chat's action window's button, which its other buttons are made from, with
+        // its sprite and its label.
         static void CompleteGarageScene(GameObject root)
         {
             var garage = root.GetComponent(Game.GetType("UnityClient.Managers.GarageSceneManager", true));
@@ -112,6 +113,10 @@ namespace UnityPlayer
             var offer = ((Component)Inspector.Get(Inspector.Get(garage, "_buyPremiumPanel"), "_template")).gameObject;
             offer.AddComponent<UIButton>();
             offer.AddComponent<SavedOnClick>().Set(offer.GetComponent(Game.GetType(Garage + "BuyPremiumComponent", true)), "HandleOnClick");
+            var damaged = (Component)Inspector.Get(gui, "_shipDamagedPanel");
+            var repair = Child(damaged.gameObject, "repairButton");
+            ((Component)Inspector.Get(damaged, "_buttonLabel")).transform.SetParent(repair.transform, false);
+            repair.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => damaged.SendMessage("BuyRepair")));
             var goldPanel = (Component)Inspector.Get(garage, "_buyForGoldPanel");
             ((GameObject)Inspector.Get(goldPanel, "enoughMoneyButtonObj")).AddComponent<UIButton>().onClick.Add(new EventDelegate(() => goldPanel.SendMessage("BuyForGold")));
             Inspector.Set(Inspector.Get(Inspector.Get(garage, "_rewardPanel"), "_premiumAccountReward"), "_isPremium", true);

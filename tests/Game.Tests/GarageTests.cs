@@ -93,10 +93,26 @@ namespace Game.Tests
             }
             if (nick != null) Answered(() => Share.Client.Garage.ChangeNick(nick));
             UnityClient.Tutorial.TutorialFSM.SetTutorial();
+            Reopen();
+        }
+
+        static void Reopen()
+        {
             var old = Garage;
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
             TestGame.RunUntil(() => Garage != old && Garage != null);
             for (int i = 0; i < 3; i++) PlayerLoop.RunFrame(); // the gui's first update fills the ship list
+        }
+
+        // A battle's end breaks the ship on the server (here set there by hand); the next answer brings it, and the
+        // garage opens again (as after the battle) with the damaged panel.
+        void Break(ShipId ship)
+        {
+            Held.Ships[ship].SetBreaking(TimeSpan.FromMinutes(10));
+            Held.Ships.Modified(ship);
+            Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Money, 1));
+            Assert.True(User.CurrentShip.IsBroken());
+            Reopen();
         }
 
         void AssertSameUser()
@@ -213,15 +229,14 @@ namespace Game.Tests
             Assert.Equal("Captain Nemo", Held.NickName);
             Assert.False(nickPanel.gameObject.activeSelf);
 
-            // repair: a battle's end breaks the ship on the server (here set there by hand), the next answer brings
-            // it; Play opens the repair panel, whose button mends it for gold
-            Held.Ships[first].SetBreaking(TimeSpan.FromMinutes(10));
-            Held.Ships.Modified(first);
-            Answered(() => Share.Client.Admin.ForceAddMoney(Currency.Money, 1));
-            Assert.True(User.CurrentShip.IsBroken());
+            // repair: Play opens the repair panel of the broken ship instead of a fight; the damaged panel's button
+            // mends it for gold
+            Break(first);
+            gui = Prop(Garage, "Gui");
             Click(Field(Prop(gui, "TopPanel"), "_playButton"));
             Assert.False(Share.Client.Rooms.AwaitingFight);
-            Answered(() => Click(Field(Garage.repairShipPanel, "buyButton")));
+            Assert.True(Garage.repairShipPanel.gameObject.activeSelf);
+            Answered(() => TestGame.Type("click _shipDamagedPanel/repairButton"));
             Assert.True(User.CurrentShip.RepairTime < DateTime.UtcNow + TimeSpan.FromSeconds(1)); // now, on the server's clock as the client sees it
 
             // premium: the top panel's premium button opens the premium panel; an offer's button buys it
@@ -234,16 +249,8 @@ namespace Game.Tests
             Assert.True(Held.PremiumEnd > DateTime.UtcNow);
 
 
-            // the weapon type, as the battle's weapon icons set it: a ship of one weapon keeps it; one of two (the
-            // admin's) changes
+            // the weapon type, as the battle's weapon icons set it (BattleTests): a ship of one weapon keeps it
             Assert.False(Share.Client.Garage.ChangeWeaponType(WeaponType.Laser));
-            var twoWeapons = ShipConfig.GetValues().First(t => t.SettableWeapons.Count > 1).Id;
-            Answered(() => Share.Client.Admin.ForceAddShip(twoWeapons));
-            Answered(() => Share.Client.Garage.ChangeCurrentShip(twoWeapons));
-            var other = ShipConfig.Get(twoWeapons).SettableWeapons.GetSettableWeaponTypes().First(w => w != User.CurrentShip.WeaponType);
-            Answered(() => Assert.True(Share.Client.Garage.ChangeWeaponType(other)));
-            Assert.Equal(other, User.CurrentShip.WeaponType);
-            Assert.Equal(other, Held.CurrentShip.WeaponType);
             AssertSameUser();
         }
 
@@ -292,6 +299,14 @@ namespace Game.Tests
             Assert.Equal(0, User.Wallet[Currency.Gold]);
             Assert.False(goldPanel.gameObject.activeSelf);
             AssertSameUser();
+
+            // the damaged panel's repair without gold opens the shop; the ship stays broken
+            Break(User.CurrentShipId);
+            TestGame.Type("click _shipDamagedPanel/repairButton");
+            Assert.True(((Component)Prop(Garage, "ShopPanel")).gameObject.activeSelf);
+            PlayerLoop.RunFrame();
+            Assert.True(User.CurrentShip.IsBroken());
+            Assert.True(Held.CurrentShip.IsBroken());
         }
 
         [Fact]
