@@ -2,7 +2,8 @@
 // instance or instantiates a new one, then activates it) and despawns (deactivates, now or after a delay);
 // PoolManager.Pools holds the pools by name. A pool registers itself on Awake under its object's name less
 // "(Clone)". Its prefabs by name are the list a real pool is given in the editor (a scene's pool: the player fills
-// it); a prefab asked for by a name the pool does not hold is a blank placeholder object of that name.
+// it; a pool prefab's list, _perPrefabPoolOptions, goes with its copies as Unity copies it); a prefab asked for by a
+// name the pool does not hold is a blank placeholder object of that name.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,6 +19,7 @@ namespace PathologicalGames
     {
         string poolName;
         public readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
+        [SerializeField] List<Transform> _perPrefabPoolOptions = new List<Transform>();
         readonly List<Transform> spawned = new List<Transform>();
         readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform>();
         readonly Dictionary<Transform, List<Transform>> despawned = new Dictionary<Transform, List<Transform>>();
@@ -26,6 +28,7 @@ namespace PathologicalGames
         {
             poolName = name.Replace("(Clone)", "");
             PoolManager.Pools[poolName] = this;
+            foreach (var prefab in _perPrefabPoolOptions) prefabs[prefab.name] = prefab;
         }
 
         void OnDestroy()
