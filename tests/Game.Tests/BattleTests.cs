@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using TorriRex.Model.Battle;
 using TorriRex.Model.Config;
 using TorriRex.Model;
+using TorriRex.Model.Types;
 using UnityClient;
 using UnityClient.Managers;
 using UnityClient.PlayerScripts;
@@ -41,8 +42,8 @@ namespace Game.Tests
             _server.Stop();
         }
 
-        // Passes the battle's events on to the scene's listener and notes each (name and actor or victim; the nick of
-        // each player it tells of).
+        // Passes the battle's events on to the scene's listener and notes each (name and actor or victim, a shot's
+        // weapon; the nick of each player it tells of).
         public class Recorder : DispatchProxy
         {
             internal IBattleListener Target;
@@ -50,7 +51,7 @@ namespace Game.Tests
 
             protected override object Invoke(MethodInfo method, object[] args)
             {
-                var first = args.Length == 0 ? null : args[0] is ShotInfo shot ? shot.ActorId : args[0] is PlayerInfo player ? player.Id : args[0];
+                var first = args.Length == 0 ? null : args[0] is ShotInfo shot ? shot.ActorId + " " + shot.WeaponType : args[0] is PlayerInfo player ? player.Id : args[0];
                 lock (Events)
                 {
                     Events.Add(method.Name + " " + first);
@@ -95,12 +96,17 @@ namespace Game.Tests
 
         static Vector2 Flat(Vector3 v) => new Vector2(v.x, v.z);
 
+        // The ship is one of two weapons, the Tank IV (cannon and rockets; the admin's), with its active ability.
         [Fact]
-        public void PlayLoadsTheBattleWhereTheOwnShipMovesAndFiresThenLeavesToTheGarage()
+        public void PlayLoadsTheBattleWhereTheOwnShipMovesFiresSwitchesItsWeaponAndUsesItsAbilityThenLeavesToTheGarage()
         {
             OpenTheGarage();
+            Share.Client.Admin.ForceAddShip(ShipId.TankT4);
+            TestGame.RunUntil(() => Share.Client.User.Ships[ShipId.TankT4] != null);
+            Share.Client.Garage.ChangeCurrentShip(ShipId.TankT4);
             Play();
             var ship = WaitForTheOwnShip();
+            var me = Share.Client.User.Id;
             Assert.True(SceneManager.GetActiveScene().name.EndsWith("Scene") && Share.GameScene.Scene.IsGameScene());
             TestGame.RunUntil(() => !ship.Model.Effects.IsActive(EffectId.StartInvul)); // the start invulnerability passes
             var start = ship.transform.position;
@@ -109,7 +115,16 @@ namespace Game.Tests
             TestGame.RunUntil(() => Vector2.Distance(Flat(start), Flat(ship.transform.position)) > 1f);
 
             TestGame.Type("touch _attackJoystick 0.8r 0");
-            TestGame.RunUntil(() => Recorded("Shot " + Share.Client.User.Id)); // the own shot comes back from the server
+            TestGame.RunUntil(() => Recorded("Shot " + me + " Cannon")); // the own shot comes back from the server
+
+            // the attack joystick's other weapon icon: the rockets, which the ship fires from then on
+            TestGame.Type("click _attackJoystick/MobileWeaponIcon1");
+            TestGame.RunUntil(() => Recorded("WeaponTypeChanged " + me) && Recorded("Shot " + me + " Rocket"));
+            Assert.Equal(WeaponType.Rocket, Share.Client.User.CurrentShip.WeaponType);
+
+            // the ability's icon: the rocket slower
+            TestGame.Type("touch _attackJoystick/SceneAbilityIcon0 0 0", "lift _attackJoystick/SceneAbilityIcon0");
+            TestGame.RunUntil(() => Recorded("AbilityUsed " + me));
 
             // the game menu (Escape) and its leave button
             TestGame.Type("lift _attackJoystick", "lift _moveJoystick", "key Escape");
