@@ -1,7 +1,8 @@
 // Stand-in for the Unity player's own part (the host), the battle's ability prefabs (UnityInstancesConfig's
 // AbilitiesCollection) beside the cannonball's (TutorialScene.cs): each entry's shell carries the controller that its
 // ability's animation looks up on it (PlayerShipAbilities.PlayAbilityAnimation, Player.Blink, AbilityTowerController),
-// the burst of a shell that flies the explosion it leaves. Blank objects; no art.
+// the burst of a shell that flies the explosion it leaves; and the effects' prefabs (EffectsCollection), each carrying
+// the controller that a ship's effect animation looks up. Blank objects; no art.
 using UnityEngine;
 
 namespace UnityPlayer
@@ -45,6 +46,23 @@ namespace UnityPlayer
             var tower = Prefab("AbilityTower", "UnityClient.Bots.AbilityTowerController");
             if (tower.GetComponent<Collider>() == null) tower.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
             Entry("_tower", tower.gameObject, Resources.Load<GameObject>("AbilityTowerBurst"));
+        }
+
+        // The effects' prefabs on a ship (UnityInstancesConfig's EffectsCollection): each carries the controller that the
+        // ship's effect animation looks up (LocalAbility: the shield's, the invulnerabilities', the repair's own kinds);
+        // the slow's is a plain object.
+        static void EffectPrefabs()
+        {
+            var effects = Inspector.Get(Instances(), "_effects");
+            foreach (var (field, type) in new[]
+            {
+                ("_reduceEnergy", "LocalAbility"), ("_freezing", "LocalAbility"), ("_startInvul", "Invulnerability"),
+                ("_doubleDamage", "LocalAbility"), ("_shield", "Shield"), ("_invul", "Invulnerability"), ("_repair", "Healing"),
+                ("_rage", "LocalAbility"), ("_rocketSlower", "LocalAbility"), ("_nextCrit", "LocalAbility"),
+                ("_imprRocketSlower", "LocalAbility"),
+            })
+                Inspector.Set(effects, field, Blank("Effect" + field, AbilityScripts + type));
+            Inspector.Set(effects, "_slow", Resources.Load<GameObject>("Effect_slow"));
         }
 
         // A shell that flies to its target (a HitableAbility), as the cannonball's: a trigger sphere on a rigidbody, the
