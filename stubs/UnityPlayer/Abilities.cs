@@ -48,9 +48,9 @@ namespace UnityPlayer
             Entry("_tower", tower.gameObject, Resources.Load<GameObject>("AbilityTowerBurst"));
         }
 
-        // The effects' prefabs on a ship (UnityInstancesConfig's EffectsCollection): each carries the controller that the
-        // ship's effect animation looks up (LocalAbility: the shield's, the invulnerabilities', the repair's own kinds);
-        // the slow's is a plain object.
+        // The effects' prefabs on a ship (UnityInstancesConfig's EffectsCollection) that the ship's effect animation
+        // instantiates: each carries the controller that it looks up (LocalAbility: the shield's, the invulnerabilities'
+        // and the repair's own kinds).
         static void EffectPrefabs()
         {
             var effects = Inspector.Get(Instances(), "_effects");
@@ -58,11 +58,9 @@ namespace UnityPlayer
             {
                 ("_reduceEnergy", "LocalAbility"), ("_freezing", "LocalAbility"), ("_startInvul", "Invulnerability"),
                 ("_doubleDamage", "LocalAbility"), ("_shield", "Shield"), ("_invul", "Invulnerability"), ("_repair", "Healing"),
-                ("_rage", "LocalAbility"), ("_rocketSlower", "LocalAbility"), ("_nextCrit", "LocalAbility"),
-                ("_imprRocketSlower", "LocalAbility"),
+                ("_rage", "LocalAbility"), ("_rocketSlower", "LocalAbility"),
             })
                 Inspector.Set(effects, field, Blank("Effect" + field, AbilityScripts + type));
-            Inspector.Set(effects, "_slow", Resources.Load<GameObject>("Effect_slow"));
         }
 
         // A shell that flies to its target (a HitableAbility), as the cannonball's: a trigger sphere on a rigidbody, the

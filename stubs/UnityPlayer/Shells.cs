@@ -17,8 +17,8 @@ namespace UnityPlayer
         {
             var shells = Inspector.Get(manager, "_shells");
             var rocket = Meshes(Prefab("Rocket", "UnityClient.Weapons.RocketScript"), "shellController").gameObject;
-            Inspector.Set(shells, "rockets", Shell("RocketShellElement", rocket, Resources.Load<GameObject>("RocketBurst")));
-            var laser = Shell("LaserShellElement", Blank("Laser", "UnityClient.Weapons.Laser1Controller"), null);
+            Inspector.Set(shells, "rockets", OneGrade("RocketShellElement", rocket, Resources.Load<GameObject>("RocketBurst")));
+            var laser = OneGrade("LaserShellElement", Blank("Laser", "UnityClient.Weapons.Laser1Controller"), null);
             Inspector.Set(laser.GetValue(0), "secondaryColor", Color.white);
             Inspector.Set(laser.GetValue(0), "_effectColor", Color.white);
             Inspector.Set(shells, "lasers", laser);
@@ -36,14 +36,14 @@ namespace UnityPlayer
             var audio = Inspector.Get(Prefab("UnityConfig", "UnityClient.Configs.UnityConfigs"), "_audioConfig");
             foreach (var sound in new[] { Inspector.Get(grenade, "audioSource"), Inspector.Get(audio, "_bombBurstAudioTemplate") })
                 Inspector.Set(Inspector.Get(sound, "clipEntry"), "_clip", new AudioClip { name = ((Component)sound).name });
-            Inspector.Set(shells, "bombs", Shell("LauncherShellElement", grenade.gameObject, burst));
+            Inspector.Set(shells, "bombs", OneGrade("LauncherShellElement", grenade.gameObject, burst));
             var pooled = (List<Transform>)Inspector.Get(Inspector.Get(manager, "_effectsPool"), "_perPrefabPoolOptions");
             foreach (var prefab in new[] { grenade.transform, burst.transform })
                 if (!pooled.Contains(prefab)) pooled.Add(prefab);
         }
 
         // A one-grade shell list: its prefab, white, and its burst where the element has one.
-        static Array Shell(string elementType, GameObject prefab, GameObject burst)
+        static Array OneGrade(string elementType, GameObject prefab, GameObject burst)
         {
             var element = Activator.CreateInstance(Game.GetType("UnityClient.Weapons." + elementType, true));
             Inspector.Set(element, "prefab", prefab);

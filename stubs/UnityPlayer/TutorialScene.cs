@@ -52,11 +52,7 @@ namespace UnityPlayer
                 pool.prefabs[kinds[i].Item2.name] = kinds[i].Item2.transform;
             }
             Inspector.Set(objects, "_instances", stuff);
-            var rocket = Activator.CreateInstance(Game.GetType("UnityClient.Weapons.RocketShellElement", true));
-            Inspector.Set(rocket, "prefab", Rocket());
-            var rockets = Array.CreateInstance(rocket.GetType(), 1);
-            rockets.SetValue(rocket, 0);
-            Inspector.Set(Inspector.Get(manager, "_shells"), "rockets", rockets);
+            Inspector.Set(Inspector.Get(manager, "_shells"), "rockets", OneGrade("RocketShellElement", Rocket(), null));
 
             Inspector.Set(objects, "_attackTargetPlaces", TargetPlaces.Select((p, i) => PlaceAt(root, "AttackTargetPlace" + i, p)).ToArray());
             Inspector.Set(objects, "_helicopterPlaces", HelicopterPlaces.Select((p, i) => PlaceAt(root, "HelicopterPlace" + i, p)).ToArray());
