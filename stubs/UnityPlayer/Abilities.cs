@@ -1,8 +1,10 @@
 // Stand-in for the Unity player's own part (the host), the battle's ability prefabs (UnityInstancesConfig's
 // AbilitiesCollection) beside the cannonball's (TutorialScene.cs): each entry's shell carries the controller that its
 // ability's animation looks up on it (PlayerShipAbilities.PlayAbilityAnimation, Player.Blink, AbilityTowerController),
-// the burst of a shell that flies the explosion it leaves; and the effects' prefabs (EffectsCollection), each carrying
-// the controller that a ship's effect animation looks up. Blank objects; no art.
+// the burst of a shell that flies the explosion it leaves, the burst out's explosion the event of its animation
+// (DealDamage); and the effects' prefabs (EffectsCollection), each carrying the controller that a ship's effect
+// animation looks up. Blank objects; no art.
+using System;
 using UnityEngine;
 
 namespace UnityPlayer
@@ -42,7 +44,9 @@ namespace UnityPlayer
 
             Entry("_blink", Blank("AbilityBlink", AbilityScripts + "LocalAbility"));
             Entry("_cooldownReset", Blank("AbilityCooldownReset", AbilityScripts + "LocalAbility"));
-            Entry("_burstOut", Blank("AbilityBurstOut", BurstScript));
+            var burstOut = Prefab("AbilityBurstOut", BurstScript);
+            if (burstOut.GetComponent<ClipEvent>() == null) burstOut.gameObject.AddComponent<ClipEvent>().Set(burstOut, "DealDamage");
+            Entry("_burstOut", burstOut.gameObject);
             var tower = Prefab("AbilityTower", "UnityClient.Bots.AbilityTowerController");
             if (tower.GetComponent<Collider>() == null) tower.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 2f);
             Entry("_tower", tower.gameObject, Resources.Load<GameObject>("AbilityTowerBurst"));
@@ -74,6 +78,31 @@ namespace UnityPlayer
             Inspector.Set(shell, "lifetime", ShellLifetime);
             foreach (var (field, value) in values) Inspector.Set(shell, field, value);
             return shell.gameObject;
+        }
+
+        // The event of a prefab's animation clip (as SavedOnClick stands for a button's saved OnClick): its method without
+        // a parameter, called once each time the prefab is spawned, in the frame after, when its controller's parameters
+        // are set.
+        sealed class ClipEvent : MonoBehaviour
+        {
+            [SerializeField] Component _target;
+            [SerializeField] string _method;
+            bool _spawned;
+
+            public void Set(Component target, string method)
+            {
+                _target = target;
+                _method = method;
+            }
+
+            void OnEnable() => _spawned = true;
+
+            void Update()
+            {
+                if (!_spawned) return;
+                _spawned = false;
+                _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, null);
+            }
         }
     }
 }

@@ -124,14 +124,8 @@ namespace UnityPlayer
         static void Cannonball()
         {
             var entry = Inspector.Get(Inspector.Get(Instances(), "_abilities"), "_cannonball");
-            var shell = Prefab("TutorialCannonball", "UnityClient.Effects.Abilities.Cannonball");
-            if (shell.GetComponent<Rigidbody>() == null)
-            {
-                shell.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-                shell.gameObject.AddComponent<Rigidbody>();
-                Inspector.Set(shell, "CannonBallShadow", Blank("TutorialCannonballShadow", "UnityClient.Mobs.MobShadowScript"));
-            }
-            Inspector.Set(entry, "_shell", shell.gameObject);
+            Inspector.Set(entry, "_shell", Shell("TutorialCannonball", "Cannonball",
+                ("CannonBallShadow", Blank("TutorialCannonballShadow", "UnityClient.Mobs.MobShadowScript"))));
             Inspector.Set(entry, "_burst", Blank("TutorialCannonballBurst", "UnityClient.Effects.AbilityBurstExplosionController"));
         }
 

@@ -134,6 +134,33 @@ namespace Game.Tests
             Assert.Null(Share.CurrentBattle);
         }
 
+        // Burst Out (the Fighter IV's, bought at the ship's level 10): its explosion around the ship hits the bot beside it.
+        [Fact]
+        public void BurstOutByItsIconHitsTheBotBesideTheShip()
+        {
+            OpenTheGarage();
+            Share.Client.Admin.ForceAddShip(ShipId.FighterT4);
+            TestGame.RunUntil(() => Share.Client.User.Ships[ShipId.FighterT4] != null);
+            while (Share.Client.User.Ships[ShipId.FighterT4].GetLevel() < 10) Share.Client.Admin.ForceAddExp(ShipId.FighterT4);
+            Share.Client.Admin.ForceAddMoney(TorriRex.Model.Types.Currency.Stars, 15);
+            TestGame.RunUntil(() => Share.Client.User.Wallet.Money[TorriRex.Model.Types.Currency.Stars] == 15);
+            Assert.Equal(OperationResult.Ok, Share.Client.Garage.UpgradeAbility(ShipId.FighterT4, AbilityId.BurstOut, false, true));
+            Share.Client.Garage.ChangeCurrentShip(ShipId.FighterT4);
+            Play();
+            var ship = WaitForTheOwnShip();
+            var me = Share.Client.User.Id;
+            AnotherPlayerController bot = null;
+            TestGame.RunUntil(() => (bot = UnityEngine.Object.FindObjectsOfType<AnotherPlayerController>().FirstOrDefault(b => b.Model.Alive)) != null);
+            TestGame.RunUntil(() => !ship.Model.Effects.IsActive(EffectId.StartInvul)); // the start invulnerabilities pass
+            ship.transform.position = bot.transform.position + new Vector3(3f, 0f, 0f);
+            var health = bot.Health;
+
+            TestGame.Type("touch _attackJoystick/SceneAbilityIcon1 0 0", "lift _attackJoystick/SceneAbilityIcon1");
+            TestGame.RunUntil(() => Recorded("AbilityUsed " + me));
+            TestGame.RunUntil(() => { lock (_events) return _events.Any(e => e.StartsWith("DamageApplied {Actor: " + me + ", Victim: " + bot.Id + ",")); });
+            TestGame.RunUntil(() => bot.Health < health); // the server's hit, on the bot's bar
+        }
+
         // Shot down, the own ship is gone until it respawns; paying the force-respawn price from the statistics panel's
         // button (which this version of the panel keeps hidden) respawns it at once at one of the map's spawn points. (The developer's debug fight, an inspector
         // setting of DevelopManager, fills the room with 7 bots, which shoot it down in a few seconds.)

@@ -96,6 +96,7 @@ namespace TorriRex.Model.Config {
             WeaponResistance[(int)WeaponType.Grenade] = grenadeResist;
             WeaponResistance[(int)WeaponType.Laser] = laserResist;
             WeaponResistance[(int)WeaponType.Rocket] = rocketResist;
+            WeaponResistance[(int)WeaponType.Ability] = 1f;
         }
 
         public ShipParameter GetParam(ShipParameterType paramType) {
