@@ -126,7 +126,7 @@ namespace UnityPlayer
             var entry = Inspector.Get(Inspector.Get(Instances(), "_abilities"), "_cannonball");
             Inspector.Set(entry, "_shell", Shell("TutorialCannonball", "Cannonball",
                 ("CannonBallShadow", Blank("TutorialCannonballShadow", "UnityClient.Mobs.MobShadowScript"))));
-            Inspector.Set(entry, "_burst", Blank("TutorialCannonballBurst", "UnityClient.Effects.AbilityBurstExplosionController"));
+            Inspector.Set(entry, "_burst", Blank("TutorialCannonballBurst", BurstScript)); // Abilities.cs
         }
 
         // A HUD prefab that follows its object and shows its damage.
