@@ -212,6 +212,7 @@ namespace UnityClient.Effects.Abilities
 			this.areaRadius = primaryRadius;
 			this.secondaryRadius = secondaryRadius;
 			this.lifetime = lifetime;
+			this.shellId = shellId;
 			this.isBlank = isBlank;
 		}
 	}
