@@ -43,11 +43,14 @@ namespace UnityClient.PlayerScripts
         {
             for (int i = 0; i < _targets.Count; ++i)
             {
-                if (_targets[i] == null)
-                    continue;
-
                 if (_pointers.Count <= i)
                     _pointers.Add(InitPointer(_player, _pointerTemplate));
+
+                if (_targets[i] == null)
+                {
+                    _pointers[i].SetActive(false);
+                    continue;
+                }
 
                 _pointers[i].SetActive(true);
                 Quaternion rot = Quaternion.LookRotation(_targets[i].position - _player.transform.position);
