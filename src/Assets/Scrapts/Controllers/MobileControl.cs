@@ -234,6 +234,7 @@ namespace UnityClient.Controllers
                     if (secondTouch.HasValue)
                     {
                         HandleDoubleTouch(touch, secondTouch.Value);
+                        firstTouch = touch;
                     }
                     else
                     {
@@ -270,6 +271,7 @@ namespace UnityClient.Controllers
                     if (firstTouch.HasValue)
                     {
                         HandleDoubleTouch(firstTouch.Value, touch);
+                        secondTouch = touch;
                     }
                     else
                     {
