@@ -89,6 +89,10 @@ namespace UnityClient.Controllers
                         }
                     }
                 }
+                else
+                {
+                    MoveCoords = Vector2.zero;
+                }
 
                 AccelerationPressed = Input.GetKey(accelerationKey);
             }
