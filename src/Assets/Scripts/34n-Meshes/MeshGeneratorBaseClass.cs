@@ -92,12 +92,12 @@ namespace MeshGenerate
 
 		protected Mesh CreateMesh(Vector3[] vertexPositions, Int32[] triangleIndices, Action<Mesh> setPropertiesAction)
 		{
-			return CreateMesh(vertexPositions, triangleIndices, ColorsArrayWhite(triangleIndices.Length), setPropertiesAction);
+			return CreateMesh(vertexPositions, triangleIndices, ColorsArrayWhite(vertexPositions.Length), setPropertiesAction);
 		}
 
 		protected Mesh CreateMesh(Vector3[] vertexPositions, Int32[] triangleIndices)
 		{
-			return CreateMesh(vertexPositions, triangleIndices, ColorsArrayWhite(triangleIndices.Length));
+			return CreateMesh(vertexPositions, triangleIndices, ColorsArrayWhite(vertexPositions.Length));
 		}
 
 		protected static Vector2[] ValuesToUVs(Single[] u, Single[] v)
