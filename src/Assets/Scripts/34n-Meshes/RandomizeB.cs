@@ -19,7 +19,7 @@ namespace MeshGenerate
 			var newcols = new Color[ct];
 			for (int i = 0; i < ct; ++i)
 			{
-				newcols[i] = cols[i];
+				newcols[i] = i < cols.Length ? cols[i] : Color.white;
 				newcols[i].b = radn;
 			}
 			mesh.colors = newcols;
