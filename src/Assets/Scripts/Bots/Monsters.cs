@@ -412,7 +412,7 @@ namespace UnityClient.Bots
 
         public static float DetermineAngle(float angleWhirling, float minStepAngleBound, float maxStepAngleBound, out int stepsCount)
         {
-            for (int i = 1; i <= (angleWhirling / maxStepAngleBound); ++i)
+            for (int i = 1; i <= (angleWhirling / minStepAngleBound); ++i)
             {
                 var angleStep = angleWhirling / i;
                 if (IsInBounds(angleStep, minStepAngleBound, maxStepAngleBound))
