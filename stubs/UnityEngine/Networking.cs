@@ -4,6 +4,7 @@ namespace UnityEngine.Networking
 {
     public enum QosType { Reliable }
     public enum NetworkEventType { DataEvent, ConnectEvent, DisconnectEvent, Nothing }
+    public enum NetworkError { Ok }
 
     public class GlobalConfig
     {

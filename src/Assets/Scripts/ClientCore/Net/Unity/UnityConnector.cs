@@ -45,6 +45,8 @@ namespace UnityClient {
       _log.Info("Connect result: {0}, error: {1}", connectionId, ignored);
 
       _connection = new UnityConnection(_logFactory, _hostId, connectionId, _channelId);
+      if ((NetworkError)ignored != NetworkError.Ok)
+        _callback(null);
     }
 
     public void Update() {
