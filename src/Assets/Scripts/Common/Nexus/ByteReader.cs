@@ -374,8 +374,9 @@ namespace Common.Nexus
         {
             if (size < 0) throw new ArgumentOutOfRangeException("size", "Grow size cannot be negative");
 
-            var buffer = new byte[_data.Length + size];
-            Buffer.BlockCopy(this._data, 0, buffer, 0, this._data.Length);
+            var buffer = new byte[this.Capacity + size];
+            if (this._data != null)
+                Buffer.BlockCopy(this._data, 0, buffer, 0, this._data.Length);
             this._data = buffer;
         }
 
