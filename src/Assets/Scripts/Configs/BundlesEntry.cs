@@ -75,6 +75,15 @@ namespace UnityClient.Configs
             return null;
         }
 
+        private IEnumerator WaitForLoadingRoutine(Action callback)
+        {
+            while (_isLoading)
+                yield return null;
+
+            if (callback != null)
+                callback();
+        }
+
         #endregion
 
         #region protected methods
@@ -241,7 +250,10 @@ namespace UnityClient.Configs
             }
 
             if (_isLoading)
+            {
+                GameManager.Instance.StartCoroutine(WaitForLoadingRoutine(callback));
                 return;
+            }
 
             GameManager.Instance.StartCoroutine(LoadAssetRoutine(callback));
         }
