@@ -121,7 +121,7 @@ public class MeshGenerator : MeshGeneratorBaseClass{
 		bool genModeIsAuto = GenerationMode.IsAuto();
 
 		if (GenerationMode == GenerationModes.ForceContinious
-		|| (mode == Modes.Continious && genModeIsAuto)) return GenerateContinious();
+		|| (mode == Modes.Continious && genModeIsAuto)) return GenerateCommon(ConnectedVectors_MultiSeg_Generate, OffsetsMask_MultiSeg_Generate);
 
 		if (GenerationMode == GenerationModes.ForceOneSegment
 		|| (mode == Modes.OneSegment && genModeIsAuto )) return GenerateSegment();
