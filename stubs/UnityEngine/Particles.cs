@@ -33,7 +33,8 @@ namespace UnityEngine
         {
             public float constantMin { get; set; }
             public float constantMax { get; set; }
-            public MinMaxCurve(float constant) : this() { constantMin = constantMax = constant; }
+            public ParticleSystemCurveMode mode { get; set; }
+            public MinMaxCurve(float constant) : this() { mode = ParticleSystemCurveMode.Constant; constantMax = constant; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -45,4 +46,6 @@ namespace UnityEngine
             public MinMaxCurve rate { get => ps.emissionRate; set => ps.emissionRate = value; }
         }
     }
+
+    public enum ParticleSystemCurveMode { Constant }
 }

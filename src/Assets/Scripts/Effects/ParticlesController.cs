@@ -129,7 +129,12 @@ namespace UnityClient.Effects
 
         public float GetRate()
         {
-            return (_particleSystem.emission.rate.constantMin + _particleSystem.emission.rate.constantMax) / 2;
+            var rate = _particleSystem.emission.rate;
+            if (rate.mode == ParticleSystemCurveMode.Constant)
+            {
+                return rate.constantMax;
+            }
+            return (rate.constantMin + rate.constantMax) / 2;
         }
 
         public void SetColor(Color color)
