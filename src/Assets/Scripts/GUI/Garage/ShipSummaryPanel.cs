@@ -149,7 +149,7 @@ namespace UnityClient.GUI_Scripts.Garage
 
 		internal void SetActiveTooltip(bool state, GarageAbilityIcon icon)
 		{
-			if (state || icon.AbilityId == AbilityId.None)
+			if (state && icon.AbilityId != AbilityId.None)
 			{
 				GUIUtils.SetActive(true, _tooltip);
 
