@@ -129,6 +129,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
                 if (cd.Value.Duration == System.TimeSpan.MaxValue)
                 {
                     GUIUtils.SetActive(false, _cdLabel);
+                    GUIUtils.SetActive(true, _blackout1);
                     _blackout1.fillAmount = 1f;
                 }
                 else
