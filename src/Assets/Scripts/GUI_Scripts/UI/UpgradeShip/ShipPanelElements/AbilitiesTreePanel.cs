@@ -139,7 +139,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
 				int prevLvl = 0;
 				for (int i = 0; i <= lvlsNum; ++i) {
 					for (int lvl = template.Abilities.GetAvailableLevelForShipLevel(ability.Id, i); lvl > prevLvl; ++prevLvl) {
-						abilByLvl[i].Add(new Pair<AbilityId, int>(ability.Id, lvl));
+						abilByLvl[i].Add(new Pair<AbilityId, int>(ability.Id, prevLvl + 1));
 					}
 				}
 			}
@@ -256,6 +256,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
 			}
 			_iconsUsed = 0;
 			if (shipId == ShipId.None) {
+				_shipIdOfBuildedTree = ShipId.None;
 				return;
 			}
 			var template = ShipConfig.Get(shipId);
