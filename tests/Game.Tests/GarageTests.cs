@@ -348,15 +348,19 @@ namespace Game.Tests
             Click(Field(achievements, "_closeButton"));
             Assert.False(achievements.gameObject.activeSelf);
 
-            // the battle's reward, as the server's event brings it to the garage: shown, and given to the ship
+            // the battle's reward, as the server's event brings it to the garage: shown, and given to the ship, whose
+            // level bar on the panel moves on by the reward's exp
             var ship = User.CurrentShipId;
             var exp = User.CurrentShip.Exp;
             money = User.Wallet[Currency.Money];
+            var progress = (TMPro.TextMeshPro)Field(Field(rewardPanel, "_level"), "_levelProgressValue");
+            var shown = progress.text;
             var reward = new Reward(ship, 300, 100, 40, 20, 2, 1);
             ((TorriRex.Common.Net.IUserEvents)Share.Client.Garage).AfterBattleReward(reward);
             Assert.True(rewardPanel.gameObject.activeSelf);
             Assert.Equal(money + 300, User.Wallet[Currency.Money]);
             Assert.Equal(exp + 40, User.CurrentShip.Exp);
+            TestGame.RunUntil(() => progress.text != shown);
             Assert.Null(Share.Client.Garage.GiveNonReceivedReward());
         }
     }

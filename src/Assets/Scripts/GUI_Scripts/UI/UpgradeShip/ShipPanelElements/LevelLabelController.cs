@@ -28,6 +28,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip {
 		private float _displaingProgr;
 
 		private Coroutine _animRoutine;
+		private bool _animating;
 
 		#endregion
 
@@ -55,9 +56,11 @@ namespace UnityClient.GUI_Scripts.UpgradeShip {
 		#endregion
 
 		private IEnumerator AnimateRoutine(int expChanging, int missedExp) {
+			_animating = true;
 			Ship ship = Share.Client.User.Ships[ShipId];
 			if (ship == null) {
 				SetProgress(1, 0, 0);
+				_animating = false;
 				yield break;
 			}
 			if (ship.GetLevel() == ship.MaxLevel() && expChanging != 0) {
@@ -87,6 +90,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip {
 				}
 				SetProgress(lvl, progr, missedProgr);
 			}
+			_animating = false;
 			_animRoutine = null;
 		}
 
@@ -146,6 +150,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip {
 			if (ShipId == shipId) {
 				if (_animRoutine == null) {
 					_animRoutine = Share.GarageScene.StartCoroutine(AnimateRoutine(expChanging, missedExp));
+					if (!_animating) _animRoutine = null;
 				}
 			}
 			else {
@@ -154,6 +159,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip {
 					Share.GarageScene.StopCoroutine(_animRoutine);
 				}
 				_animRoutine = Share.GarageScene.StartCoroutine(AnimateRoutine(expChanging, missedExp));
+				if (!_animating) _animRoutine = null;
 			}
 		}
 	}
