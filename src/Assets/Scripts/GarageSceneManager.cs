@@ -191,7 +191,7 @@ namespace UnityClient.Managers {
             }
 
             if (Gui.ShipsListPanel.AppVersionLabel != null) {
-                _appVersionLabel.text = string.Format("v {0}b", GameManager.Instance.AppVersion);
+                Gui.ShipsListPanel.AppVersionLabel.text = string.Format("v {0}b", GameManager.Instance.AppVersion);
             } else if (_appVersionLabel != null) {
                 _appVersionLabel.text = string.Format("v {0}b", GameManager.Instance.AppVersion);
             }
