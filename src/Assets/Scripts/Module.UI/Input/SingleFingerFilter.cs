@@ -24,9 +24,13 @@ namespace Unity.GameEngine
                     case TouchPhase.Began:
                         return _impl.TouchDown(touch.Position);
                     case TouchPhase.Ended:
+                        _finger = null;
                         return _impl.TouchUp(touch.Position);
                     case TouchPhase.Moved:
                         return _impl.TouchMove(touch.Position);
+                    case TouchPhase.Canceled:
+                        _finger = null;
+                        break;
                 }
             }
             return true;
