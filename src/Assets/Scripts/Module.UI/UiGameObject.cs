@@ -68,7 +68,8 @@ namespace Unity.GameEngine
         public void Hide()
         {
             Root.gameObject.SetActive(false);
-            Model.SetActive(false);
+            if (Model != null)
+                Model.SetActive(false);
         }
 
         public virtual void Reinit()
