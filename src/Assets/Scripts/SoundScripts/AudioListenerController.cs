@@ -19,7 +19,8 @@ namespace UnityClient.SoundScripts
 
         void OnDestroy()
         {
-            instance = null;
+            if (instance == this)
+                instance = null;
         }
 
         public void OnParentDestroy()
