@@ -184,6 +184,11 @@ namespace UnityClient.GUI_Scripts.Chat
 
 		public void OnDestroy()
 		{
+			Share.Client.Garage.Entered -= OnUserConnected;
+			Share.Client.Chat.Messages.New -= ChatOnNewMessage;
+			Share.Client.Chat.Muted -= ChatOnMuted;
+			Share.Client.Info.Users.Updated -= OnUsersInfoUpdated;
+
             if (ConnectedChat && Share.Client.Active && ConnectToChatRoomId > 0)
             {
                 Share.Client.Chat.Enter(0);
