@@ -9,6 +9,9 @@ namespace UnityClient.GUI_Scripts.Chat
     {
         private TextMeshPro _label;
 
+        private ChatPanelBase _routineHost;
+        private Coroutine _disappearRoutine;
+
         [SerializeField]
         private float _disappearDuration = 3.0f;
 
@@ -35,13 +38,17 @@ namespace UnityClient.GUI_Scripts.Chat
         public void SetText(string text)
         {
             StopAllCoroutines();
+            if (_routineHost != null && _disappearRoutine != null)
+                _routineHost.StopCoroutine(_disappearRoutine);
+            _disappearRoutine = null;
 
             _label.color = GUIUtils.ChangeAlpha(_label.color, 1.0f);
             _label.text = text;
 
             var chat = GetComponentInParent<ChatPanelBase>();
+            _routineHost = chat;
             if (chat!= null)
-                chat.StartCoroutine(DisappearRoutine(_disappearDuration));
+                _disappearRoutine = chat.StartCoroutine(DisappearRoutine(_disappearDuration));
         }
     }
 }
