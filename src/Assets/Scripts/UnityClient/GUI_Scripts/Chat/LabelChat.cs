@@ -49,7 +49,7 @@ namespace UnityClient.GUI_Scripts.Chat
             if (_messages.Count > MaxMessages)
                 _messages.RemoveAt(0);
             if (_scrollBack > 0)
-                _scrollBack++;
+                _scrollBack = Mathf.Min(_scrollBack + 1, Mathf.Max(0, _messages.Count - VisibleLines));
             Refresh();
         }
 
