@@ -46,6 +46,8 @@ namespace UnityClient.Hud
 
         private float Correction;
 
+        private float BaseLabelY;
+
         private EmotType emotType;
 
         private GameObject CurrentTarget;
@@ -62,12 +64,9 @@ namespace UnityClient.Hud
             if (FirstTime)
             {
                 FirstTime = false;
-                vv = this.NameLabel.transform.localPosition.y;    
+                BaseLabelY = this.NameLabel.transform.localPosition.y;
             }
-            else
-            {
-                vv = 0;
-            }
+            vv = BaseLabelY;
             Correction = vv + CorrectionFactor * (ZoomFactor - 0.5f) * 2;
             if (ShowNick)
             {
