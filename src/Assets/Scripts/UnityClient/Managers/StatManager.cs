@@ -325,6 +325,7 @@ namespace UnityClient.Managers
 
         public static void OnMove(ObjectId actor, Vector3Net newPos)
         {
+            if (actor != User.Id) return;
             _distancePassed += Vector3Net.Distance(_lastPosition, newPos);
             _lastPosition = newPos;
         }
