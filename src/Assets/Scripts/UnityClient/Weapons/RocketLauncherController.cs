@@ -76,7 +76,7 @@ namespace UnityClient.Weapons
 		private IEnumerator InitRocket(int rocketId, bool model, DateTime startTime, ObjectId targetId)
 		{
             MonoBehaviourUtils.LogDebug(this, "init rocket params: model {0}, target {1}", model, targetId);
-            float delay = (float)(DateTime.UtcNow - startTime + ShotControllerUtils.LaunchDelay).TotalSeconds;
+            float delay = (float)(startTime + ShotControllerUtils.LaunchDelay - DateTime.UtcNow).TotalSeconds;
             yield return new WaitForSeconds(delay);
             RocketScript rocketScript = Shoot(rocketId, model, targetId);
             rocketScript.AccelerateForStartTime(startTime);
