@@ -71,7 +71,7 @@ namespace UnityClient.Utility
         /// <returns>Angle between 2 vectors</returns>
         public static float AngleBetweenVectors(Vector3 a, Vector3 b)
         {
-            return Mathf.Acos(Vector3.Dot(a, b) / Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude)) * (a.z * b.x - a.x * b.z < 0 ? -57.29578f : 57.29578f);
+            return Mathf.Acos(Mathf.Clamp(Vector3.Dot(a, b) / Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude), -1f, 1f)) * (a.z * b.x - a.x * b.z < 0 ? -57.29578f : 57.29578f);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace UnityClient.Utility
         /// <returns>Angle between 2 vectors.</returns>
         public static float AngleBetweenVectors(Vector2 a, Vector2 b)
         {
-            return Mathf.Acos(Vector3.Dot(a, b) / Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude)) * (a.y * b.x - a.x * b.y < 0 ? -57.29578f : 57.29578f);
+            return Mathf.Acos(Mathf.Clamp(Vector3.Dot(a, b) / Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude), -1f, 1f)) * (a.y * b.x - a.x * b.y < 0 ? -57.29578f : 57.29578f);
         }
 
         /// <summary>
