@@ -401,8 +401,10 @@ namespace UnityClient.Utility
                     .Replace("$impr", LangUtils.Lang("AbilityDesc.Impr"))	//cl_lang AbilityDesc.Impr
                     .Replace("$requirHP", LangUtils.Lang("AbilityDesc.RequirHP"))	//cl_lang AbilityDesc.RequeirHP
 		            .Replace("$stand", LangUtils.Lang("AbilityDesc.Standing")) //cl_lang AbilityDesc.Standing
+                    .Replace("$reduceEnergy", LangUtils.Lang("AbilityDesc.ReduceEnergy"))	//cl_lang AbilityDesc.ReduceEnergy
                     .Replace("$reduce", LangUtils.Lang("AbilityDesc.ReduceEffect"))
-                    .Replace("$stockEnergy", LangUtils.Lang("AbilityDesc.StockEnergy"));	//cl_lang AbilityDesc.StockEnergy
+                    .Replace("$stockEnergy", LangUtils.Lang("AbilityDesc.StockEnergy"))	//cl_lang AbilityDesc.StockEnergy
+                    .Replace("$critPow", LangUtils.Lang("AbilityDesc.CritPower"));	//cl_lang AbilityDesc.CritPower
         }
 
         
@@ -682,7 +684,7 @@ namespace UnityClient.Utility
             }
             if (angle > 180)
             {
-                var res = angle - (360f * (((int)angle + 180) * Circle));
+                var res = Mathf.Abs(angle - (360f * (int)(((int)angle + 180) * Circle)));
                 return res;
             }
             return angle;
