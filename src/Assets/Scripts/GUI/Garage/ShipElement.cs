@@ -87,7 +87,7 @@ namespace UnityClient.GUI_Scripts.Garage
 				{
 					GUIUtils.SetActive(true, _repairLabel, _repairBlackout);
 					var span = Share.Client.User.Ships[shipId].RepairTime - System.DateTime.UtcNow;
-					_repairLabel.text = LangUtils.Lang("Entries.Repair", span.Minutes, span.Seconds);
+					_repairLabel.text = LangUtils.Lang("Entries.Repair", (int) span.TotalMinutes, span.Seconds);
 				}
 				else if(!Share.GarageScene.CanChangeShip && Share.Client.User.CurrentShipId != shipId)
 				{

@@ -47,7 +47,7 @@ namespace UnityClient.GUI_Scripts.Garage
             while (Ship.IsBroken())
             {
                 TimeSpan ts = Ship.RepairTime - DateTime.UtcNow;
-                _repairLabel.text = LangUtils.Lang("Entries.Repair", ts.Minutes, ts.Seconds);
+                _repairLabel.text = LangUtils.Lang("Entries.Repair", (int) ts.TotalMinutes, ts.Seconds);
                 yield return null;
             }
             _updateRepairLabelCoroutine = null;

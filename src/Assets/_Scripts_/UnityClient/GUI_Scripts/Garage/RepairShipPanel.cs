@@ -65,7 +65,7 @@ namespace UnityClient.GUI_Scripts.Garage
 						
 			_priceLabel.text = Unity.Localization.LangUtils.Lang("Entries.Price2", cost);
 						
-			_timeLabel.text = Unity.Localization.LangUtils.Lang("Entries.Repair", (int) span.Minutes, (int) span.Seconds);
+			_timeLabel.text = Unity.Localization.LangUtils.Lang("Entries.Repair", (int) span.TotalMinutes, (int) span.Seconds);
             
 			buyButton.SetButton(Buy);
         }
