@@ -234,7 +234,7 @@ namespace Common.Geometry
             FInt dot = Dot(v);
             if (dot == 0) return Zero;
             FVector vv = this;
-            vv = vv.Norm(dot);
+            vv = vv.Norm(dot / Magnitude);
             return vv;
         }
             
@@ -262,7 +262,7 @@ namespace Common.Geometry
             var dp = targetPoint - this;
             var m = dp.Magnitude;
             var s = (FInt) speed;
-            if (m < s) return targetPoint;
+            if (m <= s) return targetPoint;
             return this + dp.MulDiv(s, m);            
         }
 
