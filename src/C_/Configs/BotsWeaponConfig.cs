@@ -137,8 +137,8 @@ namespace UnityClient.Configs
             WeaponTemplate template = WeaponConfig.Get(WeaponType.Cannon);
             result.set(Damage, template.Damage.Amount)
                 .set(Distance, 30)
-                .set(ShotDelay, TimeSpan.FromTicks(template.Cooldown.Ticks*2))
-                .set(BurstDelay, TimeSpan.FromTicks(template.Cooldown.Ticks*2))
+                .set(ShotDelay, TimeSpan.FromTicks(template.Cooldown.Ticks*2).TotalSeconds)
+                .set(BurstDelay, TimeSpan.FromTicks(template.Cooldown.Ticks*2).TotalSeconds)
                 .set(BurstLength, 2)
                 .set(PlayerAgressionDuration, 0);
             return result;
@@ -202,7 +202,7 @@ namespace UnityClient.Configs
             WeaponTemplate template = WeaponConfig.Get(WeaponType.Rocket);
             result.set(Distance, 30)
                 .set(Damage, template.Damage.Amount)
-                .set(ShotDelay, template.Cooldown)
+                .set(ShotDelay, template.Cooldown.TotalSeconds)
                 .set(BurstLength, 1)
                 .set(PlayerAgressionDuration, 0);
             return result;
