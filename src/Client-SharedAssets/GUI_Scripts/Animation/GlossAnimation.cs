@@ -74,10 +74,11 @@ namespace UnityClient.GUI_Scripts.Animation
 			while (true)
 			{
 				var nextAnimTime = startAnimationTime + MIN_TIME_NEXT_RANDOM_ANIMATION;
-				yield return new WaitForSeconds(Mathf.Max(0, Time.time - nextAnimTime));
+				yield return new WaitForSeconds(Mathf.Max(0, nextAnimTime - Time.time));
 				startAnimationTime = Time.time;
 				_renderer.enabled = true;
 				_material.SetFloat("_Progress", 0f);
+				StartCoroutine(AnimateRoutine());
 			}
 		}
 	}
