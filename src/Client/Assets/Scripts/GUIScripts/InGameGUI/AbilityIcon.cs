@@ -201,6 +201,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
         {
             timeHintEnable = DateTime.UtcNow;
             hintEnabled = true;
+            GUIUtils.SetActive(true, _notEnoughEnergyHint);
         }
 
         private bool HandleUseCommand(bool byHotkey)
