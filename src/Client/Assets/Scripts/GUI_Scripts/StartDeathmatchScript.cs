@@ -42,6 +42,7 @@ namespace UnityClient.GUI_Scripts
                 yield return new WaitForFixedUpdate();
             }
             canSendCommand = true;
+            playRoutine = null;
         }
 
         public void Play()
