@@ -396,7 +396,7 @@ namespace TorriRex.Model.Battle
         if (Effects.IsActive(EffectId.ImprMegaCannonball))
         {
           var ability = AbilityConfig.Get(AbilityId.ImprMegaCannonball);
-          damage = damage*ability.Param(Ship.Abilities.Level(AbilityId.MegaCannonball));
+          damage = damage*ability.Param(Ship.Abilities.Level(AbilityId.ImprMegaCannonball));
         }
     }
 
