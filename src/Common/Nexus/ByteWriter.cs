@@ -328,7 +328,7 @@ namespace Common.Nexus
         public static int SizeOf7BitEncodedLong(long value)
         {
             int sizeofByte=1;
-            for(;value>=0x80;value>>=7)
+            for(ulong uvalue=unchecked((ulong)value);uvalue>=0x80;uvalue>>=7)
             {
                 sizeofByte++;
             }
@@ -343,12 +343,13 @@ namespace Common.Nexus
 
         public static int Write7BitEncodedLong(byte[] buffer,int position,long value)
         {
-            while(value>=0x80)
+            ulong uvalue=unchecked((ulong)value);
+            while(uvalue>=0x80)
             {
-                buffer[position++]=unchecked((byte)(value|0x80));
-                value>>=7;
+                buffer[position++]=unchecked((byte)(uvalue|0x80));
+                uvalue>>=7;
             }
-            buffer[position++]=unchecked((byte)value);
+            buffer[position++]=unchecked((byte)uvalue);
 
             return position;
         }
