@@ -159,8 +159,6 @@ public class ZoomDistort : MonoBehaviour
             fxMat.SetVector("_Intensities",this.intensities.toVector4(0f));
             
             Graphics.Blit (srcTex, finalTex, fxMat);
-            
-            srcTex.Release();
         }
     }
     
