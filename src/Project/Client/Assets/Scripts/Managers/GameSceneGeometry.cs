@@ -280,9 +280,9 @@ namespace UnityClient.Managers
 
             foreach (var rend in meshRenderers)
             {
-                if (!matDict.ContainsKey(rend.material.name))
+                if (!matDict.ContainsKey(rend.sharedMaterial.name))
                 {
-                    matDict[rend.material.name] = rend.material;
+                    matDict[rend.sharedMaterial.name] = rend.sharedMaterial;
                 }
             }
 
@@ -294,7 +294,7 @@ namespace UnityClient.Managers
 
                 foreach (var meshRend in meshRenderers)
                 {
-                    if (meshRend.material.name != matName)
+                    if (meshRend.sharedMaterial.name != matName)
                     {
                         continue;
                     }
@@ -321,7 +321,7 @@ namespace UnityClient.Managers
             
                 mf.mesh.CombineMeshes(combInstList.ToArray());
                 var meshRend2 = megamesh.AddComponent<MeshRenderer>();
-                meshRend2.material = matDict[matName];
+                meshRend2.sharedMaterial = matDict[matName];
                 
                 megameshList.Add(megamesh);
             }
