@@ -140,7 +140,7 @@ namespace UnityClient.Effects.Abilities
 			{
 				return;
 			}
-			float currentDistToTarget = Vector3.Distance(this.transform.position, this.targetPosition);
+			float currentDistToTarget = (this.transform.position - this.targetPosition).sqrMagnitude;
 			if (currentDistToTarget > lastSqrDistToTarget && currentDistToTarget < BurstDist() * BurstDist())
 			{
 				PlayBurst();
