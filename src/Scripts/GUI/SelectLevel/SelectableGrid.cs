@@ -55,8 +55,15 @@ namespace UnityClient.GUI_Scripts.SelectLevel {
             if (selectedTransform) {
                 x = 0;
                 y = 0;
+                var items = new List<Transform>();
                 for (int i = 0; i < transform.childCount; i++) {
-                    var tr = transform.GetChild(i);
+                    if (transform.GetChild(i))
+                        items.Add(transform.GetChild(i));
+                }
+                if (sorted)
+                    items.Sort(SortByName);
+                for (int i = 0; i < items.Count; i++) {
+                    var tr = items[i];
                     if (tr == selectedTransform) {
                         return;
                     }
