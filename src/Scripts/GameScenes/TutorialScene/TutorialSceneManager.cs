@@ -210,6 +210,7 @@ namespace UnityClient.Managers
             Time.fixedDeltaTime = _defaultFixedDeltaTime;
 
             SetPause(false);
+            Time.timeScale = 1.0f;
         }
 
         #endregion
