@@ -112,9 +112,9 @@ namespace TorriRex.Model.Config
             var parts = str.Split(new[] {':', ';'}, StringSplitOptions.RemoveEmptyEntries);
             var type = ParseWeaponType(parts[1]);
             var existsTemplate = Get(type);
-            float newDamage = 0f;
-            var newCooldown = TimeSpan.Zero;
-            for (var i = 2; i < 4; ++i)
+            float newDamage = (float)existsTemplate.Damage.Amount;
+            var newCooldown = existsTemplate.Cooldown;
+            for (var i = 2; i < parts.Length; ++i)
             {
                 var subparts = parts[i].Trim().Split(new []{' '});
                 var name = subparts[0].Trim().ToLower();
@@ -123,12 +123,12 @@ namespace TorriRex.Model.Config
                 {
                     case "damage":
                         {
-                            newDamage = Single.Parse(value, NumberStyles.AllowDecimalPoint);
+                            newDamage = Single.Parse(value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
                             break;
                         }
                     case "firerate":
                         {
-                            var sec = TimeSpan.FromSeconds(Double.Parse(value, NumberStyles.AllowDecimalPoint));
+                            var sec = TimeSpan.FromSeconds(Double.Parse(value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture));
                             if(type == WeaponType.Grenade)
                                 GrenadeShootDeltaTime = sec;
                             else if (type == WeaponType.Laser)
