@@ -195,7 +195,7 @@ namespace Common.Net
                 socketEventArg.RemoteEndPoint = new System.Net.IPEndPoint(_lastEntries[_entryIndex], _endpoints.Current.Port);
                 _log.Debug("Connecting to {0}", socketEventArg.RemoteEndPoint);
 
-                var sock = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+                var sock = new Socket(_lastEntries[_entryIndex].AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
                 if(!sock.ConnectAsync(socketEventArg))
                 {
                     ConnectHandler(sock, socketEventArg);
@@ -221,7 +221,7 @@ namespace Common.Net
             }
             else
             {
-                TryNextEndpoint();
+                TryNextEntry();
             }
         }
 
