@@ -155,7 +155,8 @@ namespace UnityClient.GUI_Scripts.Achievements
 
             // текст этапа
             _label.text = ArenaUtils.Text(id, level);
-            _activeLabels.Add(_label);
+            if (!isPrizeAvailable && !isComplete)
+                _activeLabels.Add(_label);
             GUIUtils.SetActive(!isPrizeAvailable && !isComplete, _label);
 
             // нижняя часть, с кнопкой/полоской прогресса/меткой "Выполнено"
