@@ -151,7 +151,7 @@ namespace TorriRex.Model.Boat
                 action.Order = (byte)NextOrder();
             else
             {
-                foreach (var other in _value.Values)
+                foreach (var other in _value.Values.ToList())
                     if (other.Order != NoOrder && other.Order > action.Order)
                     {
                         var toDecrease = other;
