@@ -101,7 +101,7 @@ namespace UnityClient.PlayerScripts
 						else
 							speed = speed2 - (speed1 - speed2) * time;
 					}
-					var position = p3.Position + speed * (float)(showTime - _prevShowTime).TotalSeconds;
+					var position = p3.Position + speed * (float)(showTime - p3.Time).TotalSeconds;
 					_transform.position = position.FromNet();
 					_transform.rotation = p3.Rotation.FromNet();
 				}
