@@ -71,7 +71,7 @@ namespace UnityClient.GUI_Scripts.InGameGUI
             while (Time.time < startTime + duration)
             {
                 var t = (Time.time - startTime) / duration;
-                label.transform.Translate(0, Mathf.Lerp(_animYPos.x, _animYPos.y, t), 0);
+                label.transform.localPosition = new Vector3(label.transform.localPosition.x, Mathf.Lerp(_animYPos.x, _animYPos.y, t), label.transform.localPosition.z);
                 label.color = label.color.ChangeAlpha(Mathf.Lerp(1, 0, t));
                 yield return null;
             }
