@@ -308,6 +308,7 @@ namespace UnityClient.PlayerScripts
                 {
                     _player.LogWarn("ability shell {0} was not found, ability type {1}", shellId, abilityId);
                 }
+                return;
 		    }
 
 		    var msg = new ShotInfo
