@@ -73,6 +73,7 @@ namespace UnityClient.GUI_Scripts.UpgradeShip
                 if (upgradeCost == null)
                 {
                     GUIUtils.SetActive(false, _upgradeButton, _nextLvlProgressBar);
+                    GUIUtils.SetActive(true, _currentProgressBar);
                     _currentProgressBar.width = _maxProgressWidth;
                     _currentProgressBar.height = _progressHeight;
                 }
