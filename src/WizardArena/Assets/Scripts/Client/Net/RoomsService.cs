@@ -38,7 +38,7 @@ namespace TorriRex.Client.Net
     {
       _log.Info("JoinRoomReply({0})", data);
       BattleId = data.Id;
-      TimeForGame = data.EndTime;
+      TimeForGame = Mediator.Battle.ServerToLocal(data.EndTime);
       CreateBattle( data.Scene );
       Listener.LoadScene(data.Scene, data.CurrentState);
       AwaitingFight = false;
