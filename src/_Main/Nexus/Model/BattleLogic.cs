@@ -48,7 +48,7 @@ namespace TorriRex.Model.Battle
 			if (_center.SDistance(obj.Pos.Position) < MathUtils.Sqr(radius + obj.Size))
 			{
 				DateTime lastDamaged;
-				if (!_lastDamaged.TryGetValue(obj.Id, out lastDamaged) || lastDamaged < LastTime + DamageInterval)
+				if (!_lastDamaged.TryGetValue(obj.Id, out lastDamaged) || lastDamaged + DamageInterval <= LastTime)
 				{
 					_lastDamaged[obj.Id] = LastTime;
 					return true;
