@@ -204,7 +204,7 @@ namespace TorriRex.Model.Battle {
 
     private void ClearNegative() {
       foreach(var effect in _effects.Keys.Where(IsBad).ToList())
-        _effects.Remove(effect);
+        Remove(effect);
     }
 
     private float GetFactor(EffectId[] ids) {
