@@ -50,7 +50,7 @@ namespace UnityClient.GUI_Scripts.Garage
             }
             else
             {
-                GUIUtils.SetActive(false, _button);
+                GUIUtils.SetActive(false, _button, _okButton, _cancelButton);
             }
         }
 
