@@ -29,6 +29,11 @@ namespace UnityClient.GUI_Scripts.Garage
             get { return Share.Client.User.Ships[_shipId]; }
         }
 
+        private void OnDisable()
+        {
+            _updateRepairLabelCoroutine = null;
+        }
+
         private void OnClick()
         {
             if (Share.Client.User.CurrentShipId == _shipId || ! Share.GarageScene.CanChangeShip)
