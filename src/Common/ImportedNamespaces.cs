@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import (using lines kept as they are) but from which they
+// Namespaces that the game's files import (using lines kept as they are) but from which they
 // use nothing that is missing: everything those files name is declared elsewhere. Declared here
 // so that the using lines resolve.
 //   Common.Nexus.LogServer   - UserSerialization.cs

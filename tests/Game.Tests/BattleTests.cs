@@ -18,7 +18,7 @@ using Inspector = UnityPlayer.Inspector;
 
 namespace Game.Tests
 {
-    // The battle (job 4) from the start: the garage's Play button asks the server stand-in for a fight, the room's
+    // The battle from the start: the garage's Play button asks the server stand-in for a fight, the room's
     // map loads, the own ship spawns and takes touch input (the client is the Android build: it moves and fires
     // through its on-screen joysticks), the server's events come back to the battle scene.
     [Collection("PlayerLoop")]

@@ -15,8 +15,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 7-9 (settings, social/store/analytics, admin commands) from the start to the garage, through the game's
-    // own panels and managers; job 10 (graphics helpers) on objects the test makes, run by the player loop.
+    // The settings, the social networks, store and analytics, and the admin commands from the start to the garage, through the game's
+    // own panels and managers; the graphics helpers on objects the test makes, run by the player loop.
     [Collection("PlayerLoop")]
     public class ClientHelpersTests : IDisposable
     {
@@ -95,7 +95,7 @@ namespace Game.Tests
             return RunToGarage();
         }
 
-        // Job 7
+        // The settings
         [Fact]
         public void SettingsSoundMusicLanguageFullScreenAndCursor()
         {
@@ -164,7 +164,7 @@ namespace Game.Tests
             }
         }
 
-        // Job 8
+        // The social networks, the store and analytics
         [Fact]
         public void NoSocialNetworkIsReadyTheStoreRefusesAndAnalyticsLogs()
         {
@@ -201,7 +201,7 @@ namespace Game.Tests
             Assert.Equal(1, Logged("flurry event: Auth AuthState=Success"));
         }
 
-        // Job 9: the test build's developer buttons in the garage's test panel: add exp (to the ship of the upgrade panel)
+        // The test build's developer buttons in the garage's test panel: add exp (to the ship of the upgrade panel)
         // and money through AdminService, reset the user through the garage service
         [Fact]
         public void TheDeveloperButtonsAddExpAndResetTheUser()
@@ -248,7 +248,7 @@ namespace Game.Tests
             return point;
         }
 
-        // Job 10: graphics helpers on objects they are given, run by the player loop
+        // The graphics helpers on objects they are given, run by the player loop
         [Fact]
         public void GraphicsHelpersBuildMeshesAndMoveTransforms()
         {

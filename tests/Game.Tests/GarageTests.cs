@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The garage (job 2) and the rewards (job 3) from the start: the player boots, logs in against the server
+    // The garage and the rewards from the start: the player boots, logs in against the server
     // stand-in and opens the garage scene; the test then clicks the garage's own panels.
     [Collection("PlayerLoop")]
     public class GarageTests : IDisposable

@@ -15,7 +15,7 @@ using GameClient = TorriRex.Client.Net.Client;
 
 namespace Game.Tests
 {
-    // The first job's network half through the client's own classes, as Share joins them: the program's
+    // The login's network half through the client's own classes, as Share joins them: the program's
     // ClientContext on one endpoint and the port, the Client on it, AuthData.CreateVk with the development
     // login, Enter; the context's Update (Share.Update, run each frame by the game) passes the callbacks in.
     public class LoginTests : IDisposable

@@ -19,8 +19,8 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-    // The tutorial (DESIGN.md job 5) and the chat (job 6) from the start: the test's server on 4387, the player's
-    // boot, the login of a new user, the garage; then the jobs through the game's own classes and input.
+    // The tutorial and the chat from the start: the test's server on 4387, the player's
+    // boot, the login of a new user, the garage; then each through the game's own classes and input.
     [Collection("PlayerLoop")]
     public class TutorialChatTests : IDisposable
     {
@@ -146,7 +146,7 @@ namespace Game.Tests
         const string Confirm = "touch _scenarioAvatar/confirmButton 0 0";
         const string Confirmed = "lift _scenarioAvatar/confirmButton";
 
-        // The tutorial (job 5) as a new account plays it: welcomed in the garage, then on the tutorial map (its scene
+        // The tutorial as a new account plays it: welcomed in the garage, then on the tutorial map (its scene
         // as the player builds it) every state from the first move to the end: the touches confirm the texts, the
         // move joystick drives the ship through the course's invisible walls and onto the bonuses, the attack
         // joystick shoots the targets and the helicopters, the boost button dodges the rocket; back in the garage the

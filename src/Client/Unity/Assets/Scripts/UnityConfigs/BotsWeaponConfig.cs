@@ -84,7 +84,7 @@ namespace UnityClient.Configs
             data.Add(BotWeaponType.TutorialBot, TutorialBotParams());
             data.Add(BotWeaponType.TutorialMachinegunBot, TutorialMachinegunBotParams());
             data.Add(BotWeaponType.TutorialBoss, TutorialBossParameters());
-            // kinds the bots read whose parameters the first commit lacks: the nearest existing set
+            // kinds the bots read that have no parameters of their own: the nearest existing set
             data.Add(BotWeaponType.TutorialHelicopterBullet, TutorialMachinegunBotParams());
             data.Add(BotWeaponType.TutorialHelicopterRocket, Rocket1Parameters());
             data.Add(BotWeaponType.QuadPlasmer, Machinegun5Parameters());
