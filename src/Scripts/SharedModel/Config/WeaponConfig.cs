@@ -112,7 +112,7 @@ namespace TorriRex.Model.Config
             var parts = str.Split(new[] {':', ';'}, StringSplitOptions.RemoveEmptyEntries);
             var type = ParseWeaponType(parts[1]);
             var existsTemplate = Get(type);
-            float newDamage = (float)existsTemplate.Damage.Amount;
+            float newDamage = existsTemplate.Damage.Amount;
             var newCooldown = existsTemplate.Cooldown;
             for (var i = 2; i < parts.Length; ++i)
             {
