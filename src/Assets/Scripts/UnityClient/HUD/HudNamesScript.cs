@@ -31,7 +31,7 @@ namespace UnityClient.Hud
         public UnityEngine.GameObject RepairProgressBar;
 
         private bool ShowNick = true;
-        private bool Resetet;
+        private bool WasReset;
         private bool FirstTime = true;
 
         public UnityEngine.GameObject healthBar;
@@ -110,7 +110,7 @@ namespace UnityClient.Hud
             {
                 CanEmot = false;
             }   
-            if (!Resetet)
+            if (!WasReset)
             {
                 Reset();
             }
@@ -237,7 +237,7 @@ namespace UnityClient.Hud
             this.ResetAttantion();
             this.ResetAngry();
             this.ResetRepair();
-            Resetet = true;
+            WasReset = true;
         }
 
         private void ResetDeath()

@@ -282,18 +282,18 @@ namespace UnityClient.Effects.Abilities
 			this._burstPos = burstPos;
 			_target = null;
 			_destroyed = false;
-			int abilulity_level;
+			int ability_level;
 			var master_obj = Share.GameScene.FindObject(masterId);
 			if (master_obj != null)
 			{
-				abilulity_level = master_obj.Model.MasterShip.Ship.Abilities.Level (abilityId);
+				ability_level = master_obj.Model.MasterShip.Ship.Abilities.Level (abilityId);
 			}
 			else
 			{
 				this.LogWarn("master for hitable ability was not found");
-				abilulity_level = 1;
+				ability_level = 1;
 			}
-			this.burstDist = TorriRex.Model.Config.AbilityConfig.Get(abilityId).Diametr(abilulity_level);
+			this.burstDist = TorriRex.Model.Config.AbilityConfig.Get(abilityId).Diametr(ability_level);
 			this.sqrBurstDist = this.burstDist * this.burstDist;
 			this.transform.LookAt(burstPos);
 		}

@@ -40,12 +40,12 @@ namespace UnityClient {
       _log.Info("Connect()");
       _callback = callback;
 
-      byte ignored;
-      int connectionId = NetworkTransport.Connect(_hostId, _endPoints[0].Host, _endPoints[0].Port, 0, out ignored);
-      _log.Info("Connect result: {0}, error: {1}", connectionId, ignored);
+      byte error;
+      int connectionId = NetworkTransport.Connect(_hostId, _endPoints[0].Host, _endPoints[0].Port, 0, out error);
+      _log.Info("Connect result: {0}, error: {1}", connectionId, error);
 
       _connection = new UnityConnection(_logFactory, _hostId, connectionId, _channelId);
-      if ((NetworkError)ignored != NetworkError.Ok)
+      if ((NetworkError)error != NetworkError.Ok)
         _callback(null);
     }
 
