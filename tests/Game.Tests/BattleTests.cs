@@ -108,6 +108,10 @@ namespace Game.Tests
             var ship = WaitForTheOwnShip();
             var me = Share.Client.User.Id;
             Assert.True(SceneManager.GetActiveScene().name.EndsWith("Scene") && Share.GameScene.Scene.IsGameScene());
+            // the start invulnerability's icon is put in the effects panel's place (the scene's only one)
+            var panel = GameGui("_effectsPanel");
+            var icon = (Transform)Inspector.Get(Inspector.Get(Inspector.Get(panel, "_effectIcons"), "_startInvul"), "root");
+            TestGame.RunUntil(() => icon.parent == ((Transform[])Inspector.Get(panel, "places"))[0], 5);
             TestGame.RunUntil(() => !ship.Model.Effects.IsActive(EffectId.StartInvul)); // the start invulnerability passes
             var start = ship.transform.position;
 

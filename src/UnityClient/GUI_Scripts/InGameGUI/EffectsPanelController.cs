@@ -221,9 +221,9 @@ namespace UnityClient.GUI_Scripts.InGameGUI
             {
                 if (!_activeEffectIcons.Contains(icon))
                 {
-                    _activeEffectIcons.Add(icon);
                     if (_activeEffectIcons.Count < places.Length)
                     {
+                        _activeEffectIcons.Add(icon);
                         icon.SetAsChild(places[_activeEffectIcons.Count - 1]);
                         icon.Activate(effect);
                     }
