@@ -87,9 +87,9 @@ namespace UnityClient.SoundScripts
                     source.loop = loop;
                     if (source.gameObject.activeInHierarchy)
                         source.Play();
+                    playingClipEntry = clipEntry;
+                    playingSource = source;
                 }
-                playingClipEntry = clipEntry;
-                playingSource = source;
 
                 if (destroyAfterPlay)
                     CheckDestroyAfterPlay(clipEntry);
