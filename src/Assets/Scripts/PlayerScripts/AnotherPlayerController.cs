@@ -23,6 +23,7 @@ namespace UnityClient.PlayerScripts
 
         protected override void Start() {
             base.Start();
+            maxSpeed = Model.MotorForce / (Model.Ship.Template.Mass * Model.Ship.Template.DragJoystickIsOn);
             moveComponent = new ObjectMovement(transform, GeometryController.GunPlace);
             SetWeaponModel(CurrentWeaponType);
         }
